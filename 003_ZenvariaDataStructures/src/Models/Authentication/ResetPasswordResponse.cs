@@ -1,0 +1,11 @@
+using Zenvaria.DataStructures.Models.Base;
+using Newtonsoft.Json;
+
+namespace Zenvaria.DataStructures.Models.Authentication
+{
+    /// <summary>
+    /// The shared response fields are enough for a password reset.
+    /// </summary>
+    public class ResetPasswordResponse : ZenvariaWebApiRestResponse
+    {}
+}

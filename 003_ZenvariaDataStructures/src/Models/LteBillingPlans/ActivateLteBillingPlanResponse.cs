@@ -1,0 +1,6 @@
+using Zenvaria.DataStructures.Models.Base;
+
+namespace Zenvaria.DataStructures.Models.LteBillingPlans
+{
+    public class ActivateLteBillingPlanResponse : ZenvariaWebApiRestResponse { }
+}

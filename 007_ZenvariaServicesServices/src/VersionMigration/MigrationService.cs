@@ -1,0 +1,74 @@
+using System.Threading.Tasks;
+using Zenvaria.DataStructures.Enums.Migration;
+using Zenvaria.Interfaces.Repositories.AppModel;
+using Zenvaria.Interfaces.Services;
+
+namespace Zenvaria.Services.Services.VersionMigration
+{
+    public class MigrationService : IMigrationService
+    {
+        private IAppModel AppModel { get; }
+        private ICacheService CacheService { get; }
+        private IProductFeatureService ProductFeatureService { get; }
+
+        public MigrationService(IAppModel appModel, ICacheService cacheService, IProductFeatureService productFeatureService)
+        {
+            AppModel = appModel;
+            CacheService = cacheService;
+            ProductFeatureService = productFeatureService;
+        }
+
+        /// <summary>
+        /// The order matters. A fresh install (None) is first marked Current, so it skips the
+        /// cache-clearing steps below.
+        /// </summary>
+        public async Task CheckIfMigrationNeeded()
+        {
+            NewlyInstalledApp();
+            await MigrateIfNeeded();
+            await UpdateDataIfNeeded();
+        }
+
+        private void NewlyInstalledApp()
+        {
+            if (AppModel.VersionMigration == VersionMigration.None)
+            {
+                AppModel.VersionMigration = VersionMigration.Current;
+            }
+        }
+
+        private async Task MigrateIfNeeded()
+        {
+            // Each step sets the next state, so a BeforeSupport install goes through both steps in
+            // one pass and ends at Current. No step runs twice.
+            if (AppModel.VersionMigration == VersionMigration.BeforeSupport)
+            {
+                RemoveLoginCacheKeys();
+                AppModel.VersionMigration = VersionMigration.BeforeLteHistory;
+            }
+
+            if (AppModel.VersionMigration == VersionMigration.BeforeLteHistory)
+            {
+                CacheService.Clear("LteHistoricalData.HistoryRecords");
+                AppModel.VersionMigration = VersionMigration.Current;
+            }
+        }
+
+
+        public async Task UpdateDataIfNeeded()
+        {
+        }
+
+
+        #region Helper Methods
+
+        private void RemoveLoginCacheKeys()
+        {
+            CacheService.Clear("DashboardOptions.TryLogoutAsync.ExistingAccountPhoneNumber");
+            CacheService.Clear("DashboardOptions.TryLogoutAsync.ProductFeatures");
+            CacheService.Clear("DashboardOptions.TryLogoutAsync.DeviceCode");
+            CacheService.Clear("DashboardOptions.TryLogoutAsync.TeloInstallationTimeStamp");
+        }
+        #endregion
+    }
+}

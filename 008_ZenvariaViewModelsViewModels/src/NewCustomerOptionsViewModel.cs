@@ -1,0 +1,73 @@
+using Zenvaria.DataStructures.Enums;
+using Zenvaria.Interfaces.BleServices;
+using Zenvaria.Interfaces.Extensions;
+using Zenvaria.Interfaces.PlatformRepositories;
+using Zenvaria.Interfaces.Repositories;
+using Zenvaria.Interfaces.Repositories.AppModel;
+using Zenvaria.Interfaces.Services;
+using Zenvaria.ViewModels.ViewModels.Base;
+using Prism.Commands;
+using Prism.Navigation;
+using Prism.Services;
+
+namespace Zenvaria.ViewModels.ViewModels
+{
+    /// <summary>
+    /// Start screen for a new customer: either begin activating a new device or browse the shop
+    /// page.
+    /// </summary>
+    public class NewCustomerOptionsViewModel : VerifyTeloIsConnectedViewModelBase
+    {
+        public NewCustomerOptionsViewModel(
+            IDeviceService deviceService,
+            INavigationService navigationService,
+            IPageDialogService pageDialogService,
+            IAppModel appModel,
+            IUserDialogRepository userDialogRepository,
+            IZenvariaBleStatusService zenvariaBleStatusService,
+            IAnalyticRepository analyticRepository,
+            ISharedLibraryService sharedLibraryService,
+            ILoggerService loggerService)
+            : base(deviceService, navigationService, pageDialogService, appModel, userDialogRepository, zenvariaBleStatusService, sharedLibraryService, loggerService)
+        {
+            AnalyticRepository = analyticRepository;
+        }
+
+        public DelegateCommand ActivateNewTeloCommand =>
+            _activateNewTeloCommand ?? (_activateNewTeloCommand = new DelegateCommand(ActivateNewTelo));
+
+        public DelegateCommand BrowseWhatZenvariaHasToOfferCommand =>
+            _browseWhatZenvariaHasToOfferCommand ?? (_browseWhatZenvariaHasToOfferCommand = new DelegateCommand(BrowseWhatZenvariaHasToOffer));
+
+        public override void OnNavigatedTo(INavigationParameters parameters)
+        {
+            AppModel.CurrentPage = AppPages.NewCustomerOptionsPage;
+            base.OnNavigatedTo(parameters);
+        }
+
+        private IAnalyticRepository AnalyticRepository { get; }
+
+        /// <summary>
+        /// Clears saved navigation preferences and product features first, so choices left over
+        /// from an earlier activation attempt cannot steer the new flow.
+        /// </summary>
+        private void ActivateNewTelo()
+        {
+            NavigationPreferencesViewModelBase.ResetNavigationPreferences();
+            AppModel.ActivationInfo.ClearProductFeatures();
+            AnalyticRepository.SendEvent("ZenvariaSelectedNewProduct", "Telo");
+            // The navigation runs through HandleExceptions, so a navigation failure is handled
+            // there and does not propagate out of the command.
+            LoggerService.HandleExceptions(async () => { await NavigateToUri("ChooseTeloType"); });
+        }
+
+        private void BrowseWhatZenvariaHasToOffer()
+        {
+            LoggerService.HandleExceptions(async () => { await NavigateToUri("ZenvariaMarket"); });
+        }
+
+        private DelegateCommand _activateNewTeloCommand;
+        private DelegateCommand _browseWhatZenvariaHasToOfferCommand;
+
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Net.Http;
+using System.Text;
+using GalriTo.DataStructures.Interfaces;
+
+
+namespace GalriTo.RestApi
+{
+    public class CslRestRepository : ICslRestRepository
+    {
+        public CslRestRepository(ICslConfigService cslConfigService, ICslHttpClientService cslHttpClientService)
+        {
+            CslConfigService = cslConfigService;
+            CslHttpClientService = cslHttpClientService;
+        }
+  
+        public string SendRequest(string path, string method, string contenttype, string data)
+        {
+            var postRequest = new StringContent(data, Encoding.UTF8, contenttype);
+
+            HttpMethod httpMethod;
+            // Case-sensitive match: any other value, including null or lowercase verbs, is sent as
+            // POST.
+            switch (method)
+            {
+                case "POST":
+                    httpMethod = HttpMethod.Post;
+                    break;
+                case "GET":
+                    httpMethod = HttpMethod.Get;
+                    break;
+                case "PUT":
+                    httpMethod = HttpMethod.Put;
+                    break;
+                case "DELETE":
+                    httpMethod = HttpMethod.Delete;
+                    break;
+                default:
+                    httpMethod = HttpMethod.Post;
+                    break;
+            }
+            // The keys go on the content headers, so every request, GET and DELETE included,
+            // carries a body built from data.
+            postRequest.Headers.Add("x-api-key", CslConfigService.ApiKey);
+            postRequest.Headers.Add("x-user-key", CslConfigService.UserKey);
+
+            var httpRequestMessage = new HttpRequestMessage
+            {
+                Content = postRequest,
+                Method = httpMethod,
+                RequestUri = new Uri(path)
+            };
+					try
+					{
+						// Blocks on the async call; a null response or content gives an empty
+						// string, never null.
+						return (CslHttpClientService.SendAsync(httpRequestMessage).Result?.Content?.ReadAsStringAsync().Result) ?? string.Empty;
+					}
+					catch(Exception e)
+					{
+						// Any exception becomes a reply in the service's error format with status
+						// -1, so callers parse one shape.
+						return "{\"status\":-1,\"error\":{\"root_cause\":{\"type\":\"C# exception\",\"reason\":\"" + e.Message + "\"}}}";
+					}
+        }
+
+        ICslConfigService CslConfigService { get; }
+        ICslHttpClientService CslHttpClientService { get; }
+    }
+}

@@ -1,0 +1,79 @@
+using System;
+using Zenvaria.Interfaces.ViewModels;
+using Xamarin.Forms;
+
+namespace QuanoBex.Controls
+{
+    public class HideableToolbarItem : ToolbarItem
+    {
+        public static BindableProperty IsVisibleProperty = BindableProperty.Create(
+            nameof(IsVisible),
+            typeof(bool),
+            typeof(HideableToolbarItem),
+            true,
+            BindingMode.OneWay,
+            propertyChanged: OnIsVisibleChanged);
+
+        public HideableToolbarItem()
+        {
+            OnIsVisibleChanged(this, true, IsVisible);
+            Clicked += OnClicked;
+        }
+
+        public bool IsVisible
+        {
+            get => (bool)GetValue(IsVisibleProperty);
+            set => SetValue(IsVisibleProperty, value);
+        }
+
+        private static void OnIsVisibleChanged(
+            object bindable,
+            object oldvalue,
+            object newvalue)
+        {
+            HideableToolbarItem item = bindable as HideableToolbarItem;
+
+            // Without a page parent there is no toolbar to add to or remove from.
+            if (!(item?.Parent is Page page))
+            {
+                return;
+            }
+
+            var items = page.ToolbarItems;
+            var val = (bool)newvalue;
+
+            if (val && !items.Contains(item))
+            {
+                // Queued to the main thread so the toolbar collection is changed on the UI thread,
+                // whichever thread raised the change.
+                Device.BeginInvokeOnMainThread(() => { items.Add(item); });
+            }
+            else if (!val && items.Contains(item))
+            {
+                Device.BeginInvokeOnMainThread(() => { items.Remove(item); });
+            }
+        }
+
+        protected override void OnBindingContextChanged()
+        {
+            // Detach first so the handler is never attached twice; it is reattached only when the
+            // context can log taps.
+            Clicked -= OnClicked;
+
+            if (BindingContext is ILoggerViewModel address)
+            {
+                LoggerViewModel = address;
+                Clicked += OnClicked;
+            }
+
+            base.OnBindingContextChanged();
+        }
+
+        private void OnClicked(object sender, EventArgs eventArgs)
+        {
+            LoggerViewModel?.LogControlTapping(Text);
+        }
+
+        private ILoggerViewModel LoggerViewModel { get; set; }
+    }
+}

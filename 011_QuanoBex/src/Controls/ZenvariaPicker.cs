@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+
+namespace QuanoBex.Controls
+{
+    public class ZenvariaPicker : Picker
+    {
+        public ZenvariaPicker()
+        {
+            // On iOS the selection commits only when the picker is dismissed, not while scrolling.
+            this.On<iOS>().SetUpdateMode(UpdateMode.WhenFinished);
+        }
+    }
+}
