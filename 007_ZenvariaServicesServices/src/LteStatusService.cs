@@ -62,7 +62,7 @@ namespace Zenvaria.Services.Services
 
             if (deviceRegistered)
             {
-                AppModel.ActivationInfo.AddFeature(ProductFeaturesEnum.LteAdapter);
+                AppModel.ActivationInfo.AddFeature(ProductFeaturesEnum.GtcLteAdapter);
             }
 
             return deviceRegistered;
@@ -70,7 +70,7 @@ namespace Zenvaria.Services.Services
 
         public void CacheLteStatus(LteStatusModel status)
         {
-            var history = CacheService.Get<List<CacheLteStatusHistory>>(CacheServiceKeys.Lte);
+            var history = CacheService.Get<List<CacheLteStatusHistory>>(CacheServiceKeys.LteHistoricalData);
             if (history == null)
             {
                 history = new List<CacheLteStatusHistory>();
@@ -81,7 +81,7 @@ namespace Zenvaria.Services.Services
             // Keeps only the newest 20 entries. Skip with a negative count returns the whole list,
             // so while the history holds 20 or fewer entries nothing is dropped; at 21 entries
             // Skip(1) drops the oldest.
-            CacheService.Set(CacheServiceKeys.Lte, history.Skip(history.Count - 20).ToList());
+            CacheService.Set(CacheServiceKeys.LteHistoricalData, history.Skip(history.Count - 20).ToList());
         }
 
         public int GetRsrpValue(LteStatusModel status)
@@ -312,18 +312,18 @@ namespace Zenvaria.Services.Services
                         switch(item.Value)
                         {
                             case "ethernet":
-                                status.ConnectionType = TeloConnectionTypeEnum.Ethernet;
+                                status.ConnectionType = TeloConnectionTypeEnum.ethernet;
                                 break;
                             case "lte":
-                                status.ConnectionType = TeloConnectionTypeEnum.LTE;
+                                status.ConnectionType = TeloConnectionTypeEnum.lte;
                                 break;
                             case "wifi":
-                                status.ConnectionType = TeloConnectionTypeEnum.Wifi;
+                                status.ConnectionType = TeloConnectionTypeEnum.wifi;
                                 break;
                             case "none":
                             case "obsolete":
                             default:
-                                status.ConnectionType = TeloConnectionTypeEnum.None;
+                                status.ConnectionType = TeloConnectionTypeEnum.none;
                                 break;
                         }
                         break;

@@ -30,13 +30,13 @@ namespace Zenvaria.Services.Services
                 // to false and the activation features are left unchanged.
                 if (hasNexGenAdapter == null)
                 {
-                    CacheService.Set(CacheServiceKeys.TeloAir2ProductFeatureEnabled, false);
+                    CacheService.Set(CacheServiceKeys.HideDefaultDashboard, false);
                     return;
                 }
 
                 if (hasNexGenAdapter.GetValueOrDefault())
                 {
-                    CacheService.Set(CacheServiceKeys.TeloAir2ProductFeatureEnabled, true);
+                    CacheService.Set(CacheServiceKeys.HideDefaultDashboard, true);
                     AppModel.ActivationInfo.AddFeature(ProductFeaturesEnum.TeloAir2);
                     return;
                 }
@@ -44,7 +44,7 @@ namespace Zenvaria.Services.Services
                 // When the device code reports no such feature, the LTE adapter check runs before
                 // the flag is written and the feature is removed.
                 await LteStatusService.CheckIfLteAdapterExistsAsync();
-                CacheService.Set(CacheServiceKeys.TeloAir2ProductFeatureEnabled, true);
+                CacheService.Set(CacheServiceKeys.HideDefaultDashboard, true);
                 AppModel.ActivationInfo.RemoveFeature(ProductFeaturesEnum.TeloAir2);
             }
         }
@@ -54,7 +54,7 @@ namespace Zenvaria.Services.Services
         /// </summary>
         public bool ShowDefaultDashboard()
         {
-            return !CacheService.GetBoolean(CacheServiceKeys.TeloAir2ProductFeatureEnabled);
+            return !CacheService.GetBoolean(CacheServiceKeys.HideDefaultDashboard);
         }
 
         IAppModel AppModel { get; }

@@ -49,12 +49,12 @@ namespace Zenvaria.Services.Services
             if (ConfigService.IsDebugMode)
             {
                 CslRepository.SetVerboseOutput(true);
-                CslRepository.SetDebugLogMaxLevel(CslLogLevelEnum.Verbose);
+                CslRepository.SetDebugLogMaxLevel(CslLogLevelEnum.Max);
             }
             else
             {
                 CslRepository.SetVerboseOutput(false);
-                CslRepository.SetDebugLogMaxLevel(CslLogLevelEnum.Info);
+                CslRepository.SetDebugLogMaxLevel(CslLogLevelEnum.Debug);
             }
         }
 
@@ -71,8 +71,8 @@ namespace Zenvaria.Services.Services
         public void LogSystemEnvironment()
         {
             NotificationPermissionEnum notificationPermission 
-                = UserPermissionRepository.PushNotifPermissionsGranted() ? NotificationPermissionEnum.Granted : NotificationPermissionEnum.Denied;
-            NetworkStateEnum networkState = XamarinEssentialsRepository.IsInternetConnectionOn() ? NetworkStateEnum.Connected : NetworkStateEnum.None;
+                = UserPermissionRepository.PushNotifPermissionsGranted() ? NotificationPermissionEnum.AuthorizedAlways : NotificationPermissionEnum.Denied;
+            NetworkStateEnum networkState = XamarinEssentialsRepository.IsInternetConnectionOn() ? NetworkStateEnum.ReachableViaWiFi : NetworkStateEnum.NotReachable;
 
             CslRepository.LogSystemEnvironment(XamarinEssentialsRepository.BatteryLevel(),
                                                XamarinEssentialsRepository.DeviceEnergySaverEnabled(),

@@ -6,6 +6,7 @@ namespace Zenvaria.DataStructures.Enums
     public enum AppLifecycleStateEnum
     {
         Foreground,
-        Background
+        Background,
+        Launched
     }
 }

@@ -85,6 +85,7 @@ namespace Zenvaria.DataStructures.Enums
         ConfirmVoiceMessage,
 
         ZenvariaRateUsPromptPopup,
-        ZenvariaRateUsPopup
+        ZenvariaRateUsPopup,
+        Unknown
     }
 }

@@ -7,6 +7,8 @@ namespace Zenvaria.DataStructures.Enums
     public enum CacheServiceKeys
     {
         LteHistoricalData,
-        HideDefaultDashboard
+        HideDefaultDashboard,
+        UserSummaryInfo,
+        WiFiMyNeighborDevices
     }
 }

@@ -19,6 +19,7 @@ namespace Zenvaria.DataStructures.Enums
         Maple,
         Knott,
         Briggs,
-        Kelvin
+        Kelvin,
+        Cp
     }
 }

@@ -15,7 +15,7 @@ namespace Zenvaria.Interfaces.BleServices
         /// </summary>
         IObservable<IBleDevice> ActivationTelo { get; }
 
-        bool IsBluetoothEnabled();
+        Task<bool> IsBluetoothEnabled();
 
         Task StartListening();
 

@@ -44,7 +44,7 @@ namespace Zenvaria.Interfaces.BleServices
         /// </summary>
         Task<bool?> SetWifi(AvailableWifiConnection awc, string password, CancellationToken cancellationToken);
 
-        bool IsBluetoothEnabled();
+        Task<bool> IsBluetoothEnabled();
 
         /// <summary>
         /// Checks the code set through SetActivationCode.

@@ -11,7 +11,7 @@ namespace Zenvaria.Interfaces.PlatformRepositories
 
         bool BluetoothPermissionGranted();
 
-        void GrantBluetoothPermissions();
+        Task GrantBluetoothPermissions();
 
         Task<bool> GrantCameraPermissionsAsync();
 
@@ -26,5 +26,7 @@ namespace Zenvaria.Interfaces.PlatformRepositories
         void RegisterForPushNotifications();
 
         bool PushNotifPermissionsGranted();
+
+        Task<bool> ShouldShowPushNotifRationale();
     }
 }

@@ -23,5 +23,6 @@ namespace Zenvaria.Interfaces.PlatformRepositories
         void PlacePhoneCall(string number);
 
         Task OpenUrlAsync(Uri uri);
+        Task OpenUrlInBrowserAsync(Uri uri);
     }
 }

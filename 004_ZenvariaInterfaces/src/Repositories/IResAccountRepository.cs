@@ -8,6 +8,6 @@ namespace Zenvaria.Interfaces.Repositories
     /// </summary>
     public interface IResAccountRepository
     {
-        Task<ResAccountResponse> GetItemAsync();
+        Task<ResAccountResponse> GetServicesAsync();
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Zenvaria.DataStructures.Enums;
 
 namespace Zenvaria.Interfaces.Services
 {
@@ -7,18 +8,21 @@ namespace Zenvaria.Interfaces.Services
     /// </summary>
     public interface ICacheService
     {
-        string GetString(string key);
-        DateTime GetDateTime(string key);
+        string GetString(CacheServiceKeys key);
+        bool GetBoolean(CacheServiceKeys key);
+        DateTime GetDateTime(CacheServiceKeys key);
         /// <summary>
         /// Reads an object of the given type stored under the key.
         /// </summary>
-        TObjectType GetString<TObjectType>(string key) where TObjectType : class, new();
+        TObjectType Get<TObjectType>(CacheServiceKeys key) where TObjectType : class, new();
 
         void Clear(string key);
+        void Clear(CacheServiceKeys key);
 
-        void Set(string key, string obj);
-        void Set(string key, DateTime obj);
-        void Set<TObjectType>(string key, TObjectType obj) where TObjectType : class, new();
+        void Set(CacheServiceKeys key, string obj);
+        void Set(CacheServiceKeys key, bool obj);
+        void Set(CacheServiceKeys key, DateTime obj);
+        void Set<TObjectType>(CacheServiceKeys key, TObjectType obj) where TObjectType : class, new();
 
     }
 }

@@ -30,14 +30,15 @@ namespace Zenvaria.Interfaces.Services
         string AuthApiBaseUri { get; }
         string Name { get; }
         bool IsProduction { get; }
-        string SupportAndroidMinimumBuildNumber { get; }
-        string SupportiOsMinimumBuildNumber { get; }
+        string SupportAndroidMinimumBuildNumber { get; set; }
+        string SupportiOsMinimumBuildNumber { get; set; }
         string HowToGetStrongerSignalUri { get; }
         string UserGuideUri { get; }
         string PhoneGenieGuideUri { get; }
         string ActivationSetupUri { get; }
         string TermsAndConditionsUri { get; }
         string PrivacyPolicyUri { get; }
+        string AccountDeleteUri { get; }
         /// <summary>
         /// Settable because camera availability is only known at runtime.
         /// </summary>

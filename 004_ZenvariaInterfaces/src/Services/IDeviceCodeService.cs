@@ -17,5 +17,6 @@ namespace Zenvaria.Interfaces.Services
         /// </summary>
         string VerifyTeloDeviceId(string activationCode);
         Task<string> GetActivationCodeAsync();
+        Task<bool?> HasTeloAir2ProductFeatureAsync(string deviceCode);
     }
 }

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Zenvaria.DataStructures.Models.ResAccount;
-using Zenvaria.DataStructures.Models.ResSetup;
 using Zenvaria.Interfaces.PlatformRepositories;
 using Zenvaria.Interfaces.Repositories;
 using Zenvaria.Repositories.BaseRepositories;

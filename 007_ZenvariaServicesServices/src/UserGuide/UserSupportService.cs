@@ -87,11 +87,11 @@ namespace Zenvaria.Services.Services.UserGuide
             if (AppModel.ActivationInfo != null)
             {
                 // TeloAir2
-                if (AppModel.ActivationInfo.ProductFeatures.Contains(ProductFeaturesEnum.Telo_Air_2_Batt))
+                if (AppModel.ActivationInfo.ProductFeatures.Contains(ProductFeaturesEnum.TeloAir2))
                 {
                     stringToWrite = "TeloAir2";
                 }
-                else if (AppModel.ActivationInfo.ProductFeatures.Contains(ProductFeaturesEnum.UpgradeKit))
+                else if (AppModel.ActivationInfo.ProductFeatures.Contains(ProductFeaturesEnum.GtcLteAdapter))
                 {
                     stringToWrite = "4G Adapter";
                 }

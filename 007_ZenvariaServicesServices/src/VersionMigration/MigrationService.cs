@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Zenvaria.DataStructures.Enums.Migration;
+using Migration = Zenvaria.DataStructures.Enums.Migration.VersionMigration;
 using Zenvaria.Interfaces.Repositories.AppModel;
 using Zenvaria.Interfaces.Services;
 
@@ -31,9 +32,9 @@ namespace Zenvaria.Services.Services.VersionMigration
 
         private void NewlyInstalledApp()
         {
-            if (AppModel.VersionMigration == VersionMigration.None)
+            if (AppModel.VersionMigration == Migration.NewlyInstalledApp)
             {
-                AppModel.VersionMigration = VersionMigration.Current;
+                AppModel.VersionMigration = Migration.ReworkedCacheService;
             }
         }
 
@@ -41,16 +42,16 @@ namespace Zenvaria.Services.Services.VersionMigration
         {
             // Each step sets the next state, so a BeforeSupport install goes through both steps in
             // one pass and ends at Current. No step runs twice.
-            if (AppModel.VersionMigration == VersionMigration.BeforeSupport)
+            if (AppModel.VersionMigration == Migration.DataMigrationCreated)
             {
                 RemoveLoginCacheKeys();
-                AppModel.VersionMigration = VersionMigration.BeforeLteHistory;
+                AppModel.VersionMigration = Migration.RemovedLoginCachingData;
             }
 
-            if (AppModel.VersionMigration == VersionMigration.BeforeLteHistory)
+            if (AppModel.VersionMigration == Migration.RemovedLoginCachingData)
             {
                 CacheService.Clear("LteHistoricalData.HistoryRecords");
-                AppModel.VersionMigration = VersionMigration.Current;
+                AppModel.VersionMigration = Migration.ReworkedCacheService;
             }
         }
 

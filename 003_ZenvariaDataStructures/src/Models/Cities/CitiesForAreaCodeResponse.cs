@@ -12,6 +12,29 @@ namespace Zenvaria.DataStructures.Models.Cities
     {
         public List<string> Cities { get; set; }
 
+        /// <summary>
+        /// Copies the answer's status and keeps each entry's display name (its last element).
+        /// </summary>
+        public CitiesForAreaCodeResponse(ApiResult result)
+        {
+            Cities = new List<string>();
+            if (result == null)
+                return;
+
+            Status = result.Status; Verified = result.Verified; Success = result.Success; Error = result.Error;
+            JsonMsg = result.JsonMsg; JsonMessage = result.JsonMessage;
+            HttpStatusCode = result.HttpStatusCode; HttpReasonPhrase = result.HttpReasonPhrase;
+            foreach (var entry in result.NestedCities ?? new List<List<object>>())
+            {
+                if (entry?.Count > 0 && entry[entry.Count - 1] is string city)
+                    Cities.Add(city);
+            }
+        }
+
+        public CitiesForAreaCodeResponse()
+        {
+        }
+
         public class ApiResult : ZenvariaWebApiRestResponse
         {
             /// <summary>

@@ -40,6 +40,8 @@ namespace Zenvaria.Interfaces.Models.AppModel
         /// </summary>
         public bool HasExistingCredentials => !string.IsNullOrWhiteSpace(ExistingAccountPhoneNumber) && !string.IsNullOrWhiteSpace(ExistingAccountPassword);
         public int AppModelVersion { get { return GetValueOrDefault(0); } set { AddOrUpdateValue(value); } }
+        // Same stored value as AppModelVersion: the enum steps 0-2 match the old version numbers.
+        public Zenvaria.DataStructures.Enums.Migration.VersionMigration VersionMigration { get { return (Zenvaria.DataStructures.Enums.Migration.VersionMigration)AppModelVersion; } set { AppModelVersion = (int)value; } }
         public string ExistingAccountPhoneNumber { get { return GetValueOrDefault((string)null); } set { AddOrUpdateValue(value); } }
         public string ExistingAccountPassword { get { return GetValueOrDefault((string)null); } set { AddOrUpdateValue(value); } }
         public string RequestToken { get { return GetValueOrDefault((string)null); } set { AddOrUpdateValue(value); } }

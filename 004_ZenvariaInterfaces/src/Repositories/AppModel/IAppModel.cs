@@ -14,6 +14,7 @@ namespace Zenvaria.Interfaces.Repositories.AppModel
         /// Version of the stored layout, so old data can be detected.
         /// </summary>
         int AppModelVersion { get; set; }
+        Zenvaria.DataStructures.Enums.Migration.VersionMigration VersionMigration { get; set; }
 
         /// <summary>
         /// Derived from the stored phone number and password, so it has no setter.

@@ -50,7 +50,7 @@ namespace Zenvaria.Repositories.Repositories.Activation
             var cancelTokenSource = new CancellationTokenSource();
             using (UserDialogRepository.Progress("Activating Account"))
             {
-                return await PostJsonData<CustomerActivationResponse>("/account/myooma", cancelTokenSource.Token, postData: postData);
+                return await PostJsonData<CustomerActivationResponse>("/account/myooma", cancelTokenSource.Token, jsonObject: postData);
             }
         }
     }

@@ -40,7 +40,7 @@ namespace Zenvaria.Repositories.Repositories.Authentication
             {
                 // ApiPrefix is added here by the caller, unlike the other repositories, which pass
                 // a bare path.
-                return await PostJsonData<ResetPasswordResponse>(ApiPrefix + "/login/reset_password", cancelTokenSource.Token, postData: postData);
+                return await PostJsonData<ResetPasswordResponse>(ApiPrefix + "/login/reset_password", cancelTokenSource.Token, jsonObject: postData);
             }
         }
     }

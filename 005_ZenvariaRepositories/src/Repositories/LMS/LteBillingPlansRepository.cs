@@ -71,7 +71,7 @@ namespace Zenvaria.Repositories.Repositories.LMS
             ActivateLteBillingPlanResponse response = null;
             using (UserDialogRepository.Progress("Activating the plan..."))
             {
-                response = await PostJsonData<ActivateLteBillingPlanResponse>(uri, cancelSource.Token, data: activationRequest);
+                response = await PostJsonData<ActivateLteBillingPlanResponse>(uri, cancelSource.Token, jsonObject: activationRequest);
             }
             return response;
         }

@@ -44,7 +44,7 @@ namespace Zenvaria.Repositories.Repositories.LMS
             LteServiceResponse response = null;
             using (UserDialogRepository.Progress("Retrieving data..."))
             {
-                response = await PostJsonData<LteServiceResponse>(uri, cancelSource.Token, data: new LteServiceRequest { MyxId = myxId, Parameters = _parameters, LmsToken = ConfigService.StaticLmsToken });
+                response = await PostJsonData<LteServiceResponse>(uri, cancelSource.Token, jsonObject: new LteServiceRequest { MyxId = myxId, Parameters = _parameters, LmsToken = ConfigService.StaticLmsToken });
             }
             return response;
         }
@@ -60,7 +60,7 @@ namespace Zenvaria.Repositories.Repositories.LMS
             LteRegisterDongleResponse response = null;
             using (UserDialogRepository.Progress("Registering the device..."))
             {
-                response = await PostJsonData<LteRegisterDongleResponse>(uri, cancelSource.Token, data: new LteRegisterDongleRequest { MyxId = myxId, LmsToken = ConfigService.StaticLmsToken });
+                response = await PostJsonData<LteRegisterDongleResponse>(uri, cancelSource.Token, jsonObject: new LteRegisterDongleRequest { MyxId = myxId, LmsToken = ConfigService.StaticLmsToken });
             }
             return response;
         }
@@ -76,7 +76,7 @@ namespace Zenvaria.Repositories.Repositories.LMS
                 return null;
             }
             var uri = "/telo/lteservice";
-            return await PostJsonData<LteServiceResponse>(uri, cancelSource.Token, data: new LteServiceRequest { MyxId = myxId, Parameters = _parameters, LmsToken = ConfigService.StaticLmsToken });
+            return await PostJsonData<LteServiceResponse>(uri, cancelSource.Token, jsonObject: new LteServiceRequest { MyxId = myxId, Parameters = _parameters, LmsToken = ConfigService.StaticLmsToken });
         }
     }
 }

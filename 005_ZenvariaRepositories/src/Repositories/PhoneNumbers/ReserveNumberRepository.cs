@@ -38,7 +38,7 @@ namespace Zenvaria.Repositories.Repositories.PhoneNumbers
                 // The "1" is put in front of the number after all non-digit characters are
                 // removed, so a formatted number becomes one run of digits. Any digits the caller
                 // already gave are kept, so a number that already starts with 1 keeps both ones.
-                return await PostJsonData<ReserveNumberResponse>("/did_request/reserve/1" + phoneNumber.ToDigitsOnly(), cancelSource.Token, data: reserveRequest);
+                return await PostJsonData<ReserveNumberResponse>("/did_request/reserve/1" + phoneNumber.ToDigitsOnly(), cancelSource.Token, jsonObject: reserveRequest);
             }
         }
     }

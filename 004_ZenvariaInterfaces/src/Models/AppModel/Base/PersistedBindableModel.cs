@@ -173,7 +173,7 @@ namespace Zenvaria.Interfaces.Models.AppModel.Base
         /// </summary>
         protected override bool AddOrUpdateValue(string value, string fileName = null, [CallerMemberName] string propertyName = "")
         {
-            if (string.Equals(GetValueOrDefault<string>(null, fileName, propertyName), value))
+            if (string.Equals(GetValueOrDefault((string)null, fileName, propertyName), value))
             {
                 return false;
             }
@@ -186,7 +186,7 @@ namespace Zenvaria.Interfaces.Models.AppModel.Base
 
         protected virtual bool AddOrUpdateValue(string value, Action onChanged, string fileName = null, [CallerMemberName] string propertyName = "")
         {
-            if (string.Equals(GetValueOrDefault<string>(null, fileName, propertyName), value))
+            if (string.Equals(GetValueOrDefault((string)null, fileName, propertyName), value))
             {
                 return false;
             }

@@ -16,7 +16,7 @@ namespace Zenvaria.Interfaces.Models.AppModel.Persisted
         /// reads as Environments.Cp.
         /// </summary>
         [JsonProperty(PropertyName = "deployment_environment")]
-        public Environments DeploymentEnvironment { get { return (Environments)GetValueOrDefault((int)Environments.Prd); } set { AddOrUpdateValue((int)value); } }
+        public Environments DeploymentEnvironment { get { return (Environments)GetValueOrDefault((int)Environments.Production); } set { AddOrUpdateValue((int)value); } }
 
         [JsonProperty(PropertyName = "token")]
         public string Token { get { return GetValueOrDefault(string.Empty); } set { AddOrUpdateValue(value); } }

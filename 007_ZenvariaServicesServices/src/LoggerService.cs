@@ -1,0 +1,63 @@
+using System;
+using System.Threading.Tasks;
+using Zenvaria.Interfaces.PlatformRepositories;
+using Zenvaria.Interfaces.Repositories;
+
+namespace Zenvaria.Services.Services
+{
+    /// <summary>
+    /// Writes to the platform console; fatal messages and exceptions also go to the crash reports.
+    /// </summary>
+    public class LoggerService : ILoggerService
+    {
+        public LoggerService(IConsoleRepository consoleRepository, ICrashlyticsRepository crashlyticsRepository)
+        {
+            ConsoleRepository = consoleRepository;
+            CrashlyticsRepository = crashlyticsRepository;
+        }
+
+        public void Debug(string message) => ConsoleRepository.WriteLine("DEBUG: " + message);
+
+        public void Info(string message) => ConsoleRepository.WriteLine("INFO: " + message);
+
+        public void Console(string message) => ConsoleRepository.WriteLine(message);
+
+        public void ToCrashlytics(string message) => CrashlyticsRepository.Log(message);
+
+        public void Fatal(string message)
+        {
+            ConsoleRepository.WriteLine("FATAL: " + message);
+            CrashlyticsRepository.Log(message);
+        }
+
+        public void Exception(Exception value)
+        {
+            ConsoleRepository.WriteLine("EXCEPTION: " + value);
+            CrashlyticsRepository.RecordException(value);
+        }
+
+        public void FatalException(Exception value)
+        {
+            ConsoleRepository.WriteLine("FATAL EXCEPTION: " + value);
+            CrashlyticsRepository.RecordException(value);
+        }
+
+        /// <summary>
+        /// Runs the work without waiting for it; whatever it throws is logged, not rethrown.
+        /// </summary>
+        public async void HandleExceptions(Func<Task> f)
+        {
+            try
+            {
+                await f();
+            }
+            catch (Exception e)
+            {
+                Exception(e);
+            }
+        }
+
+        private IConsoleRepository ConsoleRepository { get; }
+        private ICrashlyticsRepository CrashlyticsRepository { get; }
+    }
+}
