@@ -82,6 +82,10 @@ public class CslLibrary
     [DllImport("libgalrito.so", EntryPoint = "SharpCslLogSystemAppBundleSize")]
     public static extern void SharpCslLogSystemAppBundleSize(SharpCslSafeHandle engine, ulong size);
     
+    /// <summary>
+    /// A C# bool is marshalled as a 4-byte value by default, so the native side must read a
+    /// 4-byte flag here.
+    /// </summary>
     [DllImport("libgalrito.so", EntryPoint = "SharpCslLogSystemEnvironment")]
     public static extern void SharpCslLogSystemEnvironment(
         SharpCslSafeHandle engine,
