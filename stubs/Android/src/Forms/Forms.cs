@@ -39,9 +39,9 @@ namespace Xamarin.Forms
             IsInitialized = true;
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, "Xamarin.SendAlert", (page, a) =>
+            MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (page, a) =>
                 AndroidHostBridge.OpenDialog(a.Title, a.Message, new[] { a.Accept, a.Cancel }, b => a.SetResult(b != null && b == a.Accept)));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(Subscriber, "Xamarin.SendActionSheet", (page, a) =>
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(Subscriber, Page.ActionSheetSignalName, (page, a) =>
                 AndroidHostBridge.OpenDialog(a.Title, null, new[] { a.Destruction }.Concat(a.Buttons ?? Enumerable.Empty<string>()).Append(a.Cancel), b => a.SetResult(b ?? a.Cancel)));
         }
 

@@ -13,7 +13,8 @@ using AEditText = global::Android.Widget.EditText;
 namespace Xamarin.Forms.Platform.Android
 {
     /// <summary>
-    /// Hosts a Forms application: LoadApplication makes it Application.Current; the first OnStart sends
+    /// Hosts a Forms application: LoadApplication makes it Application.Current and marks its pages and their
+    /// elements platform-enabled as they arrive (Forms then sends alerts and runs pending actions); the first OnStart sends
     /// App.OnStart, OnStop sends OnSleep, a later OnStart sends OnResume. Back goes to the top modal page,
     /// then the main page (a NavigationPage pops), and else closes the activity.
     /// </summary>
@@ -29,6 +30,14 @@ namespace Xamarin.Forms.Platform.Android
         {
             _application = application ?? throw new ArgumentNullException(nameof(application));
             Application.Current = application;
+            application.DescendantAdded += (s, e) => EnablePlatform(e.Element);
+            application.ModalPushed += (s, e) => EnablePlatform(e.Modal);
+            EnablePlatform(application);
+        }
+
+        static void EnablePlatform(Element element)
+        {
+            foreach (var v in element.Descendants().Prepend(element).OfType<VisualElement>()) v.IsPlatformEnabled = true;
         }
 
         protected override void OnStart()

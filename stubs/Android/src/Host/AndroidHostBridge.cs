@@ -23,18 +23,23 @@
 //                 each activity: PerformCreate(intent, null), PerformStart(), PerformResume(), and later
 //                 PerformPause(), PerformStop(), PerformDestroy(), PerformNewIntent(intent); OnBackPressed()
 //                 is public. CurrentActivity/IsInForeground follow those calls.
-//   Activities    event ActivityStartRequested(context, intent): Context.StartActivity with an intent naming
-//                 an activity class (intent.ComponentType; Flags, Extras). The host creates/reuses it and
-//                 runs its lifecycle (honouring [Activity(NoHistory = true)]). An intent without a class
+//   Activities    These three events are raised on the main thread, as work posted when the app asked (from
+//                 any thread). event ActivityStartRequested(context, intent): Context.StartActivity with an
+//                 intent naming an activity class (intent.ComponentType; Flags, Extras). The host creates/reuses
+//                 it and runs its lifecycle (honouring [Activity(NoHistory = true)]). An intent without a class
 //                 (system screens such as settings) is only shown (Show). event ActivityFinishRequested(
-//                 activity): Activity.Finish(); the host pauses, stops and destroys it. event ProcessKilled:
-//                 Process.KillProcess(MyPid()) / Application quit; the host ends the app.
+//                 activity): Activity.Finish() (OnBackPressed at the root ends in it); the host pauses, stops
+//                 and destroys it. event ProcessKilled: Process.KillProcess(MyPid()); the host ends the app.
+//   Background    "pause": PerformPause + PerformStop (Forms sends App.OnSleep on stop); "resume":
+//                 PerformStart + PerformResume (App.OnResume).
 //   Screen        Show(text) + event Shown + ShownTexts: one-off outputs for the host's screen (notifications,
 //                 browser/launcher/e-mail/dialer/share requests, system screens opened).
 //   Dialogs       Dialogs (open, last on top) + event DialogOpened: alerts and action sheets (Forms
 //                 DisplayAlert/DisplayActionSheet), Acr.UserDialogs alerts/confirms/loading, permission
 //                 requests. HostDialog.Answer(buttonText) closes one and hands the choice to the app;
 //                 Answer(null) is a dismissal (back). A dialog without buttons (loading) is closed by the app.
+//                 Forms sends a page's alerts only once the page is platform-enabled: LoadApplication marks the
+//                 app's tree and modal pages; a page shown outside it (e.g. a popup) needs IsPlatformEnabled = true.
 //   Permissions   IsPermissionGranted / SetPermission (kept in DataDir); PermissionAnswer: null = a request
 //                 opens an "Allow"/"Don't allow" dialog, true/false = requests are answered so at once.
 //   Notifications (NotificationManager)Application.Context.GetSystemService(Context.NotificationService):
@@ -42,7 +47,10 @@
 //   Firebase      RemoteConfig: the values the remote-config server holds (FetchAndActivate takes them).
 //                 DeliverPush(data): a push message arrives (in front: the app's FirebaseMessagingService
 //                 .OnMessageReceived on a worker thread; else a notification that opens the launcher activity
-//                 with the data as extras). Recorded: the calls made to the Firebase/Play services stand-ins.
+//                 with the data as extras). The first GetToken() makes this install's token (kept in DataDir)
+//                 and hands it to the service's OnNewToken. Recorded: calls made to the Firebase/Play stand-ins.
+//   Device        Android.Hardware.Camera.NumberOfCameras (1; set 0 for a phone without camera); Build is an
+//                 Android 13 (SDK 33) phone, so notification permission is asked at run time.
 //   Tests         Reset(): drops dialogs, shown texts, recorded calls, activities and queued work.
 using System;
 using System.Collections.Concurrent;
@@ -168,14 +176,15 @@ namespace Android.App
             return new Java.IO.File(path);
         }
 
-        internal static void RaiseStartActivity(Context context, Intent intent)
+        // Android carries these out after the caller returns: so here, as work on the main thread.
+        internal static void RaiseStartActivity(Context context, Intent intent) => MainThread.Post(() =>
         {
             if (intent.ComponentType == null) Show("Opened: " + intent.Action);
             else ActivityStartRequested?.Invoke(context, intent);
-        }
+        });
 
-        internal static void RaiseFinish(Activity activity) => ActivityFinishRequested?.Invoke(activity);
-        internal static void RaiseProcessKilled() => ProcessKilled?.Invoke();
+        internal static void RaiseFinish(Activity activity) => MainThread.Post(() => ActivityFinishRequested?.Invoke(activity));
+        internal static void RaiseProcessKilled() => MainThread.Post(() => ProcessKilled?.Invoke());
 
         internal static void SetCurrent(Activity activity, bool resumed)
         {
