@@ -5,6 +5,7 @@ namespace Shiny
     {
         Unknown,
         Disabled,
-        Available
+        Available,
+        Denied
     }
 }

@@ -1,0 +1,163 @@
+// Stand-in for Shiny.BluetoothLE's phone-side client (not served): manager, peripheral, GATT service and characteristic over the simulated base device.
+using System;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Shiny.BluetoothLE
+{
+    /// <summary>The host's settings: the phone's adapter and the base device near it.</summary>
+    public static class SimulatedBle
+    {
+        public static SimulatedBleManager Manager { get; } = new SimulatedBleManager(new SimulatedBaseDevice());
+
+        /// <summary>Available; Disabled when Bluetooth is off; Denied when the permission is refused.</summary>
+        public static AccessState AccessState { get => Manager.AccessState; set => Manager.AccessState = value; }
+
+        public static SimulatedBaseDevice Device => Manager.Device;
+    }
+
+    public class SimulatedBleManager : IBleManager
+    {
+        readonly SimulatedPeripheral _peripheral;
+        IDisposable _scan;
+        IObserver<ScanResult> _scanObserver;
+
+        public SimulatedBleManager(SimulatedBaseDevice device) => _peripheral = new SimulatedPeripheral(this, device);
+
+        public SimulatedBaseDevice Device => _peripheral.Device;
+
+        public AccessState AccessState { get; set; } = AccessState.Available;
+
+        public bool IsScanning => _scan != null;
+
+        public IObservable<AccessState> RequestAccess() => Observable.Defer(() => Observable.Return(AccessState));
+
+        /// <summary>Finds the device every second while it is in range and advertises a wanted service.</summary>
+        public IObservable<ScanResult> Scan(ScanConfig config) => Observable.Create<ScanResult>(observer =>
+        {
+            var scan = Observable.Interval(TimeSpan.FromSeconds(1))
+                .Where(_ => AccessState == AccessState.Available && Device.InRange
+                    && (config.ServiceUuids.Count == 0 || config.ServiceUuids.Exists(u => string.Equals(u, SimulatedBaseDevice.AdvertisedService, StringComparison.OrdinalIgnoreCase))))
+                .Subscribe(_ => observer.OnNext(new ScanResult(_peripheral)));
+            lock (this)
+            {
+                _scan = scan;
+                _scanObserver = observer;
+            }
+            return Disposable.Create(() => EndScan(scan));
+        });
+
+        public void StopScan()
+        {
+            var observer = _scanObserver;
+            EndScan(_scan);
+            observer?.OnCompleted();
+        }
+
+        void EndScan(IDisposable scan)
+        {
+            scan?.Dispose();
+            lock (this)
+            {
+                if (_scan == scan)
+                {
+                    _scan = null;
+                    _scanObserver = null;
+                }
+            }
+        }
+
+        internal bool Reaches => AccessState == AccessState.Available && Device.InRange;
+    }
+
+    /// <summary>The base device as the phone sees it: one peripheral with its one service and characteristic.</summary>
+    class SimulatedPeripheral : IPeripheral, IGattService, IGattCharacteristic
+    {
+        readonly SimulatedBleManager _manager;
+        readonly Subject<ConnectionState> _status = new Subject<ConnectionState>();
+        readonly Subject<GattCharacteristicResult> _notifications = new Subject<GattCharacteristicResult>();
+        volatile bool _notifying;
+        int _connection;
+
+        public SimulatedPeripheral(SimulatedBleManager manager, SimulatedBaseDevice device)
+        {
+            _manager = manager;
+            Device = device;
+        }
+
+        public SimulatedBaseDevice Device { get; }
+
+        public string Uuid => Device.Myxid;
+
+        public string Name => Device.Name;
+
+        public ConnectionState Status { get; private set; } = ConnectionState.Disconnected;
+
+        string IGattService.Uuid => SimulatedBaseDevice.GattService;
+
+        public IObservable<ConnectionState> WhenStatusChanged() => _status;
+
+        public IObservable<BleException> WhenConnectionFailed() => Observable.Never<BleException>();
+
+        /// <summary>Connected after a short while, or back to Disconnected when the device is out of reach.</summary>
+        public void Connect(ConnectionConfig config)
+        {
+            var connection = SetStatus(ConnectionState.Connecting, true);
+            Task.Delay(300).ContinueWith(_ =>
+            {
+                if (connection == _connection)
+                    SetStatus(_manager.Reaches ? ConnectionState.Connected : ConnectionState.Disconnected, false);
+            });
+        }
+
+        public void CancelConnection() => SetStatus(ConnectionState.Disconnected, true);
+
+        int SetStatus(ConnectionState status, bool newConnection)
+        {
+            var connection = newConnection ? Interlocked.Increment(ref _connection) : _connection;
+            if (status != ConnectionState.Connected)
+                _notifying = false;
+            Status = status;
+            _status.OnNext(status);
+            return connection;
+        }
+
+        public IObservable<IGattService> GetKnownService(string serviceUuid)
+            => string.Equals(serviceUuid, SimulatedBaseDevice.GattService, StringComparison.OrdinalIgnoreCase)
+                ? Observable.Return<IGattService>(this) : Observable.Empty<IGattService>();
+
+        public IObservable<IGattCharacteristic> GetKnownCharacteristic(string characteristicUuid, bool throwIfNotFound = false)
+            => string.Equals(characteristicUuid, SimulatedBaseDevice.Characteristic, StringComparison.OrdinalIgnoreCase)
+                ? Observable.Return<IGattCharacteristic>(this)
+                : throwIfNotFound ? Observable.Throw<IGattCharacteristic>(new BleException("Characteristic not found: " + characteristicUuid)) : Observable.Empty<IGattCharacteristic>();
+
+        public IObservable<GattCharacteristicResult> WhenNotificationReceived() => _notifications;
+
+        public IObservable<IGattCharacteristic> EnableNotifications(bool enable, bool useIndicationsIfAvailable = false)
+            => Observable.Defer(() =>
+            {
+                _notifying = enable;
+                return Observable.Return<IGattCharacteristic>(this);
+            });
+
+        /// <summary>The device answers each write with one notification, a little later and only while it is still reachable.</summary>
+        public IObservable<GattCharacteristicResult> Write(byte[] data, bool withResponse = true)
+            => Observable.Defer(() =>
+            {
+                var connection = _connection;
+                if (!_manager.Reaches)
+                    return Observable.Return(new GattCharacteristicResult(data));
+                var reply = Encoding.UTF8.GetBytes(Device.Answer(Encoding.UTF8.GetString(data)));
+                Task.Delay(SimulatedBaseDevice.ReplyDelay).ContinueWith(_ =>
+                {
+                    if (connection == _connection && Status == ConnectionState.Connected && _notifying && _manager.Reaches)
+                        _notifications.OnNext(new GattCharacteristicResult(reply));
+                });
+                return Observable.Return(new GattCharacteristicResult(data));
+            });
+    }
+}

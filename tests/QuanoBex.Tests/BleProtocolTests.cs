@@ -1,0 +1,95 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using GalriTo.DataStructures.Interfaces;
+using Shiny.BluetoothLE;
+using Xunit;
+using Zenvaria.Ble.Services;
+using Zenvaria.Interfaces.PlatformRepositories;
+using Zenvaria.Interfaces.Repositories;
+using Zenvaria.Interfaces.Repositories.AppModel;
+using Zenvaria.Interfaces.Services;
+
+namespace QuanoBex.Tests
+{
+    /// <summary>The app's real BLE services speaking to a simulated base device, one session per device.</summary>
+    public static class BleSession
+    {
+        public const string ActivationCode = "39E3882";
+
+        public static async Task<(ZenvariaBleStatusService Status, ZenvariaBleDeviceService Devices)> Start(SimulatedBaseDevice device)
+        {
+            var config = new ZenvariaBleConfigService();
+            var devices = new ZenvariaBleDeviceService(Fake<ILoggerService>.Of(), config, Fake<IAnalyticRepository>.Of(),
+                Fake<ICslRepository>.Of(), Fake<IJsonDataFilterService>.Of(), new SimulatedBleManager(device));
+            var status = new ZenvariaBleStatusService(config, devices, Fake<ILoggerService>.Of(), Fake<IUserPermissionRepository>.Of(), Fake<IAppModel>.Of());
+            await status.StartListening();
+            status.SetActivationCode(ActivationCode);
+            return (status, devices);
+        }
+
+        public static async Task<bool> Eventually(Func<bool> check, int seconds)
+        {
+            for (var end = DateTime.UtcNow.AddSeconds(seconds); !check(); await Task.Delay(200))
+                if (DateTime.UtcNow > end)
+                    return false;
+            return true;
+        }
+    }
+
+    public class BleDeviceCheckTests
+    {
+        [Fact]
+        public async Task OnlyTheDeviceWhoseMyxidMatchesTheCodeIsTaken()
+        {
+            var right = await BleSession.Start(new SimulatedBaseDevice());
+            var wrong = await BleSession.Start(new SimulatedBaseDevice { Myxid = "001861AB12CD" });
+
+            Assert.True(await BleSession.Eventually(() => right.Status.ConnectedToTelo && !right.Status.InLoadingStatus, 20));
+            Assert.Equal(("wired", "1", "240685"), (right.Status.ServiceType, right.Status.InService, right.Status.BuildNumber));
+            Assert.False(wrong.Status.ConnectedToTelo);
+            right.Devices.SetActivationCode(null);
+            wrong.Devices.SetActivationCode(null);
+        }
+
+        [Fact]
+        public async Task AccessPointRoundsFetchEveryNetworkTheDeviceSees()
+        {
+            var device = new SimulatedBaseDevice();
+            var single = new SimulatedBaseDevice();
+            single.AccessPoints.RemoveRange(1, single.AccessPoints.Count - 1);
+            var sessions = new[] { await BleSession.Start(device), await BleSession.Start(single) };
+
+            var lists = await Task.WhenAll(sessions.Select(s => s.Status.GetAvailableWifiConnections(new CancellationTokenSource(TimeSpan.FromSeconds(30)).Token)));
+
+            Assert.Equal(device.AccessPoints.Select(a => (a.Ssid, a.Rssi.ToString(), a.Security != "none")), lists[0].Select(w => (w.Ssid, w.Rssi, w.SecurityUI)));
+            Assert.Equal(new[] { "Strong and Secure" }, lists[1].Select(w => w.Ssid));
+            foreach (var session in sessions)
+                session.Devices.SetActivationCode(null);
+        }
+    }
+
+    public class BleWifiJoinTests
+    {
+        /// <summary>Right passphrase joins; a busy device is asked again; a wrong passphrase fails and changes nothing.</summary>
+        [Fact]
+        public async Task JoiningANetworkNeedsItsPassphraseAndOutlastsABusyAnswer()
+        {
+            var cases = new[] { ("secure-one", TimeSpan.Zero, true), ("secure-one", TimeSpan.FromSeconds(5), true), ("wrong", TimeSpan.Zero, false) };
+            var results = await Task.WhenAll(cases.Select(async c =>
+            {
+                var device = new SimulatedBaseDevice { BusyTime = c.Item2 };
+                var session = await BleSession.Start(device);
+                var list = await session.Status.GetAvailableWifiConnections(new CancellationTokenSource(TimeSpan.FromSeconds(30)).Token);
+                var joined = await session.Status.SetWifi(list.First(w => w.Ssid == "Strong and Secure"), c.Item1, new CancellationTokenSource(TimeSpan.FromSeconds(60)).Token);
+                var shown = await BleSession.Eventually(() => session.Status.ServiceType == "wifi" && session.Status.InService == "1"
+                    && session.Status.ConnectedWifiName == "Strong and Secure", c.Item3 ? 20 : 6);
+                session.Devices.SetActivationCode(null);
+                return (joined, shown, device.ServiceType);
+            }));
+
+            Assert.Equal(new[] { (true, true, "wifi"), (true, true, "wifi"), (false, false, "wired") }, results.Select(r => ((bool)r.joined, r.shown, r.ServiceType)));
+        }
+    }
+}
