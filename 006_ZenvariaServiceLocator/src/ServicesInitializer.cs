@@ -162,7 +162,7 @@ namespace Zenvaria.ServiceLocator
             containerRegistry.Register<IZenvariaRestService, ZenvariaRestService>();
             containerRegistry.Register<ICslConfigService, CslConfigService>();
             containerRegistry.Register<IPlatformService, PlatformService>();
-            containerRegistry.Register<IMigrationService, MigrationService>();
+            containerRegistry.Register<IMigrationService, Services.Services.VersionMigration.MigrationService>();
             containerRegistry.Register<IProductFeatureService, ProductFeatureService>();
         }
     }

@@ -56,7 +56,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
             // Clears an earlier Wi-Fi choice each time the page appears, so going back and
             // choosing again does not leave a stale feature.
-            AppModel.ActivationInfo.RemoveFeature(ProductFeaturesEnum.Telo_Wifi);
+            AppModel.ActivationInfo.RemoveFeature(ProductFeaturesEnum.TeloAir2);
 
             base.OnNavigatedTo(parameters);
         }
@@ -84,12 +84,12 @@ namespace Zenvaria.ViewModels.ViewModels
             if (previousPage.HasValue && previousPage == AppPages.VerifyTeloDeviceId)
             {
                 //Entered from VerifyTeloDeviceId page so use missing QR code path
-                AppModel.ActivationInfo.AddFeature(ProductFeaturesEnum.Telo_Wifi);
+                AppModel.ActivationInfo.AddFeature(ProductFeaturesEnum.TeloAir2);
                 NavigateToGetNearbyTeloAir2();
             }
             else
             {
-                AppModel.ActivationInfo.ClearProductFeatures().AddFeature(ProductFeaturesEnum.Telo_Wifi);
+                AppModel.ActivationInfo.ClearProductFeatures().AddFeature(ProductFeaturesEnum.TeloAir2);
                 NavigateToGetNearbyTeloAir2();
             }
         }

@@ -7,6 +7,7 @@ using Zenvaria.Interfaces.PlatformRepositories;
 using Zenvaria.Interfaces.Services;
 using Zenvaria.Interfaces.Repositories;
 using Zenvaria.ViewModels.ViewModels.Base;
+using Zenvaria.ViewModels.ViewModels.Tutorials.Telo;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;

@@ -1,5 +1,4 @@
 using Zenvaria.DataStructures.Enums;
-using Zenvaria.DataStructures.Models.Table2aControl;
 using Zenvaria.Interfaces.BleServices;
 using Zenvaria.Interfaces.Repositories.AppModel;
 using Zenvaria.Interfaces.PlatformRepositories;
@@ -144,7 +143,7 @@ namespace Zenvaria.ViewModels.ViewModels
         #region ViewModelLifecycleMethods
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AppModel.CurrentPage = AppPages.ConfiginringTelo;
+            AppModel.CurrentPage = AppPages.ConfiguringTelo;
             base.OnNavigatedTo(parameters);
         }
         #endregion ViewModelLifecycleMethods

@@ -1,7 +1,6 @@
 using Zenvaria.DataStructures.Enums;
 using Zenvaria.DataStructures.Models.Authentication;
 using Zenvaria.DataStructures.Models.Dashboard;
-using Zenvaria.DataStructures.Models.Navigation;
 using Zenvaria.Interfaces.PlatformRepositories;
 using Zenvaria.Interfaces.Repositories;
 using Zenvaria.Interfaces.Repositories.AppModel;

@@ -1,6 +1,4 @@
 using Zenvaria.DataStructures.Enums;
-using Zenvaria.DataStructures.Extensions;
-using Zenvaria.DataStructures.Models.BleModels;
 using Zenvaria.DataStructures.Models.States;
 using Zenvaria.Interfaces.Extensions;
 using Zenvaria.Interfaces.PlatformRepositories;

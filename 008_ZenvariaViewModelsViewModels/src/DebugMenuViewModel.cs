@@ -1,3 +1,4 @@
+using Zenvaria.DataStructures.Constants;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -4,6 +4,7 @@ using Zenvaria.Interfaces.Repositories;
 using Zenvaria.Interfaces.Repositories.AppModel;
 using Zenvaria.Interfaces.Services;
 using Zenvaria.ViewModels.ViewModels.Base;
+using Zenvaria.ViewModels.ViewModels.Tutorials.Telo;
 using Prism.Navigation;
 using Prism.Services;
 

@@ -1,4 +1,5 @@
 using Zenvaria.DataStructures.Enums;
+using Zenvaria.DataStructures.Constants;
 using Zenvaria.DataStructures.Models.Authentication;
 using Zenvaria.Interfaces.BleServices;
 using Zenvaria.Interfaces.Extensions;

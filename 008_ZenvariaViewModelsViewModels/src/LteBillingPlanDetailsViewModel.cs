@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
-using Zenvaria.DataStructures.Enums.LteBillingPlans;
-using Zenvaria.DataStructures.Enums.PushNotification;
 using Zenvaria.DataStructures.Models.LteBillingPlans;
 using Zenvaria.Interfaces.Extensions;
 using Zenvaria.Interfaces.Repositories;
@@ -12,7 +10,6 @@ using Zenvaria.Interfaces.Repositories.LMS;
 using Zenvaria.Interfaces.PlatformRepositories;
 using Zenvaria.Interfaces.Services;
 using Zenvaria.ViewModels.ViewModels.Base;
-using Zenvaria.ViewModels.ViewValidation;
 using GalriTo.DataStructures.Interfaces;
 using GalriTo.DataStructures.Enum;
 using Prism.Commands;
@@ -72,7 +69,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AppModel.CurrentPage = DataStructures.Enums.AppPages.LteActivationPlanDetails;
+            AppModel.CurrentPage = DataStructures.Enums.AppPages.LteBillingPlanDetails;
             base.OnNavigatedTo(parameters);
         }
 
@@ -150,7 +147,7 @@ namespace Zenvaria.ViewModels.ViewModels
                     {
                         // Recording the feature is what later screens check through
                         // HasLteAdapterFeature before they query adapter status.
-                        AppModel.ActivationInfo.AddFeature(Zenvaria.DataStructures.Enums.ProductFeaturesEnum.Lte4gActivation);
+                        AppModel.ActivationInfo.AddFeature(Zenvaria.DataStructures.Enums.ProductFeaturesEnum.GtcLteAdapter);
                         AnalyticRepository.SendEvent("ZenvariaActivate4GPlan", _billingPlan.Title);
 
                         // navigate on MainThread, to prevent dirty animation on some Android devices

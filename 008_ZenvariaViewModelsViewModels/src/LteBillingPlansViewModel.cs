@@ -65,7 +65,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AppModel.CurrentPage = DataStructures.Enums.AppPages.LteActivationAvailablePlan;
+            AppModel.CurrentPage = DataStructures.Enums.AppPages.LteBillingPlans;
             // Plans are fetched only once per view model instance; coming back from the details
             // page reuses the list already loaded.
             if (BillingPlans == null)

@@ -57,7 +57,7 @@ namespace Zenvaria.ViewModels.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             AppModel.CurrentPage = AppPages.LteHistoricalData;
-            var cacheData = CacheService.Get<List<CacheLteStatusHistory>>(CacheServiceKeys.LteStatusHistoryRecords);
+            var cacheData = CacheService.Get<List<CacheLteStatusHistory>>(CacheServiceKeys.LteHistoricalData);
             // With no cached history the list stays null rather than empty.
             if (cacheData != null)
             {

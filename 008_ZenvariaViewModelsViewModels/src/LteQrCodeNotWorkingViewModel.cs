@@ -7,7 +7,6 @@ using Zenvaria.Interfaces.Repositories.AppModel;
 using Zenvaria.Interfaces.Repositories.DeviceInfo;
 using Zenvaria.Interfaces.Services;
 using Zenvaria.ViewModels.ViewModels.Base;
-using Zenvaria.ViewModels.ViewValidation;
 using Prism.Services;
 using Prism.Navigation;
 using Zenvaria.Interfaces.PlatformRepositories;
@@ -74,7 +73,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AppModel.CurrentPage = AppPages.LteConnectionFailedViewCodes;
+            AppModel.CurrentPage = AppPages.LteQrCodeNotWorking;
             // Prefills the field with any IMEI already captured, such as one from a partial scan.
             ImeiValue = AppModel.ActivationInfo.Imei;
             base.OnNavigatedTo(parameters);

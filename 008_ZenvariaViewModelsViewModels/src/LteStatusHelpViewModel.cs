@@ -35,7 +35,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AppModel.CurrentPage = AppPages.LteStrengthHelp;
+            AppModel.CurrentPage = AppPages.LteStatusHelp;
             base.OnNavigatedTo(parameters);
         }
 

@@ -4,7 +4,6 @@ using Zenvaria.Interfaces.Extensions;
 using Zenvaria.Interfaces.Repositories;
 using Zenvaria.Interfaces.Repositories.AppModel;
 using Zenvaria.Interfaces.Services;
-using Zenvaria.Interfaces.Services.LMS;
 using Zenvaria.ViewModels.ViewModels.Base;
 using Prism.Commands;
 using Prism.Services;
@@ -63,7 +62,7 @@ namespace Zenvaria.ViewModels.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
-            AppModel.CurrentPage = DataStructures.Enums.AppPages.LteStrength;
+            AppModel.CurrentPage = DataStructures.Enums.AppPages.LteStatus;
             // Raised again on each visit, because ShowAdditionalDetails is a plain auto-property
             // with no change notification of its own.
             RaisePropertyChanged(nameof(ShowAdditionalDetails));
@@ -76,12 +75,12 @@ namespace Zenvaria.ViewModels.ViewModels
         public bool ZenvariaServiceLive => _status.ZenvariaServiceLive == true;
         public bool ZenvariaServiceOffline => _status.ZenvariaServiceLive == false;
         public bool ZenvariaServiceUnknown => _status.ZenvariaServiceLive == null;
-        public bool NotConnectedToInternet => _status.ConnectionType == TeloConnectionTypeEnum.NotConnected;
-        public bool WifiConnectedToInternet => _status.ConnectionType == TeloConnectionTypeEnum.Wifi;
-        public bool WiredConnectedToInternet => _status.ConnectionType == TeloConnectionTypeEnum.Wired;
+        public bool NotConnectedToInternet => _status.ConnectionType == TeloConnectionTypeEnum.none;
+        public bool WifiConnectedToInternet => _status.ConnectionType == TeloConnectionTypeEnum.wifi;
+        public bool WiredConnectedToInternet => _status.ConnectionType == TeloConnectionTypeEnum.ethernet;
         public bool LteAdapterPluggedIn => _status.LteAdapterPluggedIn;
         public bool FoundLteNetwork => _status.FoundLteNetwork;
-        public bool LteConnectedToInternet => _status.ConnectionType == TeloConnectionTypeEnum.Cellular;
+        public bool LteConnectedToInternet => _status.ConnectionType == TeloConnectionTypeEnum.lte;
         public int RsrpProgress => LteStatusService.ConvertRsrpToProgressBar(LteStatusService.GetRsrpValue(_status));
         public string RsrpSummarizeTitle => LteStatusService.GetDescriptionByRsrp(_status);
         public Color RsrpProgressColor => Color.FromHex(LteStatusService.GetColorByRsrp(_status));

@@ -41,7 +41,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AppModel.CurrentPage = AppPages.NewCustomerOptionsPage;
+            AppModel.CurrentPage = AppPages.NewCustomerOptions;
             base.OnNavigatedTo(parameters);
         }
 

@@ -44,7 +44,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AppModel.CurrentPage = AppPages.GrantPermissionForBluetooth;
+            AppModel.CurrentPage = AppPages.PermissionForBluetooth;
             base.OnNavigatedTo(parameters);
         }
 
@@ -76,7 +76,7 @@ namespace Zenvaria.ViewModels.ViewModels
                 // A stored navigation preference can redirect the flow to the Wi-Fi setup;
                 // otherwise the base class verifies the device connection before going to the
                 // status page.
-                if (this.GetNavigationPref<PermissionForBluetoothViewModel>(DefaultOverrideName) == AppPages.ConnectToTeloWiFi)
+                if (this.GetNavigationPref<PermissionForBluetoothViewModel>(DefaultOverrideName) == AppPages.ConnectToTeloWifi)
                 { await NavigateToUri("ConnectToTeloWifi"); }
                 else
                 { await this.VerifyTeloIsConnectedBeforeNavigating("TeloStatus"); }

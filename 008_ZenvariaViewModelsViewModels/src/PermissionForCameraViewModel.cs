@@ -40,7 +40,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AppModel.CurrentPage = AppPages.GrantPermissionForCamera;
+            AppModel.CurrentPage = AppPages.PermissionForCamera;
             base.OnNavigatedTo(parameters);
         }
 

@@ -43,7 +43,7 @@ namespace Zenvaria.ViewModels.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
-            AppModel.CurrentPage = AppPages.GrantPermissionForPushNotifications;
+            AppModel.CurrentPage = AppPages.PermissionForPushNotifications;
 
         }
 

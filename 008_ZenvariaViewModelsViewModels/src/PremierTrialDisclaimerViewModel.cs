@@ -54,7 +54,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AppModel.CurrentPage = AppPages.AddPremierTrialDisclaimer;
+            AppModel.CurrentPage = AppPages.PremierTrialDisclaimer;
             base.OnNavigatedTo(parameters);
         }
 

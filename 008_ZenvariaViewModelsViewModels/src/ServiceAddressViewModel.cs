@@ -93,7 +93,7 @@ namespace Zenvaria.ViewModels.ViewModels
     /// Falls back to Unknown when any link from AppModel down to the device country is null, so the
     /// view can bind before activation info is loaded.
     /// </summary>
-    public DataStructures.Models.States.SupportedCountry.PostalCodeTypes PostalCodeType => AppModel?.ActivationInfo?.DeviceInfo?.DeviceCountry()?.PostalCodeType ?? DataStructures.Models.States.SupportedCountry.PostalCodeTypes.Unknown;
+    public DataStructures.Models.States.SupportedCountry.PostalCodeTypes PostalCodeType => AppModel?.ActivationInfo?.DeviceInfo?.DeviceCountry()?.PostalCodeType ?? DataStructures.Models.States.SupportedCountry.PostalCodeTypes.Undefined;
 
     public string PostalCode
     {

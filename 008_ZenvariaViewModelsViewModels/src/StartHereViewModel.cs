@@ -62,7 +62,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
     public override void OnNavigatedTo(INavigationParameters parameters)
     {
-      AppModel.CurrentPage = AppPages.MainScreen;
+      AppModel.CurrentPage = AppPages.StartHere;
       base.OnNavigatedTo(parameters);
     }
 

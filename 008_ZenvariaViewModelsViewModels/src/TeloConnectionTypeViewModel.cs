@@ -60,7 +60,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
     public override void OnNavigatedTo(INavigationParameters parameters)
     {
-      AppModel.CurrentPage = AppPages.ConnectToTelo;
+      AppModel.CurrentPage = AppPages.TeloConnectionType;
       base.OnNavigatedTo(parameters);
     }
 

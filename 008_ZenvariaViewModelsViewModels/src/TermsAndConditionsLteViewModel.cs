@@ -173,7 +173,7 @@ namespace Zenvaria.ViewModels.ViewModels
                 {
                     // The Hub feature is recorded before navigating, so the next screen already
                     // sees it.
-                    AppModel.ActivationInfo.AddFeature(ProductFeaturesEnum.Hub);
+                    AppModel.ActivationInfo.AddFeature(ProductFeaturesEnum.GtcLteAdapter);
 
                     AnalyticRepository.SendEvent("ZenvariaActivate4GPlan", _billingPlan.Title);
 

@@ -54,7 +54,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
                 switch (osType)
                 {
-                    case OsTypeEnum.Ios:
+                    case OsTypeEnum.IOS:
                         // The iOS store link is built from the configured store id, the Android
                         // one from the bundle id.
                         _link = "itms-apps://itunes.apple.com/app/id" + ConfigService.AppStoreId;

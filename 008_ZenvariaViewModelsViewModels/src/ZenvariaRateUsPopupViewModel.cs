@@ -39,7 +39,7 @@ namespace Zenvaria.ViewModels.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
-            AppModel.CurrentPage = AppPages.ZenvariaRateUsPopupPage;
+            AppModel.CurrentPage = AppPages.ZenvariaRateUsPopup;
         }
 
         public DelegateCommand<object> RateUsCommand =>
@@ -70,7 +70,7 @@ namespace Zenvaria.ViewModels.ViewModels
                         await NavigateToNewRootUri("/NavigationPage/Dashboard");
                         // iOS identifies the store listing by the App Store id, while other
                         // platforms use the bundle id.
-                        if (SystemInfoRepository.GetOsType() == OsTypeEnum.iOs)
+                        if (SystemInfoRepository.GetOsType() == OsTypeEnum.IOS)
                         {
                             StoreReviewRepository.OpenStoreReviewPage(ConfigService.AppStoreId);
                         }

@@ -36,7 +36,7 @@ namespace Zenvaria.ViewModels.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
-            AppModel.CurrentPage = AppPages.ZenvariaRateUsPromptPopupPage;
+            AppModel.CurrentPage = AppPages.ZenvariaRateUsPromptPopup;
         }
 
         public DelegateCommand FiveStarsCommand =>
@@ -57,7 +57,7 @@ namespace Zenvaria.ViewModels.ViewModels
                 // Closes this prompt before branching, so the Android popup is pushed from the
                 // previous page and not stacked on top of this one.
                 await GoBack();
-                if (SystemInfoRepository.GetOsType() == OsTypeEnum.iOs)
+                if (SystemInfoRepository.GetOsType() == OsTypeEnum.IOS)
                 {
                     StoreReviewRepository.RequestReview();
                 }

@@ -86,6 +86,7 @@ namespace Zenvaria.DataStructures.Enums
 
         ZenvariaRateUsPromptPopup,
         ZenvariaRateUsPopup,
-        Unknown
+        Unknown,
+        VerifyTeloDeviceId
     }
 }

@@ -7,6 +7,9 @@ namespace Zenvaria.DataStructures.Enums
     {
         NY,
         IL,
-        ID
+        ID,
+        CA,
+        CO,
+        TX
     }
 }

@@ -105,6 +105,27 @@ namespace Zenvaria.Interfaces.Extensions
             target.StreetAddress2 = source.StreetAddress2;
         }
 
+        /// <summary>
+        /// True when any field holds text.
+        /// </summary>
+        public static bool AnyAssignedProperties(this IAddress address)
+        {
+            return new[] { address.City, address.StateOrProvince, address.PostalCode, address.Zip4, address.StreetAddress, address.StreetAddress2 }.Any(v => !string.IsNullOrEmpty(v));
+        }
+
+        /// <summary>
+        /// Copies only the source's fields that hold text; the others keep their values.
+        /// </summary>
+        public static void CopyIfAssigned(this IAddress target, IAddress source)
+        {
+            if (!string.IsNullOrEmpty(source.City)) target.City = source.City;
+            if (!string.IsNullOrEmpty(source.StateOrProvince)) target.StateOrProvince = source.StateOrProvince;
+            if (!string.IsNullOrEmpty(source.PostalCode)) target.PostalCode = source.PostalCode;
+            if (!string.IsNullOrEmpty(source.Zip4)) target.Zip4 = source.Zip4;
+            if (!string.IsNullOrEmpty(source.StreetAddress)) target.StreetAddress = source.StreetAddress;
+            if (!string.IsNullOrEmpty(source.StreetAddress2)) target.StreetAddress2 = source.StreetAddress2;
+        }
+
         public static void Copy(this IDeviceInfo target, IDeviceInfo source)
         {
             target.PartnerId = source.PartnerId;

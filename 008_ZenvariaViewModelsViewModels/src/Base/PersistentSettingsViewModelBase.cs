@@ -3,8 +3,6 @@ using System.Linq.Expressions;
 using Zenvaria.Interfaces.Repositories;
 using Zenvaria.Interfaces.Repositories.AppModel;
 using Zenvaria.Interfaces.Services;
-using Zenvaria.ViewModels.Extensions;
-using Zenvaria.ViewModels.ViewModels.Tutorials.Base;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;

@@ -232,7 +232,7 @@ namespace Zenvaria.ViewModels.ViewModels.Base
                                     await NavigateToNewRootUri("/NavigationPage/Dashboard/ScanLteQrCode");
                                     break;
 
-                                case AppPages.DashboardTpm:
+                                case AppPages.Login:
                                     await NavigateToNewRootUri("/NavigationPage/Dashboard");
                                     break;
                             }

@@ -1,14 +1,11 @@
 using System;
 using System.Threading;
 using Zenvaria.DataStructures.Enums;
-using Zenvaria.DataStructures.Extensions;
 using Zenvaria.Interfaces.BleServices;
-using Zenvaria.Interfaces.CslModels;
 using Zenvaria.Interfaces.PlatformRepositories;
 using Zenvaria.Interfaces.Repositories;
 using Zenvaria.Interfaces.Repositories.AppModel;
 using Zenvaria.Interfaces.Services;
-using Zenvaria.ViewModels.Extensions;
 using Zenvaria.ViewModels.ViewModels.Base;
 using Prism.Navigation;
 using Prism.Services;
@@ -64,7 +61,7 @@ namespace Zenvaria.ViewModels.ViewModels.Tutorials.Telo {
                         // The stored navigation preference decides which configuring screen
                         // replaces the whole navigation stack.
                         var navPref = this.GetNavigationPref<ConfiguringTeloViewModel> (DefaultOverrideName);
-                        if (navPref == AppPages.ConfigureTeloFwDownloadProgress) {
+                        if (navPref == AppPages.ConfiguringTelo) {
                             await NavigateToNewRootUri ("NavigationPage/WaitWhileConfiguringTelo");
                         } else {
                             await NavigateToNewRootUri ("NavigationPage/ConfiguringTelo");
