@@ -1,4 +1,5 @@
 using Zenvaria.DataStructures.Enums;
+using Zenvaria.Interfaces.Extensions;
 using Zenvaria.Interfaces.Repositories.AppModel;
 using Zenvaria.Interfaces.PlatformRepositories;
 using Zenvaria.Interfaces.Services;
@@ -38,6 +39,31 @@ namespace Zenvaria.ViewModels.ViewModels
         }
 
         #region Public Properties
+
+        /// <summary>
+        /// The two tiles are one choice, kept as the LTE adapter feature on the activation info:
+        /// checking either one unchecks the other.
+        /// </summary>
+        public bool TeloSelected
+        {
+            get => !TeloAndLteSelected;
+            set => TeloAndLteSelected = !value;
+        }
+
+        public bool TeloAndLteSelected
+        {
+            get => AppModel.ActivationInfo.HasLteAdapterFeature();
+            set
+            {
+                if (TeloAndLteSelected == value) return;
+                if (value)
+                    AppModel.ActivationInfo.AddFeature(ProductFeaturesEnum.GtcLteAdapter);
+                else
+                    AppModel.ActivationInfo.RemoveFeature(ProductFeaturesEnum.GtcLteAdapter);
+                RaisePropertyChanged(nameof(TeloAndLteSelected));
+                RaisePropertyChanged(nameof(TeloSelected));
+            }
+        }
 
         #endregion Public Properties
 

@@ -130,6 +130,8 @@ namespace Zenvaria.ViewModels.ViewModels
         public bool IsLteServiceAvailable => AppModel.DeviceCountry() != SupportedCountry.SupportedCountry_Canada &&
                                              (ProductFeatureService.ShowDefaultDashboard() || !AppModel.ActivationInfo.HasTeloAir2Feature());
 
+        public bool IsCanadianCustomer => AppModel.DeviceCountry() == SupportedCountry.SupportedCountry_Canada;
+
         public bool IsConfigureTeloAir2Available => ProductFeatureService.ShowDefaultDashboard() ||
                                                     AppModel.ActivationInfo.HasTeloAir2Feature();
 
@@ -390,10 +392,9 @@ namespace Zenvaria.ViewModels.ViewModels
                 _hideNotifications = true;
             }
 
-            // A zero interval makes the callback run again as soon as possible until it returns
-            // false.
+            // The callback runs once a second until it returns false.
             Device.StartTimer(
-                TimeSpan.FromSeconds(0L),
+                TimeSpan.FromSeconds(1L),
                 () => RunTimer(token.Token));
             RaisePropertyChanged(nameof(TimerIsActive));
             _runTimer = token;

@@ -36,6 +36,12 @@ namespace Zenvaria.ViewModels.ViewModels
         public DelegateCommand ActivateNewTeloCommand =>
             _activateNewTeloCommand ?? (_activateNewTeloCommand = new DelegateCommand(ActivateNewTelo));
 
+        public DelegateCommand ActivatePhoneGenieCommand =>
+            _activatePhoneGenieCommand ?? (_activatePhoneGenieCommand = new DelegateCommand(ActivatePhoneGenie));
+
+        public DelegateCommand ActivateTelo4GCommand =>
+            _activateTelo4GCommand ?? (_activateTelo4GCommand = new DelegateCommand(ActivateTelo4G));
+
         public DelegateCommand BrowseWhatZenvariaHasToOfferCommand =>
             _browseWhatZenvariaHasToOfferCommand ?? (_browseWhatZenvariaHasToOfferCommand = new DelegateCommand(BrowseWhatZenvariaHasToOffer));
 
@@ -61,6 +67,30 @@ namespace Zenvaria.ViewModels.ViewModels
             LoggerService.HandleExceptions(async () => { await NavigateToUri("ChooseTeloType"); });
         }
 
+        /// <summary>
+        /// The Base Station's code is typed in; with the Phone Genie feature the card page then
+        /// leads on to the 4G adapter.
+        /// </summary>
+        private void ActivatePhoneGenie()
+        {
+            NavigationPreferencesViewModelBase.ResetNavigationPreferences();
+            AppModel.ActivationInfo.ClearProductFeatures().AddFeature(ProductFeaturesEnum.PhoneGenie);
+            AnalyticRepository.SendEvent("ZenvariaSelectedNewProduct", "PhoneGenie");
+            LoggerService.HandleExceptions(async () => { await NavigateToUri("GenieQrCodeNotWorking"); });
+        }
+
+        /// <summary>
+        /// A Telo Air 2 with the 4G adapter: the Telo's activation, with the adapter already chosen
+        /// on ChooseProductFeatures.
+        /// </summary>
+        private void ActivateTelo4G()
+        {
+            NavigationPreferencesViewModelBase.ResetNavigationPreferences();
+            AppModel.ActivationInfo.ClearProductFeatures().AddFeature(ProductFeaturesEnum.TeloAir2).AddFeature(ProductFeaturesEnum.GtcLteAdapter);
+            AnalyticRepository.SendEvent("ZenvariaSelectedNewProduct", "Telo4G");
+            LoggerService.HandleExceptions(async () => { await NavigateToUri("GetNearbyTeloAir2"); });
+        }
+
         private void BrowseWhatZenvariaHasToOffer()
         {
             LoggerService.HandleExceptions(async () => { await NavigateToUri("ZenvariaMarket"); });
@@ -68,6 +98,8 @@ namespace Zenvaria.ViewModels.ViewModels
 
         private DelegateCommand _activateNewTeloCommand;
         private DelegateCommand _browseWhatZenvariaHasToOfferCommand;
+        private DelegateCommand _activatePhoneGenieCommand;
+        private DelegateCommand _activateTelo4GCommand;
 
     }
 }

@@ -200,6 +200,41 @@ namespace QuanoBex.Tests
             Assert.Empty(_dialogs);
         }
 
+        [Fact]
+        public void CreateZenvariaAccountStep2_ProceedNeedsTheSamePasswordTwiceAndStoresIt()
+        {
+            var vm = Resolve<CreateZenvariaAccountStep2ViewModel>();
+            Assert.False(vm.ProceedCommand.CanExecute(null));
+            vm.Password = "Secret1";
+            vm.ConfirmPassword = "Secret2";
+            Assert.False(vm.ProceedCommand.CanExecute(null));
+            vm.ConfirmPassword = "Secret1";
+            Assert.True(vm.ProceedCommand.CanExecute(null));
+
+            vm.ProceedCommand.Execute(null);
+            Assert.Equal("Secret1", _appModel.ActivationInfo.Customer.Password);
+            Assert.Equal(new[] { "ServiceAddress" }, _navigations);
+        }
+
+        [Fact]
+        public void NewCustomerProducts_StartTheirActivationsAndTheAdapterChoiceIsKept()
+        {
+            var options = Resolve<NewCustomerOptionsViewModel>();
+            options.ActivatePhoneGenieCommand.Execute(null);
+            Assert.Equal(new[] { ProductFeaturesEnum.PhoneGenie }, _appModel.ActivationInfo.ProductFeatures);
+
+            options.ActivateTelo4GCommand.Execute(null);
+            Assert.Equal(new[] { ProductFeaturesEnum.TeloAir2, ProductFeaturesEnum.GtcLteAdapter }, _appModel.ActivationInfo.ProductFeatures);
+            Assert.Equal(new[] { "GenieQrCodeNotWorking", "GetNearbyTeloAir2" }, _navigations);
+
+            var features = Resolve<ChooseProductFeaturesViewModel>();
+            Assert.True(features.TeloAndLteSelected);
+            Assert.False(features.TeloSelected);
+            features.TeloSelected = true;
+            Assert.False(features.TeloAndLteSelected);
+            Assert.Equal(new[] { ProductFeaturesEnum.TeloAir2 }, _appModel.ActivationInfo.ProductFeatures);
+        }
+
         private const int StatusPartnerUnauthorized = Zenvaria.DataStructures.Models.Base.StatusPartner.Unauthorized;
     }
 }

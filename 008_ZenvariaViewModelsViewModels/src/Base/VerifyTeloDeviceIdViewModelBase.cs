@@ -189,6 +189,7 @@ namespace Zenvaria.ViewModels.ViewModels.Base
                                         if (isTeloConnected == null)
                                         {
                                             await NavigateToNewRootUri("/NavigationPage/Dashboard");
+                                            break;
                                         }
 
                                         // Bluetooth is off or the Telo wasn't reached. The
