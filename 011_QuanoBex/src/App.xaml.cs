@@ -7,6 +7,9 @@ using Zenvaria.Interfaces.Repositories.AppModel;
 using Zenvaria.Interfaces.Services;
 using GalriTo.DataStructures.Interfaces;
 using QuanoBex.PlatformRepositories;
+using QuanoBex.Views;
+using Zenvaria.ServiceLocator;
+using Zenvaria.ViewModels.ViewModels;
 using Prism;
 using Prism.DryIoc;
 using Prism.Ioc;
@@ -30,12 +33,82 @@ namespace QuanoBex
 
         public App(IPlatformInitializer initializer = null) : base(initializer)
         {
-            this.Container.Resolve<IAppModel>().InitializeAppModel();
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            ServicesInitializer.InitializeServices(containerRegistry, Container);
+
+            containerRegistry.RegisterSingleton<IPrismNavigationRepository, PrismNavigationRepository>();
+            containerRegistry.Register<IMd5HashRepository, Md5HashRepository>();
+
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<StartHere, StartHereViewModel>();
+            containerRegistry.RegisterForNavigation<Login, LoginViewModel>();
+            containerRegistry.RegisterForNavigation<Dashboard, DashboardViewModel>();
+            containerRegistry.RegisterForNavigation<DashboardOptions, DashboardOptionsViewModel>();
+            containerRegistry.RegisterForNavigation<DebugMenu, DebugMenuViewModel>();
+            containerRegistry.RegisterForNavigation<DebugData, DebugDataViewModel>();
+            containerRegistry.RegisterForNavigation<UserGuide, UserGuideViewModel>();
+            containerRegistry.RegisterForNavigation<OpenWebPage, OpenWebPageViewModel>();
+            containerRegistry.RegisterForNavigation<ZenvariaMarket, ZenvariaMarketViewModel>();
+            containerRegistry.RegisterForNavigation<NewCustomerOptions, NewCustomerOptionsViewModel>();
+            containerRegistry.RegisterForNavigation<CreditCardInfo, CreditCardInfoViewModel>();
+            containerRegistry.RegisterForNavigation<ChooseProductFeatures, ChooseProductFeaturesViewModel>();
+            containerRegistry.RegisterForNavigation<TermsAndConditions, TermsAndConditionsViewModel>();
+            containerRegistry.RegisterForNavigation<TermsAndConditionsLte, TermsAndConditionsLteViewModel>();
+            containerRegistry.RegisterForNavigation<CreateZenvariaAccount, CreateZenvariaAccountViewModel>();
+            containerRegistry.RegisterForNavigation<CreateZenvariaAccountStep2, CreateZenvariaAccountStep2ViewModel>();
+            containerRegistry.RegisterForNavigation<ServiceAddress, ServiceAddressViewModel>();
+            containerRegistry.RegisterForNavigation<PremierTrialDisclaimer, PremierTrialDisclaimerViewModel>();
+            containerRegistry.RegisterForNavigation<ChooseZenvariaPhoneNumber, ChooseZenvariaPhoneNumberViewModel>();
+            containerRegistry.RegisterForNavigation<ChooseZenvariaPhoneNumberList, ChooseZenvariaPhoneNumberListViewModel>();
+            containerRegistry.RegisterForNavigation<ChooseZenvariaPhoneNumberConfirmation, ChooseZenvariaPhoneNumberConfirmationViewModel>();
+            containerRegistry.RegisterForNavigation<ChooseTeloType, ChooseTeloTypeViewModel>();
+            containerRegistry.RegisterForNavigation<GetNearbyTeloAir2, GetNearbyTeloAir2ViewModel>();
+            containerRegistry.RegisterForNavigation<ScanQrCode, ScanQrCodeViewModel>();
+            containerRegistry.RegisterForNavigation<ScanQrCodeHelp, ScanQrCodeHelpViewModel>();
+            containerRegistry.RegisterForNavigation<QrCodeNotWorking, QrCodeNotWorkingViewModel>();
+            containerRegistry.RegisterForNavigation<GenieQrCodeNotWorking, GenieQrCodeNotWorkingViewModel>();
+            containerRegistry.RegisterForNavigation<TeloConnectionType, TeloConnectionTypeViewModel>();
+            containerRegistry.RegisterForNavigation<ConnectToTeloWifi, ConnectToTeloWifiViewModel>();
+            containerRegistry.RegisterForNavigation<ConnectToTeloWired, ConnectToTeloWiredViewModel>();
+            containerRegistry.RegisterForNavigation<ConnectToTeloLte, ConnectToTeloLteViewModel>();
+            containerRegistry.RegisterForNavigation<ConnectingToTeloFailed>();
+            containerRegistry.RegisterForNavigation<ConnectingToTeloWifiFailed, ConnectingToTeloWifiFailedViewModel>();
+            containerRegistry.RegisterForNavigation<ConnectionToTeloCrashed, ConnectionToTeloCrashedViewModel>();
+            containerRegistry.RegisterForNavigation<ChooseWifiFromTelo, ChooseWifiFromTeloViewModel>();
+            containerRegistry.RegisterForNavigation<EnterTeloWifiPassword, EnterTeloWifiPasswordViewModel>();
+            containerRegistry.RegisterForNavigation<TeloStatus, TeloStatusViewModel>();
+            containerRegistry.RegisterForNavigation<LteStatus, LteStatusViewModel>();
+            containerRegistry.RegisterForNavigation<LteStatusHelp, LteStatusHelpViewModel>();
+            containerRegistry.RegisterForNavigation<LteHistoricalData, LteHistoricalDataViewModel>();
+            containerRegistry.RegisterForNavigation<LteBillingPlans, LteBillingPlansViewModel>();
+            containerRegistry.RegisterForNavigation<LteBillingPlanDetails, LteBillingPlanDetailsViewModel>();
+            containerRegistry.RegisterForNavigation<ScanLteQrCode, ScanLteQrCodeViewModel>();
+            containerRegistry.RegisterForNavigation<ScanLteQrCodeHelp, ScanLteQrCodeHelpViewModel>();
+            containerRegistry.RegisterForNavigation<LteQrCodeNotWorking, LteQrCodeNotWorkingViewModel>();
+            containerRegistry.RegisterForNavigation<ConfiguringPhoneGenie, ConfiguringPhoneGenieViewModel>();
+            containerRegistry.RegisterForNavigation<ConfiguringTelo, ConfiguringTeloViewModel>();
+            containerRegistry.RegisterForNavigation<WaitWhileConfiguringPhoneGenie, WaitWhileConfiguringPhoneGenieViewModel>();
+            containerRegistry.RegisterForNavigation<WaitWhileConfiguringTelo, WaitWhileConfiguringTeloViewModel>();
+            containerRegistry.RegisterForNavigation<UpdateApp, UpdateAppViewModel>();
+            containerRegistry.RegisterForNavigation<PermissionForPushNotifications, PermissionForPushNotificationsViewModel>();
+            containerRegistry.RegisterForNavigation<PermissionForCamera, PermissionForCameraViewModel>();
+            containerRegistry.RegisterForNavigation<PermissionForBluetooth, PermissionForBluetoothViewModel>();
+            containerRegistry.RegisterForNavigation<GuideToStatusLights, GuideToStatusLightsViewModel>();
+            containerRegistry.RegisterForNavigation<PlayVoiceMessage, PlayVoiceMessageViewModel>();
+            containerRegistry.RegisterForNavigation<ConfirmVoiceMessage, ConfirmVoiceMessageViewModel>();
+            containerRegistry.RegisterForNavigation<ZenvariaPhoneNumberInfoPopup, ZenvariaPhoneNumberInfoPopupViewModel>();
+            containerRegistry.RegisterForNavigation<ZenvariaRateUsPopup, ZenvariaRateUsPopupViewModel>();
+            containerRegistry.RegisterForNavigation<ZenvariaRateUsPromptPopup, ZenvariaRateUsPromptPopupViewModel>();
         }
 
         protected override void OnInitialized()
         {
             InitializeComponent();
+            // The model is initialised before the stored-credentials check below reads it.
+            this.Container.Resolve<IAppModel>().InitializeAppModel();
             AppModel = this.Container.Resolve<IAppModel>();
             ZenvariaBleStatusService = this.Container.Resolve<IZenvariaBleStatusService>();
 

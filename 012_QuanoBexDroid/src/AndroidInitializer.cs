@@ -34,6 +34,12 @@ namespace QuanoBex.Droid
             containerRegistry.Register<ISystemActionRepository, SystemActionRepository_Droid>();
             containerRegistry.RegisterSingleton<ICslRepository, CslRepository_Droid>();
             containerRegistry.Register<IBuildInfoRepository, BuildInfoRepository_Droid>();
+            containerRegistry.Register<ISettingRepository, SettingRepository_Droid>();
+            containerRegistry.Register<IUserDialogRepository, UserDialogRepository_Droid>();
+            containerRegistry.Register<IXamarinEssentialsRepository, XamarinEssentialsRepository_Droid>();
+            containerRegistry.Register<ICrossDeviceInfoRepository, CrossDeviceInfoRepository_Droid>();
+            containerRegistry.Register<IAnalyticRepository, AnalyticRepository_Droid>();
+            containerRegistry.Register<IStoreReviewRepository, StoreReviewRepository_Droid>();
         }
     }
 }

@@ -78,7 +78,7 @@ namespace QuanoBex.Droid
                 ZXing.Net.Mobile.Forms.Android.Platform.Init();
             }
 
-            var app = new App();
+            var app = new App(new AndroidInitializer());
             
             ConfigService = app.Container.Resolve<IConfigService>();
             LoggerService = app.Container.Resolve<ILoggerService>();
@@ -168,7 +168,7 @@ namespace QuanoBex.Droid
         public override void OnBackPressed()
         {
             // Back is ignored on the mandatory update page so the user cannot leave it.
-            if (AppModel.CurrentPage != Zenvaria.DataStructures.Enums.AppPages.MandatoryUpdate)
+            if (AppModel.CurrentPage != Zenvaria.DataStructures.Enums.AppPages.UpdateApp)
             {
                 base.OnBackPressed();
             }

@@ -93,7 +93,7 @@ namespace QuanoBex.Controls
             // Order matters here. The checkmark is updated first, then subscribers are told, then
             // the command runs, and the label colour changes last. Handlers and the command
             // therefore see the checkmark already matching the new state.
-            checkbox.Checked?.Invoke(sender: bindable, e: new CheckedEventArgs(isChecked: (bool)newValue));
+            checkbox.Checked?.Invoke(sender: bindable, e: new CheckedEventArgs(value: (bool)newValue));
 
             // The command only runs when it is set and CanExecute returns true for the new state.
             // The parameter is the new IsChecked value, boxed as a bool.

@@ -28,7 +28,8 @@ namespace QuanoBex.Controls
             nameof(IsRounded),
             typeof(bool),
             typeof(ZenvariaGradientButton),
-            defaultValue: true);
+            defaultValue: true,
+            propertyChanged: (b, o, n) => ((ZenvariaGradientButton)b).CornerRadius = (bool)n ? 2 : 0);
 
         public bool IsRounded
         {

@@ -1,9 +1,10 @@
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace QuanoBex.Controls
 {
-    public class ZenvariaPicker : Picker
+    public class ZenvariaPicker : Xamarin.Forms.Picker
     {
         public ZenvariaPicker()
         {

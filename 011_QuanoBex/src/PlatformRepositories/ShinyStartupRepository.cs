@@ -1,8 +1,4 @@
 using DryIoc;
-using QuanoBex.Logic.DeviceManagers.Interfaces;
-using QuanoBex.Logic.ServiceManagers.Interfaces;
-using QuanoBex.PlatformRepositories.DeviceManagers;
-using QuanoBex.PlatformRepositories.DeviceManagers.Interfaces;
 using Shiny;
 using Shiny.BluetoothLE;
 using Shiny.Prism;

@@ -1,3 +1,4 @@
+using Prism.Navigation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -10,6 +11,17 @@ namespace QuanoBex.Views
         {
             // InitializeComponent must run first; it builds the XAML-declared controls.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Empty: this page reads no navigation parameters.
+        /// </summary>
+        public void OnNavigatedFrom(NavigationParameters parameters)
+        {
+        }
+
+        public void OnNavigatedTo(NavigationParameters parameters)
+        {
         }
     }
 }

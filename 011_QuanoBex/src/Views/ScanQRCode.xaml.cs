@@ -9,7 +9,6 @@ using ZXing.Net.Mobile.Forms;
 
 namespace QuanoBex.Views
 {
-    [XamlFilePath("Views/ScanQRCode.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ScanQrCode
     {

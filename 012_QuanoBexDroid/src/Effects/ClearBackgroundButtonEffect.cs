@@ -2,6 +2,9 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ResolutionGroupName("QuanoBex")]
+[assembly: ExportEffect(typeof(QuanoBex.Droid.Effects.ClearBackgroundButtonEffect), "ClearBackgroundButtonEffect")]
+
 namespace QuanoBex.Droid.Effects
 {
     /// <summary>

@@ -5,6 +5,8 @@ using System;
 using Xamarin.Forms.Platform.Android;
 using AEntry = Android.Widget.EditText;
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(QuanoBex.Droid.Effects.ShowHidePasswordEntryEffect), "ShowHidePasswordEntryEffect")]
+
 namespace QuanoBex.Droid.Effects
 {
     /// <summary>

@@ -11,6 +11,8 @@ using APaint = Android.Graphics.Paint;
 using ARect = Android.Graphics.Drawables.ShapeDrawable;
 using View = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(ZenvariaCheckbox), typeof(QuanoBex.Droid.Renderers.ZenvariaCheckboxRenderer))]
+
 namespace QuanoBex.Droid.Renderers
 {
     /// <summary>

@@ -3,6 +3,8 @@ using QuanoBex.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(ZenvariaTextEntry), typeof(QuanoBex.Droid.Renderers.ZenvariaTextEntryRenderer))]
+
 namespace QuanoBex.Droid.Renderers
 {
     /// <summary>

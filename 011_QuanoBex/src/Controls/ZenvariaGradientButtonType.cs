@@ -1,0 +1,8 @@
+namespace QuanoBex.Controls
+{
+    public enum ZenvariaGradientButtonType
+    {
+        Primary,
+        Secondary
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace QuanoBex.Effects
+{
+    public class ClearBackgroundButtonEffect : RoutingEffect
+    {
+        public ClearBackgroundButtonEffect() : base("QuanoBex.ClearBackgroundButtonEffect")
+        {
+        }
+    }
+}

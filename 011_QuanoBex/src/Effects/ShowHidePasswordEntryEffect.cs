@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace QuanoBex.Effects
+{
+    public class ShowHidePasswordEntryEffect : RoutingEffect
+    {
+        public ShowHidePasswordEntryEffect() : base("QuanoBex.ShowHidePasswordEntryEffect")
+        {
+        }
+    }
+}

@@ -1,8 +1,0 @@
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-
-namespace QuanoBex.Views {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class GuideToStatusLights : ContentPage {
-    }
-}
