@@ -21,6 +21,14 @@ namespace QuanoBex.Tests
             return session;
         }
 
+        /// <summary>Starts the backend stand-in on a free loopback port, points the app at it, then starts the app.</summary>
+        public static HostSession StartWithBackend(out BackendServer.BackendHost backend)
+        {
+            backend = BackendServer.Program.Start("http://127.0.0.1:0");
+            Environment.SetEnvironmentVariable("QUANOBEX_BACKEND_URL", backend.Url);
+            return Start();
+        }
+
         public static string Page(this HostSession session) => session.Screen().Split('\n')[0].Trim();
     }
 
