@@ -2,16 +2,19 @@ using System;
 using System.Threading.Tasks;
 using Zenvaria.Interfaces.PlatformRepositories;
 using Zenvaria.Interfaces.Repositories;
+using Zenvaria.Interfaces.Repositories.AppModel;
 
 namespace Zenvaria.Services.Services
 {
     /// <summary>
-    /// Writes to the platform console; fatal messages and exceptions also go to the crash reports.
+    /// Writes to the platform console; fatal messages and exceptions also go to the crash reports. A fatal
+    /// exception (the app crashes) is also kept as the app model's crash message, which the next start logs.
     /// </summary>
     public class LoggerService : ILoggerService
     {
-        public LoggerService(IConsoleRepository consoleRepository, ICrashlyticsRepository crashlyticsRepository)
+        public LoggerService(IConsoleRepository consoleRepository, ICrashlyticsRepository crashlyticsRepository, IAppModel appModel)
         {
+            AppModel = appModel;
             ConsoleRepository = consoleRepository;
             CrashlyticsRepository = crashlyticsRepository;
         }
@@ -40,6 +43,7 @@ namespace Zenvaria.Services.Services
         {
             ConsoleRepository.WriteLine("FATAL EXCEPTION: " + value);
             CrashlyticsRepository.RecordException(value);
+            AppModel.CrashMessage = value.ToString();
         }
 
         /// <summary>
@@ -59,5 +63,6 @@ namespace Zenvaria.Services.Services
 
         private IConsoleRepository ConsoleRepository { get; }
         private ICrashlyticsRepository CrashlyticsRepository { get; }
+        private IAppModel AppModel { get; }
     }
 }

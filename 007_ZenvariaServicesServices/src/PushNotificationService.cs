@@ -320,7 +320,8 @@ namespace Zenvaria.Services.Services
                     Token = token
                 };
 
-                DeleteTokenResponse response = await PushServerRepository.DeleteTokenAsync(tokenToDelete);
+                // Sent to the base URI of the environment the token was registered in.
+                DeleteTokenResponse response = await PushServerRepository.DeleteTokenAsync(tokenToDelete, ConfigService.GetWebApiBaseUri(environment));
 
                 result = response?.IsSuccessful ?? false;
 

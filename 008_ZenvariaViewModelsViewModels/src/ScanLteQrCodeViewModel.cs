@@ -83,6 +83,8 @@ namespace Zenvaria.ViewModels.ViewModels
             // whole scan is treated as invalid.
             if (AppModel.ActivationInfo.Imei.IsValidImei() && AppModel.ActivationInfo.Iccid.IsValidIccid())
             {
+                // Further reads while leaving the page do not navigate again.
+                EnableScanning = false;
                 LoggerService.HandleExceptions(async () =>
                 {
                     await NavigateToUri("LteBillingPlans");

@@ -218,16 +218,16 @@ namespace QuanoBex.Droid
 
             AndroidExtensions.ShinyOnNewIntent(this, intent);
 
-            // Reads the activity's current Intent rather than the parameter; from OnCreate both
-            // are the same.
-            if (Intent.Extras != null)
+            // Reads the intent given (a new one keeps its own payload); from OnCreate it is the
+            // activity's Intent.
+            if (intent.Extras != null)
             {
                 try
                 {
                     var payload = new Dictionary<string, object>();
-                    foreach (var key in Intent.Extras.KeySet())
+                    foreach (var key in intent.Extras.KeySet())
                     {
-                        var value = Intent.Extras.Get(key);
+                        var value = intent.Extras.Get(key);
                         // Only long, string and int extras are copied; other types are dropped
                         // from the payload.
                         switch (value)
@@ -244,11 +244,12 @@ namespace QuanoBex.Droid
                         }
                     }
 
-                    // Extras are handled as a notification opened while the app was in the
-                    // background.
+                    // The launching intent (from OnCreate) means the app was launched from the
+                    // notification; a new intent means it was opened while in the background.
+                    var state = intent == Intent ? Zenvaria.DataStructures.Enums.AppLifecycleStateEnum.Launched : Zenvaria.DataStructures.Enums.AppLifecycleStateEnum.Background;
                     LoggerService.HandleExceptions(async () =>
                         await PushNotificationService.ProcessPushNotificationPayload(payload,
-                            Zenvaria.DataStructures.Enums.AppLifecycleStateEnum.Background));
+                            state));
 
                 }
                 catch (System.Exception e)

@@ -55,7 +55,7 @@ namespace AndroidHost
             });
         }
 
-        /// <summary>One input line: tap, type, back, pause, resume, wait, push, scan, quit.</summary>
+        /// <summary>One input line: tap, doubletap, link, type, back, pause, resume, wait, push, scan, ble, quit.</summary>
         public void Input(string line)
         {
             _message = null;
@@ -67,7 +67,9 @@ namespace AndroidHost
             switch (command)
             {
                 case "": return;
-                case "tap": Step(() => _message = ScreenText.Tap(rest) ? null : $"Nothing to tap called \"{rest}\"."); break;
+                case "tap": Step(() => _message = ScreenText.Tap(rest) || TapNotification(rest) ? null : $"Nothing to tap called \"{rest}\"."); break;
+                case "doubletap": Step(() => _message = ScreenText.Tap(rest, 2) ? null : $"Nothing to double-tap called \"{rest}\"."); break;
+                case "link": Step(() => _message = ScreenText.FollowLink(rest) ? null : "No web page on the screen."); break;
                 case "type": Step(() => _message = ScreenText.Type(rest) ? null : $"No field for \"{rest}\"."); break;
                 case "back": Step(Back); break;
                 case "pause": Step(() => { if (Top is Activity a && _resumed.Contains(a)) { Pause(a); Stop(a); } }); break;
@@ -83,8 +85,9 @@ namespace AndroidHost
                     Settle();
                     break;
                 case "scan": Step(() => _message = ScannerCamera.Scan(rest) > 0 ? null : "The camera sees no scanner."); break;
+                case "ble": Step(() => _message = Shiny.BluetoothLE.SimulatedBle.Set(rest) ? null : "ble off|on|away|near [myxid]"); break;
                 case "quit": Ended = true; break;
-                default: _message = "Commands: tap <text>, type <field> <text>, back, pause, resume, wait <seconds>, push <key>=<value>..., scan <text>, quit"; break;
+                default: _message = "Commands: tap <text>, doubletap <image>, link <address>, type <field> <text>, back, pause, resume, wait <seconds>, push <key>=<value>..., scan <text>, ble off|on|away|near [myxid], quit"; break;
             }
         }
 
@@ -127,6 +130,15 @@ namespace AndroidHost
         void OnShown(string text) { lock (_shown) _shown.Add(text); }
 
         void OnProcessKilled() => Ended = true;
+
+        /// <summary>A tap in the notification shade: the newest notification whose title or text is <paramref name="text"/>.</summary>
+        static bool TapNotification(string text)
+        {
+            var manager = (NotificationManager)Application.Context.GetSystemService(Context.NotificationService);
+            var hit = manager.ActiveNotifications.LastOrDefault(n => new[] { n.Value.ToString(), n.Value.ContentTitle }.Any(t => string.Equals(t, text, StringComparison.OrdinalIgnoreCase)));
+            if (hit.Value != null) manager.Open(hit.Key);
+            return hit.Value != null;
+        }
 
         void Back()
         {

@@ -21,6 +21,8 @@ namespace AndroidHost
             public string Key;
             public Action Tap;
             public Entry Field;
+            public bool Image;
+            public int Taps = 1;
         }
 
         /// <summary>The page on top: the last popup, else the last modal page, else the main page; inside a NavigationPage its current page.</summary>
@@ -53,7 +55,7 @@ namespace AndroidHost
         }
 
         /// <summary>Taps the dialog button, toolbar item, button, list item or tappable text shown as <paramref name="target"/>.</summary>
-        public static bool Tap(string target)
+        public static bool Tap(string target, int taps = 1)
         {
             var dialog = AndroidHostBridge.Dialogs.LastOrDefault(d => d.Buttons.Any(b => Same(b, target, false)))
                 ?? AndroidHostBridge.Dialogs.LastOrDefault(d => d.Buttons.Any(b => Same(b, target, true)));
@@ -65,8 +67,12 @@ namespace AndroidHost
             if (AndroidHostBridge.Dialogs.Count > 0)
                 return false;
             var page = TopPage(out _);
-            var items = page == null ? new List<Item>() : Items(page).Where(i => i.Tap != null).ToList();
+            var items = page == null ? new List<Item>() : Items(page).Where(i => i.Tap != null && i.Taps <= taps).ToList();
             var hit = items.FirstOrDefault(i => Same(i.Key, target, false)) ?? items.FirstOrDefault(i => Same(i.Key, target, true));
+            // "<text> #2": the second of several shown with the same text.
+            var nth = hit == null ? System.Text.RegularExpressions.Regex.Match(target, @"^(.+) #(\d+)$") : null;
+            if (nth?.Success == true)
+                hit = items.Where(i => Same(i.Key, nth.Groups[1].Value, true)).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1);
             hit?.Tap();
             return hit != null;
         }
@@ -90,6 +96,22 @@ namespace AndroidHost
             SetFocused(entry, false);
             return true;
         }
+
+        /// <summary>A tap on a link to <paramref name="url"/> in the web page shown: the app may cancel it (and open it elsewhere), else the web view loads it.</summary>
+        public static bool FollowLink(string url)
+        {
+            var web = TopPage(out _) is ContentPage page && page.Content != null ? WebViewIn(page.Content) : null;
+            if (web == null)
+                return false;
+            var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url);
+            ((IWebViewController)web).SendNavigating(args);
+            if (!args.Cancel)
+                web.Source = url;
+            return true;
+        }
+
+        static WebView WebViewIn(Element element) =>
+            element as WebView ?? ((IElementController)element).LogicalChildren.Select(WebViewIn).FirstOrDefault(w => w != null);
 
         static IEnumerable<string> Names(Entry entry, Page page)
         {
@@ -120,6 +142,9 @@ namespace AndroidHost
                 items.Add(new Item { Line = $"[{name}] (toolbar)", Key = name, Tap = ((IMenuItemController)item).Activate });
             if (page is ContentPage content && content.Content != null)
                 Walk(content.Content, items, null);
+            // A tap area drawn only with images (a check box) is also tapped by the text beside it.
+            for (var i = items.Count - 2; i >= 0; i--)
+                if (items[i].Image && items[i + 1].Tap == null) items[i + 1].Tap = items[i].Tap;
             return items;
         }
 
@@ -147,7 +172,7 @@ namespace AndroidHost
                     items.Add(new Item { Line = $"<{editor.Placeholder}: {editor.Text}>" });
                     return;
                 case Picker picker:
-                    items.Add(new Item { Line = $"<{picker.Title}: {picker.SelectedItem}>" });
+                    items.Add(new Item { Line = $"<{picker.Title}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : picker.SelectedItem)}>" });
                     for (int i = 0; i < picker.Items.Count; i++)
                     {
                         var index = i;
@@ -159,6 +184,12 @@ namespace AndroidHost
                     return;
                 case CheckBox check:
                     items.Add(new Item { Line = check.IsChecked ? "[x]" : "[ ]", Key = "[ ]", Tap = () => check.IsChecked = !check.IsChecked });
+                    return;
+                case Image image:
+                    // An image with its own tap gesture (a logo tapped twice) is tapped by its name.
+                    var own = image.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                    if ((own != null ? TapOf(image) : TapOf(image.Parent)) is Action area && image.Source is FileImageSource file)
+                        items.Add(new Item { Line = $"[{file.File}]" + (own?.NumberOfTapsRequired > 1 ? " (double tap)" : ""), Key = file.File, Tap = area, Image = own == null, Taps = own?.NumberOfTapsRequired ?? 1 });
                     return;
                 case ActivityIndicator busy:
                     if (busy.IsRunning) items.Add(new Item { Line = "(busy)" });

@@ -128,8 +128,10 @@ namespace BackendServer
                 return Authed(ctx, s, false, (session, _) => ValidateAddress(s, session, F));
             });
 
+            // An area code not in the table is a 404 (the app then shows its error; an empty 200 list showed nothing).
             app.MapGet("/did_request/overlays/{areaCode}", (HttpContext ctx, string areaCode) => Authed(ctx, s, false, (_, _) =>
-                J(new { status = 200, cities = s.Seed.AreaCodes.GetValueOrDefault(areaCode)?.Keys.Select(c => new object[] { new[] { c }, c }).ToArray() ?? new object[0] })));
+                s.Seed.AreaCodes.GetValueOrDefault(areaCode) is { } cities ? J(new { status = 200, cities = cities.Keys.Select(c => new object[] { new[] { c }, c }).ToArray() })
+                    : J(new { status = 404, message = "Area code " + areaCode + " is not offered.", cities = new object[0] }, 404)));
 
             app.MapGet("/did_request/overlays/{areaCode}/{city}", (HttpContext ctx, string areaCode, string city) => Authed(ctx, s, false, (_, _) =>
             {

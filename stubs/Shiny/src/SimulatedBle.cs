@@ -1,23 +1,44 @@
 // Stand-in for Shiny.BluetoothLE's phone-side client (not served): manager, peripheral, GATT service and characteristic over the simulated base device.
 using System;
+using System.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Android.App;
 
 namespace Shiny.BluetoothLE
 {
     /// <summary>The host's settings: the phone's adapter and the base device near it.</summary>
     public static class SimulatedBle
     {
-        public static SimulatedBleManager Manager { get; } = new SimulatedBleManager(new SimulatedBaseDevice());
+        public static SimulatedBleManager Manager { get; } = new SimulatedBleManager(new SimulatedBaseDevice()) { AsksPermissions = true };
 
         /// <summary>Available; Disabled when Bluetooth is off; Denied when the permission is refused.</summary>
         public static AccessState AccessState { get => Manager.AccessState; set => Manager.AccessState = value; }
 
         public static SimulatedBaseDevice Device => Manager.Device;
+
+        /// <summary>The host's `ble` input: off/on switch the phone's Bluetooth, away/near take the device out of range and back ("near MYXID": another unit).</summary>
+        public static bool Set(string state)
+        {
+            var words = state.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length > 1 && (words.Length > 2 || words[0] != "near" || words[1].Length != 12))
+                return false;
+            if (words.Length == 2)
+                Device.Myxid = words[1].ToUpperInvariant();
+            switch (words.FirstOrDefault())
+            {
+                case "off": AccessState = AccessState.Disabled; break;
+                case "on": AccessState = AccessState.Available; break;
+                case "away": Device.InRange = false; break;
+                case "near": Device.InRange = true; break;
+                default: return false;
+            }
+            return true;
+        }
     }
 
     public class SimulatedBleManager : IBleManager
@@ -34,7 +55,28 @@ namespace Shiny.BluetoothLE
 
         public bool IsScanning => _scan != null;
 
-        public IObservable<AccessState> RequestAccess() => Observable.Defer(() => Observable.Return(AccessState));
+        /// <summary>The phone's manager first asks the host for the Bluetooth runtime permissions (Android 12+).</summary>
+        public bool AsksPermissions { get; set; }
+
+        static readonly string[] Permissions = { Android.Manifest.Permission.BluetoothScan, Android.Manifest.Permission.BluetoothConnect };
+
+        /// <summary>Asks for missing permissions (a host dialog), then emits the adapter's state (Denied if refused) and completes.</summary>
+        public IObservable<AccessState> RequestAccess() => Observable.FromAsync(async () =>
+        {
+            if (!AsksPermissions)
+                return AccessState;
+            HostDialog asked = null;
+            void Opened(HostDialog dialog) => asked = dialog;
+            if (!Permissions.All(AndroidHostBridge.IsPermissionGranted))
+            {
+                AndroidHostBridge.DialogOpened += Opened;
+                AndroidHostBridge.RequestPermissions(AndroidHostBridge.CurrentActivity, Permissions, 0x5B1E);
+                AndroidHostBridge.DialogOpened -= Opened;
+            }
+            while (asked?.IsOpen == true)
+                await Task.Delay(50).ConfigureAwait(false);
+            return Permissions.All(AndroidHostBridge.IsPermissionGranted) ? AccessState : AccessState.Denied;
+        });
 
         /// <summary>Finds the device every second while it is in range and advertises a wanted service.</summary>
         public IObservable<ScanResult> Scan(ScanConfig config) => Observable.Create<ScanResult>(observer =>

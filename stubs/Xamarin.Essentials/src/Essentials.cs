@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Essentials (the served package throws on this platform): the members the app's
 // Android layer calls. Preferences live in a JSON file in the app's data folder, permissions are answered by
 // the host, and launcher/browser/e-mail/dialer/share requests are shown on the host's screen
-// (Android.App.AndroidHostBridge).
+// (Android.App.AndroidHostBridge), or fail when the phone lacks the app (PhoneApps).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -191,11 +191,26 @@ namespace Xamarin.Essentials
         public static EnergySaverStatus EnergySaverStatus => EnergySaverStatus.Off;
     }
 
+    /// <summary>
+    /// The phone's apps that e-mail, dial and open addresses. Missing (host setting, from QUANOBEX_MISSING_APPS, e.g.
+    /// "email,dialer,browser") lists those the phone lacks: asking one of them fails as it does on such a phone.
+    /// </summary>
+    public static class PhoneApps
+    {
+        public static string Missing { get; set; } = Environment.GetEnvironmentVariable("QUANOBEX_MISSING_APPS") ?? "";
+
+        internal static void Need(string app)
+        {
+            if (Missing.Split(',', StringSplitOptions.TrimEntries).Contains(app, StringComparer.OrdinalIgnoreCase))
+                throw new NotSupportedException($"This phone has no {app} app.");
+        }
+    }
+
     public static class Launcher
     {
         public static Task<bool> CanOpenAsync(string uri) => Task.FromResult(true);
         public static Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(true);
-        public static Task OpenAsync(string uri) { AndroidHostBridge.Show("Opened: " + uri); return Task.CompletedTask; }
+        public static Task OpenAsync(string uri) { PhoneApps.Need("browser"); AndroidHostBridge.Show("Opened: " + uri); return Task.CompletedTask; }
         public static Task OpenAsync(Uri uri) => OpenAsync(uri.ToString());
     }
 
@@ -206,7 +221,7 @@ namespace Xamarin.Essentials
         public static Task OpenAsync(string uri) => OpenAsync(uri, BrowserLaunchMode.SystemPreferred);
         public static Task OpenAsync(Uri uri) => OpenAsync(uri.ToString(), BrowserLaunchMode.SystemPreferred);
         public static Task OpenAsync(Uri uri, BrowserLaunchMode launchMode) => OpenAsync(uri.ToString(), launchMode);
-        public static Task OpenAsync(string uri, BrowserLaunchMode launchMode) { AndroidHostBridge.Show("Browser: " + uri); return Task.CompletedTask; }
+        public static Task OpenAsync(string uri, BrowserLaunchMode launchMode) { PhoneApps.Need("browser"); AndroidHostBridge.Show("Browser: " + uri); return Task.CompletedTask; }
     }
 
     public enum EmailBodyFormat { PlainText = 0, Html = 1 }
@@ -229,6 +244,7 @@ namespace Xamarin.Essentials
 
         public static Task ComposeAsync(EmailMessage message)
         {
+            PhoneApps.Need("email");
             AndroidHostBridge.Show($"E-mail to {string.Join(", ", message.To ?? new List<string>())}: {message.Subject}\n{message.Body}");
             return Task.CompletedTask;
         }
@@ -236,7 +252,7 @@ namespace Xamarin.Essentials
 
     public static class PhoneDialer
     {
-        public static void Open(string number) => AndroidHostBridge.Show("Dialer: " + number);
+        public static void Open(string number) { PhoneApps.Need("dialer"); AndroidHostBridge.Show("Dialer: " + number); }
     }
 
     public class ShareTextRequest

@@ -89,13 +89,14 @@ namespace ZXing.Net.Mobile.Forms
             }
         }
 
+        /// <summary>
+        /// A read reaches the page once, through OnScanResult; the pages hand result.Text on to the
+        /// ScanResultCommand they bind, so the view does not run that command itself.
+        /// </summary>
         internal void RaiseScanResult(Result result)
         {
             Result = result;
             OnScanResult?.Invoke(result);
-            var command = ScanResultCommand;
-            if (command != null && command.CanExecute(result))
-                command.Execute(result);
         }
     }
 }

@@ -32,13 +32,25 @@ namespace Xamarin.Forms.Platform.Android
             Application.Current = application;
             application.DescendantAdded += (s, e) => EnablePlatform(e.Element);
             application.ModalPushed += (s, e) => EnablePlatform(e.Modal);
+            // A new main page (a navigation to a new root) is not announced as a descendant.
+            application.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) EnablePlatform(application.MainPage); };
             EnablePlatform(application);
         }
 
         static void EnablePlatform(Element element)
         {
             foreach (var v in element.Descendants().Prepend(element).OfType<VisualElement>()) v.IsPlatformEnabled = true;
+            // Web views get the renderer the app registers for them (if any), so its client and script bridge serve the page.
+            foreach (var web in element.Descendants().Prepend(element).OfType<WebView>())
+                if (!WebRenderers.TryGetValue(web, out _) && Xamarin.Forms.Internals.Registrar.Registered.GetHandlerTypeForObject(web) is Type type && typeof(VisualElementRenderer<WebView>).IsAssignableFrom(type))
+                {
+                    var renderer = (VisualElementRenderer<WebView>)Activator.CreateInstance(type, global::Android.App.Application.Context);
+                    WebRenderers.Add(web, renderer);
+                    renderer.SetElement(web);
+                }
         }
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<WebView, object> WebRenderers = new System.Runtime.CompilerServices.ConditionalWeakTable<WebView, object>();
 
         protected override void OnStart()
         {
@@ -124,7 +136,16 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (Control == null && e.NewElement != null) SetNativeControl(new AWebView(Context));
             base.OnElementChanged(e);
+            Load();
         }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == WebView.SourceProperty.PropertyName) Load();
+        }
+
+        void Load() { if (Element?.Source is UrlWebViewSource url && !string.IsNullOrEmpty(url.Url)) Control?.LoadUrl(url.Url); }
     }
 
     public class FrameRenderer : VisualElementRenderer<Frame>

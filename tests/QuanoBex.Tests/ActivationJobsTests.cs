@@ -1,0 +1,165 @@
+using System.Linq;
+using Android.App;
+using AndroidHost;
+using Prism.Ioc;
+using Xunit;
+using Zenvaria.DataStructures.Enums;
+using Zenvaria.Interfaces.Repositories.AppModel;
+
+namespace QuanoBex.Tests
+{
+    /// <summary>Log in, log out, the Login page's links and the new-customer activation, typed into the host with the backend stand-in.</summary>
+    [Collection("AndroidHostBridge")]
+    public class ActivationJobsTests
+    {
+        const string Agree = "I agree to the Standard Terms and Conditions above.";
+        const string Aware = "I am aware of and understand the limitations of dialing 911 to reach emergency services using the Zenvaria service, as described here: www.provider.example/911 and as set forth in Section 9 of the these Standard Terms and Conditions.";
+
+        static void Type(HostSession s, params string[] lines)
+        {
+            s.QuietTime = System.TimeSpan.FromMilliseconds(100);
+            foreach (var l in lines) s.Input(l);
+        }
+
+        static void LogIn(HostSession s, string password) => Type(s, "tap MANAGE AN EXISTING ZENVARIA DEVICE",
+            "type ZenvariaTextEntryPhoneNumber 9255550100", "type ShowHidePasswordEntryPwd " + password, "tap LOG IN", "wait 1");
+
+        /// <summary>New customer up to the service address page, with device 4F21A07.</summary>
+        static void ToServiceAddress(HostSession s) => Type(s, "tap ACTIVATE A NEW ZENVARIA DEVICE", "tap Start activation >>", "tap I HAVE THIS",
+            "tap I AM NEAR TELO", "tap QR CODE NOT WORKING?", "type ZenvariaTextEntryActivationCode 4F21A07", "tap NEXT", "wait 1",
+            "tap " + Agree, "tap " + Aware, "tap I AGREE TO THE TERMS AND CONDITIONS",
+            "type ZenvariaTextEntryFirstName Ana", "type ZenvariaTextEntryLastName Lopez", "type ZenvariaTextEntryEmail ana@example.com",
+            "type ZenvariaTextEntryContactPhoneNumber 9255550199", "tap NEXT",
+            "type ShowHidePasswordEntryPwd secret-9", "type ShowHidePasswordEntryConfirmPwd secret-9", "tap NEXT");
+
+        [Fact]
+        public void LogInShowsTheDashboardAndStoredCredentialsOpenItOnTheNextStart()
+        {
+            using var backend = BackendServer.Program.Start("http://127.0.0.1:0");
+            System.Environment.SetEnvironmentVariable("QUANOBEX_BACKEND_URL", backend.Url);
+            string dataDir;
+            using (var session = HostTest.Start())
+            {
+                dataDir = AndroidHostBridge.DataDir;
+                Type(session, "tap MANAGE AN EXISTING ZENVARIA DEVICE", "type ZenvariaTextEntryPhoneNumber 9255550100");
+                Assert.Contains("[LOG IN] (disabled)", session.Screen());
+                LogIn(session, "wrong");
+                Assert.Contains("don't recognize", session.Screen());
+                Type(session, "tap OK");
+                LogIn(session, "quano-pass-1");
+                Assert.Equal("== PermissionForPushNotifications ==", session.Page());  // the first dashboard opens it
+                Type(session, "tap NOT NOW", "back");
+                Assert.Equal("== Dashboard: Dashboard ==", session.Page());
+                Assert.Contains("925 555 0100", session.Screen());
+            }
+            AndroidHostBridge.Reset();
+            AndroidHostBridge.DataDir = dataDir;
+            using var again = new HostSession();
+            again.Start();
+            again.Input("wait 1");
+            Assert.Equal("== Dashboard: Dashboard ==", again.Page());
+        }
+
+        [Fact]
+        public void LogOutReturnsToStartHereWithoutCredentials()
+        {
+            using var session = HostTest.StartWithBackend(out var backend);
+            using var _ = backend;
+            LogIn(session, "quano-pass-1");
+            Type(session, "tap NOT NOW", "tap Log out", "wait 1");
+            Assert.Equal("== StartHere ==", session.Page());
+            var app = ContainerLocator.Current.Resolve<IAppModel>();
+            Assert.True(string.IsNullOrEmpty(app.ExistingAccountPhoneNumber) && string.IsNullOrEmpty(app.ExistingAccountPassword));
+        }
+
+        [Fact]
+        public void TermsAndPrivacyLinksOnLoginOpenTheirPages()
+        {
+            using var session = HostTest.StartWithBackend(out var backend);
+            using var _ = backend;
+            Type(session, "tap MANAGE AN EXISTING ZENVARIA DEVICE", "tap Terms and Conditions", "tap United States");
+            Assert.Matches("WebView: " + backend.Url + "/pages/terms.us", session.Screen());
+            Type(session, "back", "tap Privacy Policy", "tap Canada");
+            Assert.Matches("WebView: " + backend.Url + "/pages/privacy.ca", session.Screen());
+        }
+
+        [Fact]
+        public void NewCustomerActivationReachesTheCardPageAndGoesOnOncePaid()
+        {
+            using var session = HostTest.StartWithBackend(out var backend);
+            using var _ = backend;
+            ToServiceAddress(session);
+            Assert.Equal("== ServiceAddress ==", session.Page());
+            Type(session, "type ZenvariaTextEntryAddress1 12 main st", "type ZenvariaTextEntryPostalCode 94583", "wait 0.5");
+            Assert.Contains("<ZenvariaTextEntryCity: San Ramon>", session.Screen());
+            Type(session, "tap NEXT", "wait 0.5", "tap detaildisclosure");
+            Assert.Equal("== ZenvariaPhoneNumberInfoPopup (popup) ==", session.Page());
+            Type(session, "tap OK", "type AreaCodeEntry 925", "tap San Ramon", "tap NEXT", "wait 0.5", "tap 925-555-0102", "tap CONFIRM NUMBER", "wait 1");
+            Assert.Equal("== PremierTrialDisclaimer ==", session.Page());  // CA
+            lock (backend.State)
+            {
+                Assert.True(backend.State.Seed.Devices.Single(d => d.Code == "4F21A07").Activated);
+                Assert.Equal("secret-9", backend.State.AccountByPhone("9255550102").Password);
+            }
+            Type(session, "tap NEXT", "wait 1");
+            Assert.Equal("== CreditCardInfo ==", session.Page());
+            var vault = session.Screen().Split('\n').Single(l => l.StartsWith("WebView: ")).Substring(9);
+            session.Input("wait 1");
+            Assert.Equal("== CreditCardInfo ==", session.Page());  // unpaid: the page reports nothing
+            backend.State.CardBillingPaid = true;
+            Type(session, "link " + vault, "wait 1");  // the page once more, now paid
+            Assert.Equal("== ChooseProductFeatures ==", session.Page());
+            Type(session, "tap Telo & 4G Adapter", "tap START ACTIVATION", "wait 0.5");
+            Assert.Equal("== TeloConnectionType ==", session.Page());
+            Assert.Contains(ProductFeaturesEnum.GtcLteAdapter, ContainerLocator.Current.Resolve<IAppModel>().ActivationInfo.ProductFeatures);
+        }
+
+        [Fact]
+        public void HarmlessMistakesShowTheCodesMessages()
+        {
+            using var session = HostTest.StartWithBackend(out var backend);
+            using var _ = backend;
+            Type(session, "tap ACTIVATE A NEW ZENVARIA DEVICE", "tap Start activation >>", "tap I HAVE THIS", "tap I AM NEAR TELO",
+                "tap QR CODE NOT WORKING?", "type ZenvariaTextEntryActivationCode ZZZZZZZ", "tap NEXT", "wait 1");
+            Assert.Contains("isn't a valid device ID", session.Screen());
+            Type(session, "tap OK", "type ZenvariaTextEntryActivationCode 4F21A07", "tap NEXT", "wait 1",
+                "tap " + Agree, "tap " + Aware, "tap I AGREE TO THE TERMS AND CONDITIONS", "type ZenvariaTextEntryFirstName Ana", "type ZenvariaTextEntryEmail ana@");
+            Assert.Contains("[NEXT] (disabled)", session.Screen());  // missing last name, bad e-mail
+            Type(session, "type ZenvariaTextEntryLastName Lopez", "type ZenvariaTextEntryEmail ana@example.com", "type ZenvariaTextEntryContactPhoneNumber 9255550199",
+                "tap NEXT", "type ShowHidePasswordEntryPwd secret-9", "type ShowHidePasswordEntryConfirmPwd secret-8");
+            Assert.Contains("Passwords need to match", session.Screen());
+            Assert.Contains("[NEXT] (disabled)", session.Screen());
+            Type(session, "type ShowHidePasswordEntryConfirmPwd secret-9", "tap NEXT", "type ZenvariaTextEntryAddress1 12 main st",
+                "type ZenvariaTextEntryPostalCode 94583", "wait 0.5", "tap NEXT", "wait 0.5", "type AreaCodeEntry 000", "wait 0.5");
+            Assert.Contains("An Error Occurred", session.Screen());
+        }
+        [Fact]
+        public void AddressCorrectionsEndRevokedTokensAreRenewedAndATakenNumberIsRefused()
+        {
+            using var session = HostTest.StartWithBackend(out var backend);
+            using var _ = backend;
+            ToServiceAddress(session);
+            // An address the backend cannot verify asks once; a correctable one is corrected, sent again and verified.
+            Type(session, "type ZenvariaTextEntryAddress1 12 main st", "type ZenvariaTextEntryPostalCode 12345", "type ZenvariaTextEntryCity Nowhere",
+                "tap California", "tap NEXT", "wait 0.5");
+            Assert.Contains("!! Possibly Invalid Address", session.Screen());
+            Type(session, "tap Review", "type ZenvariaTextEntryPostalCode 94583", "wait 0.5", "tap NEXT", "wait 0.5");
+            Assert.Equal("== ChooseZenvariaPhoneNumber ==", session.Page());
+            var address = ContainerLocator.Current.Resolve<IAppModel>().ActivationInfo.Address;
+            Assert.Equal(("12 Main St", "San Ramon", "5000"), (address.StreetAddress, address.City, address.Zip4));
+
+            // A revoked token answers 401: the app fetches a new one and asks again.
+            lock (backend.State) backend.State.Sessions.Clear();
+            Type(session, "type AreaCodeEntry 925", "wait 0.5");
+            Assert.Contains("  - San Ramon", session.Screen());
+            lock (backend.State) Assert.Single(backend.State.Sessions);
+
+            // A number someone else reserved meanwhile is refused with the backend's message.
+            Type(session, "tap San Ramon", "tap NEXT", "wait 0.5");
+            lock (backend.State) backend.State.Reserve("9255550102", "another-purchaser");
+            Type(session, "tap 925-555-0102", "tap CONFIRM NUMBER", "wait 1");
+            Assert.Contains("!! Number Reservation Issue The number 9255550102 is no longer available.", session.Screen());
+            Assert.Equal("== ChooseZenvariaPhoneNumberConfirmation ==", session.Page());
+        }
+    }
+}
