@@ -28,7 +28,6 @@ namespace QuanoBex.Tests
             (device.Myxid, device.InRange, device.ServiceType, device.InService) = ("00186139E388", true, "wired", true);
             (device.ApScanTime, device.JoinTime) = (TimeSpan.FromSeconds(0.5), TimeSpan.FromSeconds(0.5));
             device.SavedSsids.Clear();
-            NavigationPreferencesViewModelBase.ResetNavigationPreferences();  // static in the app: a new process starts without
             _session = HostTest.StartWithBackend(out _backend);
             _session.StepTimeout = TimeSpan.FromSeconds(2);  // the app's own polls keep a step busy: Until waits instead
         }

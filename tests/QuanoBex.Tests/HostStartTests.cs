@@ -15,6 +15,7 @@ namespace QuanoBex.Tests
         public static HostSession Start()
         {
             AndroidHostBridge.Reset();
+            Zenvaria.ViewModels.ViewModels.Base.NavigationPreferencesViewModelBase.ResetNavigationPreferences();  // static in the app: a new process starts without
             AndroidHostBridge.DataDir = Directory.CreateTempSubdirectory().FullName;
             var session = new HostSession();
             session.Start();

@@ -31,6 +31,7 @@ namespace Android.Runtime
         {
             var args = new RaiseThrowableEventArgs(e);
             UnhandledExceptionRaiser?.Invoke(null, args);
+            if (!args.Handled) Firebase.Crashlytics.FirebaseCrashlytics.MarkCrash();
             return args.Handled;
         }
     }

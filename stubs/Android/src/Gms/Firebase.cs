@@ -218,8 +218,11 @@ namespace Firebase.Crashlytics
     {
         public static FirebaseCrashlytics Instance { get; } = new FirebaseCrashlytics();
         public void Log(string message) => AndroidHostBridge.Record("Crashlytics.Log " + message);
-        public bool DidCrashOnPreviousExecution() => false;
-        public void SendUnsentReports() => AndroidHostBridge.Record("Crashlytics.SendUnsentReports");
+        // A crash (an exception that ends the app) leaves a report in the data folder until the reports are sent.
+        static string CrashReport => System.IO.Path.Combine(AndroidHostBridge.DataDir, "crashlytics-report");
+        internal static void MarkCrash() => System.IO.File.WriteAllText(CrashReport, DateTime.UtcNow.ToString("o"));
+        public bool DidCrashOnPreviousExecution() => System.IO.File.Exists(CrashReport);
+        public void SendUnsentReports() { System.IO.File.Delete(CrashReport); AndroidHostBridge.Record("Crashlytics.SendUnsentReports"); }
         public void RecordException(Java.Lang.Throwable throwable) => AndroidHostBridge.Record("Crashlytics.RecordException " + throwable.Message);
         public void SetUserId(string id) => AndroidHostBridge.Record("Crashlytics.SetUserId " + id);
         public void SetCustomKey(string key, string value) => AndroidHostBridge.Record("Crashlytics.SetCustomKey " + key + "=" + value);
