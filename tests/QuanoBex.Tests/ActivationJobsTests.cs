@@ -15,21 +15,12 @@ namespace QuanoBex.Tests
         const string Agree = "I agree to the Standard Terms and Conditions above.";
         const string Aware = "I am aware of and understand the limitations of dialing 911 to reach emergency services using the Zenvaria service, as described here: www.provider.example/911 and as set forth in Section 9 of the these Standard Terms and Conditions.";
 
-        static void Type(HostSession s, params string[] lines)
-        {
-            s.QuietTime = System.TimeSpan.FromMilliseconds(100);
-            foreach (var l in lines) s.Input(l);
-        }
-
-        static void LogIn(HostSession s, string password) => Type(s, "tap MANAGE AN EXISTING ZENVARIA DEVICE",
-            "type ZenvariaTextEntryPhoneNumber 9255550100", "type ShowHidePasswordEntryPwd " + password, "tap LOG IN", "wait 1");
-
         /// <summary>New customer up to the service address page, with device 4F21A07.</summary>
-        static void ToServiceAddress(HostSession s) => Type(s, "tap ACTIVATE A NEW ZENVARIA DEVICE", "tap Start activation >>", "tap I HAVE THIS",
+        static void ToServiceAddress(HostSession s) => s.Type("tap ACTIVATE A NEW ZENVARIA DEVICE", "tap Start activation >>", "tap I HAVE THIS",
             "tap I AM NEAR TELO", "tap QR CODE NOT WORKING?", "type ZenvariaTextEntryActivationCode 4F21A07", "tap NEXT", "wait 1",
             "tap " + Agree, "tap " + Aware, "tap I AGREE TO THE TERMS AND CONDITIONS",
             "type ZenvariaTextEntryFirstName Ana", "type ZenvariaTextEntryLastName Lopez", "type ZenvariaTextEntryEmail ana@example.com",
-            "type ZenvariaTextEntryContactPhoneNumber 9255550199", "tap NEXT",
+            "type ZenvariaTextEntryContactPhoneNumber (925) 555-0199", "tap NEXT",
             "type ShowHidePasswordEntryPwd secret-9", "type ShowHidePasswordEntryConfirmPwd secret-9", "tap NEXT");
 
         [Fact]
@@ -41,14 +32,14 @@ namespace QuanoBex.Tests
             using (var session = HostTest.Start())
             {
                 dataDir = AndroidHostBridge.DataDir;
-                Type(session, "tap MANAGE AN EXISTING ZENVARIA DEVICE", "type ZenvariaTextEntryPhoneNumber 9255550100");
+                session.Type("tap MANAGE AN EXISTING ZENVARIA DEVICE", "type ZenvariaTextEntryPhoneNumber 9255550100");
                 Assert.Contains("[LOG IN] (disabled)", session.Screen());
-                LogIn(session, "wrong");
+                session.LogIn(password: "wrong");
                 Assert.Contains("don't recognize", session.Screen());
-                Type(session, "tap OK");
-                LogIn(session, "quano-pass-1");
+                session.Type("tap OK");
+                session.LogIn();
                 Assert.Equal("== PermissionForPushNotifications ==", session.Page());  // the first dashboard opens it
-                Type(session, "tap NOT NOW", "back");
+                session.Type("tap NOT NOW", "back");
                 Assert.Equal("== Dashboard: Dashboard ==", session.Page());
                 Assert.Contains("925 555 0100", session.Screen());
             }
@@ -65,8 +56,8 @@ namespace QuanoBex.Tests
         {
             using var session = HostTest.StartWithBackend(out var backend);
             using var _ = backend;
-            LogIn(session, "quano-pass-1");
-            Type(session, "tap NOT NOW", "tap Log out", "wait 1");
+            session.LogIn();
+            session.Type("tap NOT NOW", "tap Log out", "wait 1");
             Assert.Equal("== StartHere ==", session.Page());
             var app = ContainerLocator.Current.Resolve<IAppModel>();
             Assert.True(string.IsNullOrEmpty(app.ExistingAccountPhoneNumber) && string.IsNullOrEmpty(app.ExistingAccountPassword));
@@ -77,9 +68,9 @@ namespace QuanoBex.Tests
         {
             using var session = HostTest.StartWithBackend(out var backend);
             using var _ = backend;
-            Type(session, "tap MANAGE AN EXISTING ZENVARIA DEVICE", "tap Terms and Conditions", "tap United States");
+            session.Type("tap MANAGE AN EXISTING ZENVARIA DEVICE", "tap Terms and Conditions", "tap United States");
             Assert.Matches("WebView: " + backend.Url + "/pages/terms.us", session.Screen());
-            Type(session, "back", "tap Privacy Policy", "tap Canada");
+            session.Type("back", "tap Privacy Policy", "tap Canada");
             Assert.Matches("WebView: " + backend.Url + "/pages/privacy.ca", session.Screen());
         }
 
@@ -90,26 +81,27 @@ namespace QuanoBex.Tests
             using var _ = backend;
             ToServiceAddress(session);
             Assert.Equal("== ServiceAddress ==", session.Page());
-            Type(session, "type ZenvariaTextEntryAddress1 12 main st", "type ZenvariaTextEntryPostalCode 94583", "wait 0.5");
+            Assert.Equal("9255550199", ContainerLocator.Current.Resolve<IAppModel>().ActivationInfo.Customer.PhoneNumber);
+            session.Type("type ZenvariaTextEntryAddress1 12 main st", "type ZenvariaTextEntryPostalCode 94583", "wait 0.5");
             Assert.Contains("<ZenvariaTextEntryCity: San Ramon>", session.Screen());
-            Type(session, "tap NEXT", "wait 0.5", "tap detaildisclosure");
+            session.Type("tap NEXT", "wait 0.5", "tap detaildisclosure");
             Assert.Equal("== ZenvariaPhoneNumberInfoPopup (popup) ==", session.Page());
-            Type(session, "tap OK", "type AreaCodeEntry 925", "tap San Ramon", "tap NEXT", "wait 0.5", "tap 925-555-0102", "tap CONFIRM NUMBER", "wait 1");
+            session.Type("tap OK", "type AreaCodeEntry 925", "tap San Ramon", "tap NEXT", "wait 0.5", "tap 925-555-0102", "tap CONFIRM NUMBER", "wait 1");
             Assert.Equal("== PremierTrialDisclaimer ==", session.Page());  // CA
             lock (backend.State)
             {
                 Assert.True(backend.State.Seed.Devices.Single(d => d.Code == "4F21A07").Activated);
                 Assert.Equal("secret-9", backend.State.AccountByPhone("9255550102").Password);
             }
-            Type(session, "tap NEXT", "wait 1");
+            session.Type("tap NEXT", "wait 1");
             Assert.Equal("== CreditCardInfo ==", session.Page());
             var vault = session.Screen().Split('\n').Single(l => l.StartsWith("WebView: ")).Substring(9);
             session.Input("wait 1");
             Assert.Equal("== CreditCardInfo ==", session.Page());  // unpaid: the page reports nothing
             backend.State.CardBillingPaid = true;
-            Type(session, "link " + vault, "wait 1");  // the page once more, now paid
+            session.Type("link " + vault, "wait 1");  // the page once more, now paid
             Assert.Equal("== ChooseProductFeatures ==", session.Page());
-            Type(session, "tap Telo & 4G Adapter", "tap START ACTIVATION", "wait 0.5");
+            session.Type("tap Telo & 4G Adapter", "tap START ACTIVATION", "wait 0.5");
             Assert.Equal("== TeloConnectionType ==", session.Page());
             Assert.Contains(ProductFeaturesEnum.GtcLteAdapter, ContainerLocator.Current.Resolve<IAppModel>().ActivationInfo.ProductFeatures);
         }
@@ -119,17 +111,18 @@ namespace QuanoBex.Tests
         {
             using var session = HostTest.StartWithBackend(out var backend);
             using var _ = backend;
-            Type(session, "tap ACTIVATE A NEW ZENVARIA DEVICE", "tap Start activation >>", "tap I HAVE THIS", "tap I AM NEAR TELO",
+            session.Type("tap ACTIVATE A NEW ZENVARIA DEVICE", "tap Start activation >>", "tap I HAVE THIS", "tap I AM NEAR TELO",
                 "tap QR CODE NOT WORKING?", "type ZenvariaTextEntryActivationCode ZZZZZZZ", "tap NEXT", "wait 1");
             Assert.Contains("isn't a valid device ID", session.Screen());
-            Type(session, "tap OK", "type ZenvariaTextEntryActivationCode 4F21A07", "tap NEXT", "wait 1",
+            session.Type("tap OK", "type ZenvariaTextEntryActivationCode 4F21A07", "tap NEXT", "wait 1",
                 "tap " + Agree, "tap " + Aware, "tap I AGREE TO THE TERMS AND CONDITIONS", "type ZenvariaTextEntryFirstName Ana", "type ZenvariaTextEntryEmail ana@");
             Assert.Contains("[NEXT] (disabled)", session.Screen());  // missing last name, bad e-mail
-            Type(session, "type ZenvariaTextEntryLastName Lopez", "type ZenvariaTextEntryEmail ana@example.com", "type ZenvariaTextEntryContactPhoneNumber 9255550199",
-                "tap NEXT", "type ShowHidePasswordEntryPwd secret-9", "type ShowHidePasswordEntryConfirmPwd secret-8");
+            session.Type("type ZenvariaTextEntryLastName " + new string('x', 33), "type ZenvariaTextEntryEmail ana@example.com", "type ZenvariaTextEntryContactPhoneNumber 9255550199");
+            Assert.Contains("[NEXT] (disabled)", session.Screen());  // a last name over 32 characters
+            session.Type("type ZenvariaTextEntryLastName Lopez", "tap NEXT", "type ShowHidePasswordEntryPwd secret-9", "type ShowHidePasswordEntryConfirmPwd secret-8");
             Assert.Contains("Passwords need to match", session.Screen());
             Assert.Contains("[NEXT] (disabled)", session.Screen());
-            Type(session, "type ShowHidePasswordEntryConfirmPwd secret-9", "tap NEXT", "type ZenvariaTextEntryAddress1 12 main st",
+            session.Type("type ShowHidePasswordEntryConfirmPwd secret-9", "tap NEXT", "type ZenvariaTextEntryAddress1 12 main st",
                 "type ZenvariaTextEntryPostalCode 94583", "wait 0.5", "tap NEXT", "wait 0.5", "type AreaCodeEntry 000", "wait 0.5");
             Assert.Contains("An Error Occurred", session.Screen());
         }
@@ -140,24 +133,24 @@ namespace QuanoBex.Tests
             using var _ = backend;
             ToServiceAddress(session);
             // An address the backend cannot verify asks once; a correctable one is corrected, sent again and verified.
-            Type(session, "type ZenvariaTextEntryAddress1 12 main st", "type ZenvariaTextEntryPostalCode 12345", "type ZenvariaTextEntryCity Nowhere",
+            session.Type("type ZenvariaTextEntryAddress1 12 main st", "type ZenvariaTextEntryPostalCode 12345", "type ZenvariaTextEntryCity Nowhere",
                 "tap California", "tap NEXT", "wait 0.5");
             Assert.Contains("!! Possibly Invalid Address", session.Screen());
-            Type(session, "tap Review", "type ZenvariaTextEntryPostalCode 94583", "wait 0.5", "tap NEXT", "wait 0.5");
+            session.Type("tap Review", "type ZenvariaTextEntryPostalCode 94583", "wait 0.5", "tap NEXT", "wait 0.5");
             Assert.Equal("== ChooseZenvariaPhoneNumber ==", session.Page());
             var address = ContainerLocator.Current.Resolve<IAppModel>().ActivationInfo.Address;
             Assert.Equal(("12 Main St", "San Ramon", "5000"), (address.StreetAddress, address.City, address.Zip4));
 
             // A revoked token answers 401: the app fetches a new one and asks again.
             lock (backend.State) backend.State.Sessions.Clear();
-            Type(session, "type AreaCodeEntry 925", "wait 0.5");
+            session.Type("type AreaCodeEntry 925", "wait 0.5");
             Assert.Contains("  - San Ramon", session.Screen());
             lock (backend.State) Assert.Single(backend.State.Sessions);
 
             // A number someone else reserved meanwhile is refused with the backend's message.
-            Type(session, "tap San Ramon", "tap NEXT", "wait 0.5");
+            session.Type("tap San Ramon", "tap NEXT", "wait 0.5");
             lock (backend.State) backend.State.Reserve("9255550102", "another-purchaser");
-            Type(session, "tap 925-555-0102", "tap CONFIRM NUMBER", "wait 1");
+            session.Type("tap 925-555-0102", "tap CONFIRM NUMBER", "wait 1");
             Assert.Contains("!! Number Reservation Issue The number 9255550102 is no longer available.", session.Screen());
             Assert.Equal("== ChooseZenvariaPhoneNumberConfirmation ==", session.Page());
         }

@@ -29,7 +29,7 @@ namespace QuanoBex.Tests
             (device.ApScanTime, device.JoinTime) = (TimeSpan.FromSeconds(0.5), TimeSpan.FromSeconds(0.5));
             device.SavedSsids.Clear();
             _session = HostTest.StartWithBackend(out _backend);
-            _session.StepTimeout = TimeSpan.FromSeconds(2);  // the app's own polls keep a step busy: Until waits instead
+            _session.StepTimeout = TimeSpan.FromSeconds(2);  // the app's own polls keep a step busy: WaitFor waits instead
         }
 
         public void Dispose()
@@ -39,28 +39,18 @@ namespace QuanoBex.Tests
             _backend.Dispose();
         }
 
-        void Type(params string[] lines) { foreach (var l in lines) _session.Input(l); }
-
-        /// <summary>Waits (typed `wait`) until the screen shows the text.</summary>
-        void Until(string text, int seconds = 15)
-        {
-            for (var end = DateTime.UtcNow.AddSeconds(seconds); !_session.Screen().Contains(text) && DateTime.UtcNow < end;)
-                _session.Input("wait 0.5");
-            Assert.Contains(text, _session.Screen());
-        }
-
         /// <summary>Logs in, taps CONFIGURE TELO AIR 2, grants location and Bluetooth, and names the base by its QR code.</summary>
         void ToTeloStatus()
         {
-            Type("tap MANAGE AN EXISTING ZENVARIA DEVICE", "type ZenvariaTextEntryPhoneNumber 9255550100", "type ShowHidePasswordEntryPwd quano-pass-1",
-                "tap LOG IN", "wait 1", "tap NOT NOW", "back", "tap CONFIGURE TELO AIR 2");
+            _session.LogIn();
+            _session.Type("tap NOT NOW", "back", "tap CONFIGURE TELO AIR 2");
             Assert.Contains("!! QuanoBex app needs Location permissions", _session.Screen());
-            Type("tap Ok", "tap Allow", "tap CONFIGURE TELO AIR 2", "tap YES, GRANT ACCESS TO BLUETOOTH");
+            _session.Type("tap Ok", "tap Allow", "tap CONFIGURE TELO AIR 2", "tap YES, GRANT ACCESS TO BLUETOOTH");
             Assert.Contains("BLUETOOTH_SCAN, android.permission.BLUETOOTH_CONNECT? [Allow]", _session.Screen());
-            Type("tap Allow");
-            Until("== ChooseTeloType ==");  // the app knows no base for this login yet
-            Type("tap I HAVE THIS", "tap I AM NEAR TELO", "scan 39E3882");
-            Until("Zenvaria Phone Service\nLive");
+            _session.Type("tap Allow");
+            _session.WaitFor("== ChooseTeloType ==");  // the app knows no base for this login yet
+            _session.Type("tap I HAVE THIS", "tap I AM NEAR TELO", "scan 39E3882");
+            _session.WaitFor("Zenvaria Phone Service\nLive");
         }
 
         /// <summary>The state an activation leaves (a Telo Air 2 with its code), shown on TeloConnectionType.</summary>
@@ -68,7 +58,7 @@ namespace QuanoBex.Tests
         {
             ContainerLocator.Current.Resolve<IAppModel>().ActivationInfo.AddFeature(ProductFeaturesEnum.TeloAir2).DeviceCode = "39E3882";
             AndroidHostBridge.MainThread.Post(() => ContainerLocator.Current.Resolve<INavigationService>().NavigateAsync("/NavigationPage/TeloConnectionType"));
-            Type("wait 0.5");
+            _session.Type("wait 0.5");
             Assert.Equal("== TeloConnectionType ==", _session.Page());
         }
 
@@ -78,24 +68,24 @@ namespace QuanoBex.Tests
             SimulatedBle.Device.ServiceType = "wifi";
             SimulatedBle.Device.SavedSsids.Add("Strong and Secure");
             ToTeloStatus();
-            Until("== TeloStatus ==\nTelo Status\nEthernet\nDisconnected\nWi-Fi\nConnected\nStrong and Secure\nZenvaria Phone Service\nLive\nBluetooth\nConnected");
+            _session.WaitFor("== TeloStatus ==\nTelo Status\nEthernet\nDisconnected\nWi-Fi\nConnected\nStrong and Secure\nZenvaria Phone Service\nLive\nBluetooth\nConnected");
         }
 
         [Fact]
         public void ChangeWifiFailsWithAWrongPasswordSkipsItForOpenNetworksAndJoinsWithTheRightOne()
         {
             ToTeloStatus();
-            Type("tap CHANGE WIFI NETWORK");
-            Until("- Weakling");
-            Type("tap Strong and Secure", "tap NEXT", "type ShowHidePasswordEntryWiFiPwd wrong", "tap JOIN");
-            Until("== ConnectingToTeloWifiFailed ==");
-            Type("tap TRY AGAIN", "tap middle and open", "tap NEXT");
+            _session.Type("tap CHANGE WIFI NETWORK");
+            _session.WaitFor("- Weakling");
+            _session.Type("tap Strong and Secure", "tap NEXT", "type ShowHidePasswordEntryWiFiPwd wrong", "tap JOIN");
+            _session.WaitFor("== ConnectingToTeloWifiFailed ==");
+            _session.Type("tap TRY AGAIN", "tap middle and open", "tap NEXT");
             Assert.StartsWith("== ChooseWifiFromTelo", _session.Page());  // no password page
             Assert.Contains("!! Connecting your Telo to your Wi-Fi network [Cancel]", _session.Screen());
-            Type("tap Cancel");
-            Until("== ConnectingToTeloWifiFailed ==");
-            Type("tap TRY AGAIN", "tap Strong and Secure", "tap NEXT", "type ShowHidePasswordEntryWiFiPwd secure-one", "tap JOIN");
-            Until("== WaitWhileConfiguringTelo ==");
+            _session.Type("tap Cancel");
+            _session.WaitFor("== ConnectingToTeloWifiFailed ==");
+            _session.Type("tap TRY AGAIN", "tap Strong and Secure", "tap NEXT", "type ShowHidePasswordEntryWiFiPwd secure-one", "tap JOIN");
+            _session.WaitFor("== WaitWhileConfiguringTelo ==");
             Assert.Equal(("wifi", "Strong and Secure"), (SimulatedBle.Device.ServiceType, SimulatedBle.Device.SavedSsids[0]));
         }
 
@@ -103,17 +93,17 @@ namespace QuanoBex.Tests
         public void SetUpDuringActivationGoesToWifiOrWiredSetUp()
         {
             ToTeloConnectionType();
-            Type("tap USE WIFI NETWORK", "tap Ok", "tap Allow", "tap USE WIFI NETWORK");
+            _session.Type("tap USE WIFI NETWORK", "tap Ok", "tap Allow", "tap USE WIFI NETWORK");
             Assert.Equal("== PermissionForBluetooth ==", _session.Page());
-            Type("tap YES, GRANT ACCESS TO BLUETOOTH", "tap Allow");
-            Until("== ConnectToTeloWifi ==");
-            Type("tap CONNECT TO TELO");
-            Until("- Weakling");
-            Type("tap Strong and Secure 2", "tap NEXT", "type ShowHidePasswordEntryWiFiPwd secure-two", "tap JOIN");
-            Until("== ConfiguringTelo ==");
+            _session.Type("tap YES, GRANT ACCESS TO BLUETOOTH", "tap Allow");
+            _session.WaitFor("== ConnectToTeloWifi ==");
+            _session.Type("tap CONNECT TO TELO");
+            _session.WaitFor("- Weakling");
+            _session.Type("tap Strong and Secure 2", "tap NEXT", "type ShowHidePasswordEntryWiFiPwd secure-two", "tap JOIN");
+            _session.WaitFor("== ConfiguringTelo ==");
 
             ToTeloConnectionType();
-            Type("tap USE ETHERNET CONNECTION");
+            _session.Type("tap USE ETHERNET CONNECTION");
             Assert.Equal("== ConnectToTeloWired ==", _session.Page());
         }
 
@@ -122,18 +112,18 @@ namespace QuanoBex.Tests
         public void BluetoothOffAsksToTurnItOnAndABaseOutOfRangeIsNotFound()
         {
             ToTeloConnectionType();
-            Type("tap USE WIFI NETWORK", "tap Ok", "tap Allow", "tap USE WIFI NETWORK", "ble off", "tap YES, GRANT ACCESS TO BLUETOOTH", "tap Allow");
-            Until("== ConnectToTeloWifi ==");
-            Type("tap CONNECT TO TELO");
+            _session.Type("tap USE WIFI NETWORK", "tap Ok", "tap Allow", "tap USE WIFI NETWORK", "ble off", "tap YES, GRANT ACCESS TO BLUETOOTH", "tap Allow");
+            _session.WaitFor("== ConnectToTeloWifi ==");
+            _session.Type("tap CONNECT TO TELO");
             Assert.Contains("!! Turn On Bluetooth to Allow \"Zenvaria Setup\" to Connect to Accessories [OK] [Settings]", _session.Screen());
-            Type("tap Settings");
+            _session.Type("tap Settings");
             Assert.Contains(">> Opened: android.settings.BLUETOOTH_SETTINGS", _session.Screen());
 
-            Type("ble on", "ble away", "tap CONNECT TO TELO");
+            _session.Type("ble on", "ble away", "tap CONNECT TO TELO");
             Assert.Contains("!! Connecting to Telo Air 2 [Cancel]", _session.Screen());
-            Until("We couldn't find your Telo.", 35);
-            Type("ble near", "tap CONNECT TO TELO");
-            Until("- Weakling");
+            _session.WaitFor("We couldn't find your Telo.", 35);
+            _session.Type("ble near", "tap CONNECT TO TELO");
+            _session.WaitFor("- Weakling");
         }
     }
 }

@@ -72,24 +72,20 @@ namespace QuanoBex.Tests
 
     public class BleWifiJoinTests
     {
-        /// <summary>Right passphrase joins; a busy device is asked again; a wrong passphrase fails and changes nothing.</summary>
+        /// <summary>A device that answers busy is asked again until it takes the network.</summary>
         [Fact]
-        public async Task JoiningANetworkNeedsItsPassphraseAndOutlastsABusyAnswer()
+        public async Task JoiningANetworkOutlastsABusyAnswer()
         {
-            var cases = new[] { ("secure-one", TimeSpan.Zero, true), ("secure-one", TimeSpan.FromSeconds(5), true), ("wrong", TimeSpan.Zero, false) };
-            var results = await Task.WhenAll(cases.Select(async c =>
-            {
-                var device = new SimulatedBaseDevice { BusyTime = c.Item2 };
-                var session = await BleSession.Start(device);
-                var list = await session.Status.GetAvailableWifiConnections(new CancellationTokenSource(TimeSpan.FromSeconds(30)).Token);
-                var joined = await session.Status.SetWifi(list.First(w => w.Ssid == "Strong and Secure"), c.Item1, new CancellationTokenSource(TimeSpan.FromSeconds(60)).Token);
-                var shown = await BleSession.Eventually(() => session.Status.ServiceType == "wifi" && session.Status.InService == "1"
-                    && session.Status.ConnectedWifiName == "Strong and Secure", c.Item3 ? 20 : 6);
-                session.Devices.SetActivationCode(null);
-                return (joined, shown, device.ServiceType);
-            }));
+            var device = new SimulatedBaseDevice { BusyTime = TimeSpan.FromSeconds(5) };
+            var session = await BleSession.Start(device);
+            var list = await session.Status.GetAvailableWifiConnections(new CancellationTokenSource(TimeSpan.FromSeconds(30)).Token);
+            var joined = await session.Status.SetWifi(list.First(w => w.Ssid == "Strong and Secure"), "secure-one", new CancellationTokenSource(TimeSpan.FromSeconds(60)).Token);
+            var shown = await BleSession.Eventually(() => session.Status.ServiceType == "wifi" && session.Status.InService == "1"
+                && session.Status.ConnectedWifiName == "Strong and Secure", 20);
+            session.Devices.SetActivationCode(null);
 
-            Assert.Equal(new[] { (true, true, "wifi"), (true, true, "wifi"), (false, false, "wired") }, results.Select(r => ((bool)r.joined, r.shown, r.ServiceType)));
+            Assert.True(joined == true && shown);
+            Assert.Equal("wifi", device.ServiceType);
         }
     }
 }

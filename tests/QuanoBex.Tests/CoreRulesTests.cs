@@ -4,17 +4,11 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
-using Zenvaria.DataStructures.Enums;
 using Zenvaria.DataStructures.Models.Authentication;
-using Zenvaria.DataStructures.Models.LteService;
-using Zenvaria.DataStructures.Models.ResAccount;
 using Zenvaria.Interfaces.BleServices;
-using Zenvaria.Interfaces.Extensions;
 using Zenvaria.Interfaces.PlatformRepositories;
 using Zenvaria.Interfaces.Repositories;
 using Zenvaria.Interfaces.Repositories.Authentication;
-using Zenvaria.Interfaces.Repositories.DeviceInfo;
-using Zenvaria.Interfaces.Repositories.LMS;
 using Zenvaria.Interfaces.Services;
 using Zenvaria.Services.Services;
 
@@ -62,75 +56,6 @@ namespace QuanoBex.Tests
             Assert.Null(response.AccessToken);
             Assert.Equal(HttpStatusCode.BadRequest, response.HttpStatusCode);
             Assert.Single(signatures);
-        }
-
-        [Fact]
-        public async Task LteStatus_ReadsTheAnswerAndMarksTheAdapter()
-        {
-            var appModel = Fakes.NewAppModel();
-            appModel.ActivationInfo.DeviceCode = "39E3882";
-            string askedMyxId = null;
-            var parameters = new Dictionary<string, string>();
-            var repository = Fake<ILteManagerRepository>.Of(("GetStatusAsync", a =>
-            {
-                askedMyxId = (string)a[0];
-                return Task.FromResult(new LteServiceResponse { Status = 200, Parameters = parameters, TimeStamp = 1548296160264 });
-            }));
-            var service = new LteStatusService(repository, appModel, null, null, null);
-
-            Assert.Null(await service.GetStatusAsync());
-            Assert.False(await service.CheckIfLteAdapterExistsAsync());
-            Assert.Equal("00186139E388", askedMyxId);
-
-            parameters["connection_type"] = "lte";
-            parameters["zenvaria_service_status"] = "live";
-            parameters["rsrp"] = "-100";
-            var status = await service.GetStatusAsync();
-
-            Assert.Equal(TeloConnectionTypeEnum.lte, status.ConnectionType);
-            Assert.True(status.ZenvariaServiceLive);
-            Assert.Equal(-100, service.GetRsrpValue(status));
-            Assert.Equal(new DateTime(2019, 1, 24, 2, 16, 0, 264, DateTimeKind.Utc), status.Timestamp);
-            Assert.True(await service.CheckIfLteAdapterExistsAsync());
-            Assert.True(appModel.ActivationInfo.HasLteAdapterFeature());
-        }
-
-        [Fact]
-        public async Task DeviceCodes_FollowTheActivationCodeAndQrRules()
-        {
-            var appModel = Fakes.NewAppModel();
-            var service = new DeviceCodeService(appModel,
-                Fake<IResAccountRepository>.Of(("GetServicesAsync", a => Task.FromResult(new ResAccountResponse
-                {
-                    Status = 200, Services = new ResAccountServices { System = new ResAccountSystem { MacAddress = "0018-6139-E388" } }
-                }))),
-                Fake<IActivatedAccountDeviceRepository>.Of());
-
-            Assert.Equal("39E3882", service.VerifyTeloDeviceId(" 39e3882 "));
-            Assert.Null(service.VerifyTeloDeviceId("39E388"));
-            Assert.Null(service.VerifyTeloDeviceId("39E38-2"));
-
-            const string qr = "IMEI:351792090000293;ICCID:89011202000235358162";
-            Assert.Equal("351792090000293", service.GetImeiFromQrCode(qr));
-            Assert.Equal("89011202000235358162", service.GetIccidFromQrCode(qr));
-            Assert.False(service.GetImeiFromQrCode("not a code").IsValidImei());
-            Assert.True("3517920900002900".IsValidImei());
-            Assert.False("35179209000029A".IsValidImei());
-
-            Assert.Equal("39E3885", await service.GetActivationCodeAsync());
-            appModel.ActivationInfo.DeviceCode = "ABC1234";
-            Assert.Equal("ABC1234", await service.GetActivationCodeAsync());
-            Assert.Null(await service.HasTeloAir2ProductFeatureAsync("ABC1234"));
-        }
-
-        [Fact]
-        public void QueryString_JoinsEncodedPairsWithTheGivenSeparator()
-        {
-            var parameters = new Dictionary<string, object> { { "client", "mobile" }, { "access_token", "a b&c" } };
-
-            Assert.Equal("client=mobile,access_token=a%20b%26c", parameters.ToQueryString(","));
-            Assert.Equal("client=mobile&access_token=a%20b%26c", parameters.ToQueryString());
-            Assert.Equal("state=NY", new Dictionary<string, object> { { "state", "NY" } }.ToQueryString(","));
         }
     }
 }

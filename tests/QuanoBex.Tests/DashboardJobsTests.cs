@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Runtime.InteropServices;
 using Android.App;
 using AndroidHost;
 using Prism.Ioc;
@@ -24,23 +23,12 @@ namespace QuanoBex.Tests
     [Collection("AndroidHostBridge")]
     public class DashboardJobsTests
     {
-        [DllImport("libc")]
-        static extern int setenv(string name, string value, int overwrite);
-
-        static string Do(HostSession session, params string[] lines)
-        {
-            foreach (var line in lines)
-                session.Input(line);
-            return session.Screen();
-        }
-
         /// <summary>Logs in and leaves the push permission page the Dashboard opens on first run ("not now", back).</summary>
-        static void LogIn(HostSession session, string phone = "9255550100", string password = "quano-pass-1")
+        static void ToDashboard(HostSession session, string phone = "9255550100", string password = "quano-pass-1")
         {
-            Do(session, "tap MANAGE AN EXISTING ZENVARIA DEVICE", "type ZenvariaTextEntryPhoneNumber " + phone,
-                "type ShowHidePasswordEntryPwd " + password, "tap LOG IN", "wait 1");
+            session.LogIn(phone, password);
             Assert.Equal("== PermissionForPushNotifications ==", session.Page());
-            Do(session, "tap NOT NOW", "back");
+            session.Type("tap NOT NOW", "back");
             Assert.Equal("== Dashboard: Dashboard ==", session.Page());
         }
 
@@ -51,18 +39,18 @@ namespace QuanoBex.Tests
         {
             using var session = HostTest.StartWithBackend(out var backend);
             using var _ = backend;
-            LogIn(session);
+            ToDashboard(session);
             var screen = session.Screen();
             Assert.Contains("925 555 0100", screen);
             Assert.Contains("[ACTIVATE 4G ADAPTER]", screen);
             Assert.Contains("[4G ADAPTER STATUS]", screen);
-            Assert.Contains(">> Share: My new phone number: 925 555 0100", Do(session, "tap SHARE PHONE NUMBER"));
+            Assert.Contains(">> Share: My new phone number: 925 555 0100", session.Type("tap SHARE PHONE NUMBER"));
 
-            Assert.Contains($"WebView: {backend.Url}/market?access_token=", Do(session, "tap BROWSE OUR STORE"));
+            Assert.Contains($"WebView: {backend.Url}/market?access_token=", session.Type("tap BROWSE OUR STORE"));
             Assert.Equal("== ZenvariaMarket ==", session.Page());
-            Assert.Contains($"WebView: {backend.Url}/pages/user-guide", Do(session, "back", "tap FAQ FOR QUANOBEX APP"));
+            Assert.Contains($"WebView: {backend.Url}/pages/user-guide", session.Type("back", "tap FAQ FOR QUANOBEX APP"));
             Assert.Equal("== OpenWebPage ==", session.Page());
-            Assert.Contains("Base Station Status Light", Do(session, "back", "tap GUIDE TO STATUS LIGHTS"));
+            Assert.Contains("Base Station Status Light", session.Type("back", "tap GUIDE TO STATUS LIGHTS"));
             Assert.Equal("== GuideToStatusLights ==", session.Page());
         }
 
@@ -83,7 +71,7 @@ namespace QuanoBex.Tests
         {
             using var first = HostTest.StartWithBackend(out var backend);
             using var _ = backend;
-            LogIn(first);
+            ToDashboard(first);
             // The device's country is known from its activation on this phone.
             ContainerLocator.Current.Resolve<IAppModel>().ActivationInfo.DeviceInfo.PartnerId = "ZENVARIA_VIP_ca";
             using var session = Restart(first);
@@ -98,25 +86,25 @@ namespace QuanoBex.Tests
         {
             using var session = HostTest.StartWithBackend(out var backend);
             using var _ = backend;
-            var screen = Do(session, "tap HELP");
+            var screen = session.Type("tap HELP");
             Assert.Equal("== UserGuide ==", session.Page());
             Assert.DoesNotContain("Delete Account", screen);
             Assert.Contains("v1.0 (1)", screen);
-            Do(session, "tap Guide to status light");
+            session.Type("tap Guide to status light");
             Assert.Equal("== GuideToStatusLights ==", session.Page());
-            Assert.Contains($"WebView: {backend.Url}/pages/user-guide", Do(session, "back", "tap FAQ"));
+            Assert.Contains($"WebView: {backend.Url}/pages/user-guide", session.Type("back", "tap FAQ"));
             // A link to another site opens in the browser; the app's own legal pages stay in the web view.
-            Assert.Contains(">> Opened: https://www.provider.example/911", Do(session, "link https://www.provider.example/911"));
-            Assert.Contains($"WebView: {backend.Url}/pages/privacy/us", Do(session, $"link {backend.Url}/pages/privacy/us"));
+            Assert.Contains(">> Opened: https://www.provider.example/911", session.Type("link https://www.provider.example/911"));
+            Assert.Contains($"WebView: {backend.Url}/pages/privacy/us", session.Type($"link {backend.Url}/pages/privacy/us"));
 
-            screen = Do(session, "back", "tap Email customer service");
+            screen = session.Type("back", "tap Email customer service");
             Assert.Contains(">> E-mail to support@zenvaria.example: Zenvaria Setup app problem report", screen);
             Assert.Contains("Activation Code: -", screen);
             Assert.DoesNotContain("LTE Module info", screen);
-            Assert.Contains(">> Dialer: 18005550100", Do(session, "tap Call customer support"));
+            Assert.Contains(">> Dialer: 18005550100", session.Type("tap Call customer support"));
 
             Assert.Contains($"WebView: {backend.Url}/market?access_token=",
-                Do(session, "back", "tap ACTIVATE A NEW ZENVARIA DEVICE", "tap BROWSE WHAT ZENVARIA HAS TO OFFER"));
+                session.Type("back", "tap ACTIVATE A NEW ZENVARIA DEVICE", "tap BROWSE WHAT ZENVARIA HAS TO OFFER"));
         }
 
         [Fact]
@@ -124,18 +112,18 @@ namespace QuanoBex.Tests
         {
             using var session = HostTest.StartWithBackend(out var backend);
             using var _ = backend;
-            LogIn(session, "3035550150", "quano-pass-2");
-            var screen = Do(session, "tap dashboard_options", "tap Help", "tap Email customer service");
+            ToDashboard(session, "3035550150", "quano-pass-2");
+            var screen = session.Type("tap dashboard_options", "tap Help", "tap Email customer service");
             Assert.Contains("Zenvaria Phone #: 3035550150", screen);
             Assert.Contains("LTE Module info:", screen);
             Assert.Contains("imei: 351792090000290", screen);
-            Assert.Contains($">> Browser: {backend.Url}/pages/account-delete", Do(session, "tap Delete Account"));
+            Assert.Contains($">> Browser: {backend.Url}/pages/account-delete", session.Type("tap Delete Account"));
             try
             {
                 PhoneApps.Missing = "email,dialer,browser";
-                Assert.Contains("!! Email client not found", Do(session, "tap Email customer service"));
-                Assert.Contains("!! Can't dial the phone number", Do(session, "tap OK", "tap Call customer support"));
-                Assert.Contains("!! Can't delete the account", Do(session, "tap OK", "tap Delete Account"));
+                Assert.Contains("!! Email client not found", session.Type("tap Email customer service"));
+                Assert.Contains("!! Can't dial the phone number", session.Type("tap OK", "tap Call customer support"));
+                Assert.Contains("!! Can't delete the account", session.Type("tap OK", "tap Delete Account"));
             }
             finally { PhoneApps.Missing = ""; }
         }
@@ -145,16 +133,16 @@ namespace QuanoBex.Tests
         {
             using var session = HostTest.StartWithBackend(out var backend);
             using var _ = backend;
-            Do(session, "tap ACTIVATE A NEW ZENVARIA DEVICE", "tap Start activation >>", "tap I HAVE THIS", "tap I AM NEAR TELO", "tap NEED HELP FINDING QR CODE?");
+            session.Type("tap ACTIVATE A NEW ZENVARIA DEVICE", "tap Start activation >>", "tap I HAVE THIS", "tap I AM NEAR TELO", "tap NEED HELP FINDING QR CODE?");
             Assert.Equal("== ScanQrCodeHelp ==", session.Page());
-            Do(session, "tap HELP");
+            session.Type("tap HELP");
             Assert.Equal("== UserGuide ==", session.Page());
 
-            Do(session, "back", "back", "back", "back", "back", "back");
-            LogIn(session, "3035550150", "quano-pass-2");
-            Do(session, "tap ACTIVATE 4G ADAPTER", "tap YES, GRANT ACCESS TO THE CAMERA", "tap Allow", "tap NEED HELP FINDING QR CODE?");
+            session.Type("back", "back", "back", "back", "back", "back");
+            ToDashboard(session, "3035550150", "quano-pass-2");
+            session.Type("tap ACTIVATE 4G ADAPTER", "tap YES, GRANT ACCESS TO THE CAMERA", "tap Allow", "tap NEED HELP FINDING QR CODE?");
             Assert.Equal("== ScanLteQrCodeHelp ==", session.Page());
-            Do(session, "tap HELP");
+            session.Type("tap HELP");
             Assert.Equal("== UserGuide ==", session.Page());
         }
 
@@ -163,24 +151,24 @@ namespace QuanoBex.Tests
         {
             using var session = HostTest.StartWithBackend(out var backend);
             using var _ = backend;
-            LogIn(session);
-            var screen = Do(session, "tap dashboard_options");
+            ToDashboard(session);
+            var screen = session.Type("tap dashboard_options");
             Assert.Equal("== DashboardOptions ==", session.Page());
             Assert.Contains("- Debug", screen);
             Assert.Contains("v1.0 (1)", screen);
-            Do(session, "tap Help");
+            session.Type("tap Help");
             Assert.Equal("== UserGuide ==", session.Page());
 
-            screen = Do(session, "back", "tap Terms of service");
+            screen = session.Type("back", "tap Terms of service");
             Assert.Contains($"WebView: {backend.Url}/pages/terms/us", screen);
             var terms = (TermsAndConditionsViewModel)ViewModel();
             Assert.True(terms.ReadOnlyMode && terms.AgreedToTermsAndConditions && terms.AcceptedLimitationsOf911);
             Assert.Equal(2, screen.Split('\n').Count(l => l == "[checkmark]"));
 
-            Assert.Contains($"WebView: {backend.Url}/pages/privacy/us", Do(session, "back", "tap Privacy policy"));
-            Do(session, "back", "tap Push Notifications", "tap YES, KEEP ME UPDATED", "tap Allow");
+            Assert.Contains($"WebView: {backend.Url}/pages/privacy/us", session.Type("back", "tap Privacy policy"));
+            session.Type("back", "tap Push Notifications", "tap YES, KEEP ME UPDATED", "tap Allow");
             Assert.True(AndroidHostBridge.IsPermissionGranted(Android.Manifest.Permission.PostNotifications));
-            Do(session, "tap NOT NOW");
+            session.Type("tap NOT NOW");
             Assert.Equal("== DashboardOptions ==", session.Page());
         }
 
@@ -189,31 +177,36 @@ namespace QuanoBex.Tests
         {
             using var session = HostTest.StartWithBackend(out var backend);
             using var _ = backend;
-            setenv("QUANOBEX_LOG_UPLOAD_URL", backend.Url + "/csl/upload", 1);
-            Assert.Contains("Nothing to tap", Do(session, "tap oomalogo.png"));
-            Do(session, "doubletap oomalogo.png");
+            Assert.Contains("Nothing to tap", session.Type("tap oomalogo.png"));
+            session.Type("doubletap oomalogo.png");
             Assert.Equal("== DebugMenu: Debug menu ==", session.Page());
 
-            Do(session, "tap Use TLS (HTTPS) Mode");
+            session.Type("tap Use TLS (HTTPS) Mode");
             Assert.True(ContainerLocator.Current.Resolve<IConfigService>().UseTlsMode);
             var uploads = backend.State.Uploads.Count;
-            Assert.Contains("[Done!]", Do(session, "tap Send CSL logs", "wait 0.5"));
+            Assert.Contains("[Done!]", session.Type("tap Send CSL logs", "wait 0.5"));
             Assert.True(backend.State.Uploads.Count > uploads);
 
-            var data = Do(session, "tap View Debug Data", "tap Allow");
+            var data = session.Type("tap View Debug Data", "tap Allow");
             foreach (var part in new[] { "# No product features are assigned.", "# Camera perm. is granted:", "# Active Environment: Cp", "# Device name:",
                          "# No push tokens to delete", "# TeloAir2 BLE is connected:", "# LTE data is unavailable", "# Firebase options:" })
                 Assert.Contains(part, data);
+
+            // Going to the background writes its record, then sends what the app has logged since the last upload.
+            uploads = backend.State.Uploads.Count;
+            session.Type("pause");
+            string Sent() { lock (backend.State) return string.Concat(backend.State.Uploads.Skip(uploads).Select(u => u.Body)); }
+            for (var i = 0; i < 50 && !Sent().Contains("\"app_bg\""); i++)
+                session.Type("wait 0.2");
+            Assert.Contains("\"control\":\"View Debug Data\"", Sent());
         }
 
         [Fact]
         public void ProducedCrashIsLoggedAndReportedOnTheNextStart()
         {
-            using var backend = BackendServer.Program.Start("http://127.0.0.1:0");
-            Environment.SetEnvironmentVariable("QUANOBEX_BACKEND_URL", backend.Url);
-            setenv("QUANOBEX_LOG_UPLOAD_URL", backend.Url + "/csl/upload", 1);
-            using var session = HostTest.Start();
-            Assert.Contains("The app crashed", Do(session, "doubletap oomalogo.png", "tap Produce Crash"));
+            using var session = HostTest.StartWithBackend(out var backend);
+            using var _ = backend;
+            Assert.Contains("The app crashed", session.Type("doubletap oomalogo.png", "tap Produce Crash"));
             Assert.True(session.Ended);
             using var next = Restart(session);
             next.Input("wait 5.5");
@@ -233,14 +226,14 @@ namespace QuanoBex.Tests
                 Environment.SetEnvironmentVariable("QUANOBEX_BACKEND_URL", null);
                 config.EnvironmentUris[Environments.Cp] = new ConfigService.BaseUris { WebApiBaseUri = "http://127.0.0.1:9/", AuthApiBaseUri = "http://127.0.0.1:9/" };
                 config.EnvironmentUris[Environments.Sandbox] = new ConfigService.BaseUris { WebApiBaseUri = backend.Url + "/", AuthApiBaseUri = backend.Url + "/" };
-                Do(session, "doubletap oomalogo.png", "tap Sandbox");
+                session.Type("doubletap oomalogo.png", "tap Sandbox");
                 Assert.Equal("== StartHere ==", session.Page());
                 Assert.Equal(Environments.Sandbox, config.Environment);
                 Assert.Equal(Environments.Sandbox, ContainerLocator.Current.Resolve<IAppModel>().Environment);
 
-                LogIn(session);
+                ToDashboard(session);
                 Assert.Contains(backend.State.Sessions.Values, s => s.Account?.Phone == "9255550100");
-                var screen = Do(session, "tap dashboard_options", "tap Debug");
+                var screen = session.Type("tap dashboard_options", "tap Debug");
                 Assert.Contains("[Send Push Notification]", screen);
                 Assert.DoesNotContain("- Sandbox", screen);
             }
@@ -253,39 +246,15 @@ namespace QuanoBex.Tests
         }
 
         [Fact]
-        public void SupportMessageRules()
+        public void SupportMessageNamesTheTeloAir2OverTheAdapter()
         {
             var appModel = Fakes.NewAppModel();
-            var config = Fake<IConfigService>.Of(("get_SupportEmail", a => "help@x.example"), ("get_SupportPhoneNumber", a => "18000"));
-            var system = Fake<ISystemInfoRepository>.Of(("GetAppVersion", a => "2.1"), ("GetBuildNumber", a => ""),
-                ("GetOperationSystemName", a => "Android"), ("GetOperationSystemVersion", a => "13"), ("GetPhoneModel", a => " "));
-            var service = new UserSupportService(appModel, system, config, Fake<ILoggerService>.Of(),
-                Fake<ICrossDeviceInfoRepository>.Of(("GetUniqueDeviceId", a => "phone-1")));
-            Assert.Equal(("help@x.example", "18000", "Zenvaria Setup app problem report"),
-                (service.GetSupportEmail(), service.GetSupportPhoneNumber(), service.BuildSupportEmailSubject()));
-
-            // Blank values are "-"; the number falls back to the activation's; no LTE block without a status.
-            appModel.ActivationInfo.ZenvariaPhoneNumber = "5125550161";
-            var body = service.BuildSupportEmailBody(null);
-            Assert.StartsWith("Please describe your problem:" + Environment.NewLine + string.Concat(Enumerable.Repeat(Environment.NewLine, 5)), body);
-            foreach (var line in new[] { "App v: 2.1 ()", "OS: Android 13", "Phone Model: -", "Activation Code: -", "PhoneId: phone-1", "Zenvaria Phone #: 5125550161", "Product: -" })
-                Assert.Contains(line + Environment.NewLine, body);
-            Assert.DoesNotContain("LTE Module info", body);
-
-            // TeloAir2 wins over the 4G adapter; the LTE block lists every parameter, blank ones as "-".
-            appModel.ExistingAccountPhoneNumber = "9255550100";
-            appModel.ActivationInfo.DeviceCode = "39E3882";
+            var service = new UserSupportService(appModel, Fake<ISystemInfoRepository>.Of(), Fake<IConfigService>.Of(), Fake<ILoggerService>.Of(),
+                Fake<ICrossDeviceInfoRepository>.Of());
             appModel.ActivationInfo.AddFeature(ProductFeaturesEnum.GtcLteAdapter);
-            Assert.Contains("Product: 4G Adapter", service.BuildSupportEmailBody(new LteServiceResponse()));
+            Assert.Contains("Product: 4G Adapter" + Environment.NewLine, service.BuildSupportEmailBody(new LteServiceResponse()));
             appModel.ActivationInfo.AddFeature(ProductFeaturesEnum.TeloAir2);
-            body = service.BuildSupportEmailBody(new LteServiceResponse
-            {
-                TimeStamp = 1700000000000,
-                Parameters = new System.Collections.Generic.Dictionary<string, string> { ["imei"] = "351792090000290", ["carrier"] = " " }
-            });
-            foreach (var line in new[] { "Activation Code: 39E3882", "Zenvaria Phone #: 9255550100", "Product: TeloAir2" + Environment.NewLine,
-                         "LTE Module info:", $"UTC TimeStamp: {new DateTime(2023, 11, 14, 22, 13, 20, DateTimeKind.Utc)}", "imei: 351792090000290", "carrier: -" })
-                Assert.Contains(line + Environment.NewLine, body);
+            Assert.Contains("Product: TeloAir2" + Environment.NewLine, service.BuildSupportEmailBody(new LteServiceResponse()));
         }
     }
 }

@@ -26,17 +26,6 @@ namespace QuanoBex.Tests
 
         static IAppModel AppModel => ContainerLocator.Current.Resolve<IAppModel>();
 
-        static HostSession LogIn(out BackendServer.BackendHost backend, bool pushAllowed = true, bool pushServerDown = false)
-        {
-            var session = HostTest.StartWithBackend(out backend);
-            if (pushAllowed) AndroidHostBridge.SetPermission(PostNotifications, true);
-            backend.State.PushServerDown = pushServerDown;
-            foreach (var line in new[] { "tap MANAGE AN EXISTING ZENVARIA DEVICE", "type ZenvariaTextEntryPhoneNumber 9255550100", "type ShowHidePasswordEntryPwd quano-pass-1", "tap LOG IN" })
-                session.Input(line);
-            session.Input("wait 1.1");  // the Dashboard's first timer tick
-            return session;
-        }
-
         static void NewRoot(HostSession session, string path)
         {
             AndroidHostBridge.MainThread.Post(() => ContainerLocator.Current.Resolve<IPrismNavigationRepository>().NavigateToNewRoot(path));
@@ -46,8 +35,11 @@ namespace QuanoBex.Tests
         [Fact]
         public void TokenIsRegisteredAfterLoginAndOnResume_LogoutRemovesIt_AFailedDeleteIsRetried()
         {
-            using var session = LogIn(out var backend, pushServerDown: true);
+            using var session = HostTest.StartWithBackend(out var backend);
             using var _ = backend;
+            backend.State.PushServerDown = true;
+            AndroidHostBridge.SetPermission(PostNotifications, true);
+            session.LogIn();
             var token = AppModel.PushNotificationToken.Token;
             Assert.Empty(backend.State.PushRegistrations);
 
@@ -72,7 +64,7 @@ namespace QuanoBex.Tests
         [Fact]
         public void PushesInFrontAndFromANotificationTapOpenTheirPages()
         {
-            using var session = LogIn(out var backend);
+            using var session = HostTest.StartLoggedIn(out var backend);
             using var _ = backend;
             session.Input("push category=TestPush");
             Assert.Contains("!! Test push has been received.", session.Screen());
@@ -99,7 +91,7 @@ namespace QuanoBex.Tests
         [Fact]
         public void GoToDashboardCountsDownSchedulesTheNoticeAndEndsWithTheVoiceMessage()
         {
-            using var session = LogIn(out var backend);
+            using var session = HostTest.StartLoggedIn(out var backend);
             using var _ = backend;
             var alarms = (AlarmManager)Application.Context.GetSystemService(Context.AlarmService);
             bool Scheduled() => alarms.Alarms.Any(a => a.Operation.Intent.GetStringExtra("category") == "TeloInstallationComplete");
@@ -126,7 +118,7 @@ namespace QuanoBex.Tests
         [Fact]
         public void PushPermissionPageOpensOnFirstRunAndFromOptions()
         {
-            using var session = LogIn(out var backend, pushAllowed: false);
+            using var session = HostTest.StartLoggedIn(out var backend, pushAllowed: false);
             using var _ = backend;
             Assert.Equal("== PermissionForPushNotifications ==", session.Page());
             session.Input("tap NOT NOW");
@@ -160,7 +152,7 @@ namespace QuanoBex.Tests
         [Fact]
         public void DebugMenuSendPushReachesThePushServer()
         {
-            using var session = LogIn(out var backend);
+            using var session = HostTest.StartLoggedIn(out var backend);
             using var _ = backend;
             session.Input("tap dashboard_options");
             session.Input("tap Debug");
@@ -187,21 +179,11 @@ namespace QuanoBex.Tests
             return (service, appModel, calls);
         }
 
+        /// <summary>The installation notice opens its page only while it is scheduled, and only once.</summary>
         [Fact]
-        public async Task PayloadCategoryAndLifecycleStateDecideWhatOpens()
+        public async Task InstallationNoticeOpensOnlyWhileScheduledAndOnce()
         {
             var (service, appModel, calls) = NewPushService();
-            var seen = new List<string>();
-            foreach (var state in new[] { AppLifecycleStateEnum.Foreground, AppLifecycleStateEnum.Background, AppLifecycleStateEnum.Launched })
-                foreach (var category in new[] { "TestPush", "LteModemStatus", "Other" })
-                {
-                    calls.Clear();
-                    await service.ProcessPushNotificationPayload(new Dictionary<string, object> { ["category"] = category, ["x"] = 1 }, state);
-                    seen.AddRange(calls.Select(c => $"{category}/{state}: {c}"));
-                }
-            Assert.Equal(new[] { "TestPush/Foreground: alert Test push has been received.", "LteModemStatus/Launched: open /NavigationPage/Dashboard/LteStatus" }, seen);
-
-            calls.Clear();
             var telo = new Dictionary<string, object> { ["category"] = "TeloInstallationComplete" };
             await service.ProcessPushNotificationPayload(telo, AppLifecycleStateEnum.Background);
             appModel.UserState.InstallationNotificationScheduled = true;

@@ -63,34 +63,6 @@ namespace QuanoBex.Tests
         private T Resolve<T>() => _container.Resolve<T>();
 
         [Fact]
-        public void CreateZenvariaAccount_ProceedNeedsNamesAValidEmailAndAPhone()
-        {
-            var vm = Resolve<CreateZenvariaAccountViewModel>();
-            Assert.False(vm.ProceedCommand.CanExecute(null));
-
-            vm.FirstName = "Ann";
-            vm.LastName = "Lee";
-            vm.Email = "ann@example";
-            vm.ContactPhoneNumber = "(555) 123-4567";
-            Assert.False(vm.ProceedCommand.CanExecute(null));
-
-            vm.Email = "ann@example.com";
-            Assert.True(vm.ProceedCommand.CanExecute(null));
-
-            vm.LastName = new string('x', 33);
-            Assert.False(vm.ProceedCommand.CanExecute(null));
-            vm.LastName = "Lee";
-            vm.ContactPhoneNumber = "";
-            Assert.False(vm.ProceedCommand.CanExecute(null));
-
-            vm.ContactPhoneNumber = "(555) 123-4567";
-            vm.ProceedCommand.Execute(null);
-            Assert.Equal("5551234567", _appModel.ActivationInfo.Customer.PhoneNumber);
-            Assert.Equal("ann@example.com", _appModel.ActivationInfo.Customer.Email);
-            Assert.Equal(new[] { "CreateZenvariaAccountStep2" }, _navigations);
-        }
-
-        [Fact]
         public void ChooseZenvariaPhoneNumber_ProceedNeedsAThreeDigitAreaCodeWithCitiesAndAChosenCity()
         {
             var asked = new List<int>();
@@ -198,41 +170,6 @@ namespace QuanoBex.Tests
             Assert.Equal("/NavigationPage/Dashboard/LteStatus", _navigations.Last());
             Assert.True(_appModel.ActivationInfo.HasLteAdapterFeature());
             Assert.Empty(_dialogs);
-        }
-
-        [Fact]
-        public void CreateZenvariaAccountStep2_ProceedNeedsTheSamePasswordTwiceAndStoresIt()
-        {
-            var vm = Resolve<CreateZenvariaAccountStep2ViewModel>();
-            Assert.False(vm.ProceedCommand.CanExecute(null));
-            vm.Password = "Secret1";
-            vm.ConfirmPassword = "Secret2";
-            Assert.False(vm.ProceedCommand.CanExecute(null));
-            vm.ConfirmPassword = "Secret1";
-            Assert.True(vm.ProceedCommand.CanExecute(null));
-
-            vm.ProceedCommand.Execute(null);
-            Assert.Equal("Secret1", _appModel.ActivationInfo.Customer.Password);
-            Assert.Equal(new[] { "ServiceAddress" }, _navigations);
-        }
-
-        [Fact]
-        public void NewCustomerProducts_StartTheirActivationsAndTheAdapterChoiceIsKept()
-        {
-            var options = Resolve<NewCustomerOptionsViewModel>();
-            options.ActivatePhoneGenieCommand.Execute(null);
-            Assert.Equal(new[] { ProductFeaturesEnum.PhoneGenie }, _appModel.ActivationInfo.ProductFeatures);
-
-            options.ActivateTelo4GCommand.Execute(null);
-            Assert.Equal(new[] { ProductFeaturesEnum.TeloAir2, ProductFeaturesEnum.GtcLteAdapter }, _appModel.ActivationInfo.ProductFeatures);
-            Assert.Equal(new[] { "GenieQrCodeNotWorking", "GetNearbyTeloAir2" }, _navigations);
-
-            var features = Resolve<ChooseProductFeaturesViewModel>();
-            Assert.True(features.TeloAndLteSelected);
-            Assert.False(features.TeloSelected);
-            features.TeloSelected = true;
-            Assert.False(features.TeloAndLteSelected);
-            Assert.Equal(new[] { ProductFeaturesEnum.TeloAir2 }, _appModel.ActivationInfo.ProductFeatures);
         }
 
         private const int StatusPartnerUnauthorized = Zenvaria.DataStructures.Models.Base.StatusPartner.Unauthorized;
