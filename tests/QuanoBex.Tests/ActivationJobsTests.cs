@@ -24,9 +24,9 @@ namespace QuanoBex.Tests
         static void LogIn(HostSession s, string password) => Type(s, "tap MANAGE AN EXISTING ZENVARIA DEVICE",
             "type ZenvariaTextEntryPhoneNumber 9255550100", "type ShowHidePasswordEntryPwd " + password, "tap LOG IN", "wait 1");
 
-        /// <summary>New customer up to the service address page, with device 4F21A07.</summary>
+        /// <summary>New customer up to the service address page, with device 4F21A02.</summary>
         static void ToServiceAddress(HostSession s) => Type(s, "tap ACTIVATE A NEW ZENVARIA DEVICE", "tap Start activation >>", "tap I HAVE THIS",
-            "tap I AM NEAR TELO", "tap QR CODE NOT WORKING?", "type ZenvariaTextEntryActivationCode 4F21A07", "tap NEXT", "wait 1",
+            "tap I AM NEAR TELO", "tap QR CODE NOT WORKING?", "type ZenvariaTextEntryActivationCode 4F21A02", "tap NEXT", "wait 1",
             "tap " + Agree, "tap " + Aware, "tap I AGREE TO THE TERMS AND CONDITIONS",
             "type ZenvariaTextEntryFirstName Ana", "type ZenvariaTextEntryLastName Lopez", "type ZenvariaTextEntryEmail ana@example.com",
             "type ZenvariaTextEntryContactPhoneNumber 9255550199", "tap NEXT",
@@ -98,16 +98,17 @@ namespace QuanoBex.Tests
             Assert.Equal("== PremierTrialDisclaimer ==", session.Page());  // CA
             lock (backend.State)
             {
-                Assert.True(backend.State.Seed.Devices.Single(d => d.Code == "4F21A07").Activated);
+                Assert.True(backend.State.Seed.Devices.Single(d => d.Code == "4F21A02").Activated);
                 Assert.Equal("secret-9", backend.State.AccountByPhone("9255550102").Password);
             }
             Type(session, "tap NEXT", "wait 1");
             Assert.Equal("== CreditCardInfo ==", session.Page());
-            var vault = session.Screen().Split('\n').Single(l => l.StartsWith("WebView: ")).Substring(9);
             session.Input("wait 1");
             Assert.Equal("== CreditCardInfo ==", session.Page());  // unpaid: the page reports nothing
+            Type(session, "type Card number 4111111111111111", "type MM/YY 12/30", "tap Save card", "wait 1");
+            Assert.Contains("!! An error occured The card could not be charged. Payment not completed. [OK]", session.Screen());  // declined
             backend.State.CardBillingPaid = true;
-            Type(session, "link " + vault, "wait 1");  // the page once more, now paid
+            Type(session, "tap OK", "type Card number 4111111111111111", "type MM/YY 12/30", "tap Save card", "wait 1");  // sent once more, now paid
             Assert.Equal("== ChooseProductFeatures ==", session.Page());
             Type(session, "tap Telo & 4G Adapter", "tap START ACTIVATION", "wait 0.5");
             Assert.Equal("== TeloConnectionType ==", session.Page());
@@ -122,7 +123,7 @@ namespace QuanoBex.Tests
             Type(session, "tap ACTIVATE A NEW ZENVARIA DEVICE", "tap Start activation >>", "tap I HAVE THIS", "tap I AM NEAR TELO",
                 "tap QR CODE NOT WORKING?", "type ZenvariaTextEntryActivationCode ZZZZZZZ", "tap NEXT", "wait 1");
             Assert.Contains("isn't a valid device ID", session.Screen());
-            Type(session, "tap OK", "type ZenvariaTextEntryActivationCode 4F21A07", "tap NEXT", "wait 1",
+            Type(session, "tap OK", "type ZenvariaTextEntryActivationCode 4F21A02", "tap NEXT", "wait 1",
                 "tap " + Agree, "tap " + Aware, "tap I AGREE TO THE TERMS AND CONDITIONS", "type ZenvariaTextEntryFirstName Ana", "type ZenvariaTextEntryEmail ana@");
             Assert.Contains("[NEXT] (disabled)", session.Screen());  // missing last name, bad e-mail
             Type(session, "type ZenvariaTextEntryLastName Lopez", "type ZenvariaTextEntryEmail ana@example.com", "type ZenvariaTextEntryContactPhoneNumber 9255550199",

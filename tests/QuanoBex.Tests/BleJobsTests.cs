@@ -59,14 +59,14 @@ namespace QuanoBex.Tests
             Assert.Contains("BLUETOOTH_SCAN, android.permission.BLUETOOTH_CONNECT? [Allow]", _session.Screen());
             Type("tap Allow");
             Until("== ChooseTeloType ==");  // the app knows no base for this login yet
-            Type("tap I HAVE THIS", "tap I AM NEAR TELO", "scan 39E3882");
+            Type("tap I HAVE THIS", "tap I AM NEAR TELO", "scan 39E3885");
             Until("Zenvaria Phone Service\nLive");
         }
 
         /// <summary>The state an activation leaves (a Telo Air 2 with its code), shown on TeloConnectionType.</summary>
         void ToTeloConnectionType()
         {
-            ContainerLocator.Current.Resolve<IAppModel>().ActivationInfo.AddFeature(ProductFeaturesEnum.TeloAir2).DeviceCode = "39E3882";
+            ContainerLocator.Current.Resolve<IAppModel>().ActivationInfo.AddFeature(ProductFeaturesEnum.TeloAir2).DeviceCode = "39E3885";
             AndroidHostBridge.MainThread.Post(() => ContainerLocator.Current.Resolve<INavigationService>().NavigateAsync("/NavigationPage/TeloConnectionType"));
             Type("wait 0.5");
             Assert.Equal("== TeloConnectionType ==", _session.Page());

@@ -16,7 +16,7 @@ namespace QuanoBex.Tests
     /// <summary>The app's real BLE services speaking to a simulated base device, one session per device.</summary>
     public static class BleSession
     {
-        public const string ActivationCode = "39E3882";
+        public const string ActivationCode = "39E3885";
 
         public static async Task<(ZenvariaBleStatusService Status, ZenvariaBleDeviceService Devices)> Start(SimulatedBaseDevice device)
         {

@@ -68,7 +68,7 @@ namespace QuanoBex.Tests
         public async Task LteStatus_ReadsTheAnswerAndMarksTheAdapter()
         {
             var appModel = Fakes.NewAppModel();
-            appModel.ActivationInfo.DeviceCode = "39E3882";
+            appModel.ActivationInfo.DeviceCode = "39E3885";
             string askedMyxId = null;
             var parameters = new Dictionary<string, string>();
             var repository = Fake<ILteManagerRepository>.Of(("GetStatusAsync", a =>
@@ -106,7 +106,7 @@ namespace QuanoBex.Tests
                 }))),
                 Fake<IActivatedAccountDeviceRepository>.Of());
 
-            Assert.Equal("39E3882", service.VerifyTeloDeviceId(" 39e3882 "));
+            Assert.Equal("39E3885", service.VerifyTeloDeviceId(" 39e3885 "));
             Assert.Null(service.VerifyTeloDeviceId("39E388"));
             Assert.Null(service.VerifyTeloDeviceId("39E38-2"));
 

@@ -108,6 +108,7 @@ namespace QuanoBex.Tests
             // A link to another site opens in the browser; the app's own legal pages stay in the web view.
             Assert.Contains(">> Opened: https://www.provider.example/911", Do(session, "link https://www.provider.example/911"));
             Assert.Contains($"WebView: {backend.Url}/pages/privacy/us", Do(session, $"link {backend.Url}/pages/privacy/us"));
+            Assert.Contains("?? No link to", Do(session, $"link {backend.Url}/pages/faq"));  // only a link the page holds
 
             screen = Do(session, "back", "tap Email customer service");
             Assert.Contains(">> E-mail to support@zenvaria.example: Zenvaria Setup app problem report", screen);
@@ -130,6 +131,10 @@ namespace QuanoBex.Tests
             Assert.Contains("LTE Module info:", screen);
             Assert.Contains("imei: 351792090000290", screen);
             Assert.Contains($">> Browser: {backend.Url}/pages/account-delete", Do(session, "tap Delete Account"));
+            Assert.Contains("The phone number or password is wrong.", Do(session, "type Phone number 3035550150", "type Password nope", "tap Delete my account", "wait 0.5"));
+            Do(session, "type Phone number 3035550150", "type Password quano-pass-2", "tap Delete my account", "wait 0.5", "back");
+            Assert.Null(backend.State.AccountByPhone("3035550150"));
+            Assert.DoesNotContain(backend.State.Sessions.Values, s => s.Account?.Phone == "3035550150");
             try
             {
                 PhoneApps.Missing = "email,dialer,browser";
@@ -138,6 +143,9 @@ namespace QuanoBex.Tests
                 Assert.Contains("!! Can't delete the account", Do(session, "tap OK", "tap Delete Account"));
             }
             finally { PhoneApps.Missing = ""; }
+            Do(session, "tap OK", "back", "tap Log out", "wait 1", "tap MANAGE AN EXISTING ZENVARIA DEVICE", "type ZenvariaTextEntryPhoneNumber 3035550150",
+                "type ShowHidePasswordEntryPwd quano-pass-2", "tap LOG IN", "wait 1");
+            Assert.Contains("don't recognize", session.Screen());  // the deleted account
         }
 
         [Fact]
@@ -274,7 +282,7 @@ namespace QuanoBex.Tests
 
             // TeloAir2 wins over the 4G adapter; the LTE block lists every parameter, blank ones as "-".
             appModel.ExistingAccountPhoneNumber = "9255550100";
-            appModel.ActivationInfo.DeviceCode = "39E3882";
+            appModel.ActivationInfo.DeviceCode = "39E3885";
             appModel.ActivationInfo.AddFeature(ProductFeaturesEnum.GtcLteAdapter);
             Assert.Contains("Product: 4G Adapter", service.BuildSupportEmailBody(new LteServiceResponse()));
             appModel.ActivationInfo.AddFeature(ProductFeaturesEnum.TeloAir2);
@@ -283,7 +291,7 @@ namespace QuanoBex.Tests
                 TimeStamp = 1700000000000,
                 Parameters = new System.Collections.Generic.Dictionary<string, string> { ["imei"] = "351792090000290", ["carrier"] = " " }
             });
-            foreach (var line in new[] { "Activation Code: 39E3882", "Zenvaria Phone #: 9255550100", "Product: TeloAir2" + Environment.NewLine,
+            foreach (var line in new[] { "Activation Code: 39E3885", "Zenvaria Phone #: 9255550100", "Product: TeloAir2" + Environment.NewLine,
                          "LTE Module info:", $"UTC TimeStamp: {new DateTime(2023, 11, 14, 22, 13, 20, DateTimeKind.Utc)}", "imei: 351792090000290", "carrier: -" })
                 Assert.Contains(line + Environment.NewLine, body);
         }

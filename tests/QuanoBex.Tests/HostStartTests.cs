@@ -60,7 +60,7 @@ namespace QuanoBex.Tests
         {
             using var session = HostTest.Start();
             var ble = ContainerLocator.Current.Resolve<IZenvariaBleDeviceService>();
-            ble.SetActivationCode("39E3882");
+            ble.SetActivationCode("39E3885");
 
             session.Input("pause");
             Assert.Null(ble.ActivationCode);  // App.OnSleep clears it

@@ -70,12 +70,12 @@ namespace QuanoBex.Tests
             Type(session, "back", "scan 4F21-A07");
             Assert.Contains("!! Invalid activation code", session.Screen());
 
-            Type(session, "tap OK", "scan 4f21a07");
+            Type(session, "tap OK", "scan 4f21a02");
             WaitFor(session, "== TermsAndConditions ==");
-            Assert.Equal("4F21A07", AppModel.ActivationInfo.DeviceCode);
+            Assert.Equal("4F21A02", AppModel.ActivationInfo.DeviceCode);
             // Each read reaches the view model once, with the code's text.
             var reads = Regex.Matches(ContainerLocator.Current.Resolve<ICslRepository>().ExtractAllLogs(), "BarType ActivationCode, data ([^\"]*)").Select(m => m.Groups[1].Value);
-            Assert.Equal("4f21a07", reads.Last());
+            Assert.Equal("4f21a02", reads.Last());
             Assert.DoesNotContain("", reads);
         }
 
@@ -143,14 +143,14 @@ namespace QuanoBex.Tests
             Type(session, "tap ACTIVATE A NEW ZENVARIA DEVICE", "tap Start activation >> #2");
             Assert.Equal("== GenieQrCodeNotWorking ==", session.Page());
             Assert.True(AppModel.ActivationInfo.HasPhoneGenieFeature());
-            Type(session, "type ZenvariaTextEntryActivationCode 7c0d559", "tap NEXT");
+            Type(session, "type ZenvariaTextEntryActivationCode 7c0d552", "tap NEXT");
             WaitFor(session, "== TermsAndConditions ==");
 
             Type(session, "back", "back", "tap Start activation >> #3");
             Assert.Equal("== GetNearbyTeloAir2 ==", session.Page());
             Assert.True(AppModel.ActivationInfo.HasLteAdapterFeature());
             Assert.False(AppModel.ActivationInfo.HasPhoneGenieFeature());
-            Type(session, "tap I AM NEAR TELO", "scan 4F21A07");
+            Type(session, "tap I AM NEAR TELO", "scan 4F21A02");
             WaitFor(session, "== TermsAndConditions ==");
         }
 
@@ -170,9 +170,9 @@ namespace QuanoBex.Tests
             Assert.False(((string)null).IsValidImei());
 
             // Activation codes: 7 letters or digits; the myxid is the vendor prefix and the first 6.
-            Assert.Null(service.VerifyTeloDeviceId("4F21A07X"));
+            Assert.Null(service.VerifyTeloDeviceId("4F21A02X"));
             Assert.Null(service.VerifyTeloDeviceId(null));
-            Assert.Equal("0018614F21A0", service.VerifyTeloDeviceId("4f21a07").GetMyxId());
+            Assert.Equal("0018614F21A0", service.VerifyTeloDeviceId("4f21a02").GetMyxId());
             Assert.Equal("", "4F21A0".GetMyxId());
         }
 

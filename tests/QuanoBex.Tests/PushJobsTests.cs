@@ -217,7 +217,7 @@ namespace QuanoBex.Tests
             var (service, appModel, calls) = NewPushService(() => up);
             appModel.ExistingAccountPhoneNumber = "9255550100";
             appModel.ExistingAccountPassword = "pw";
-            appModel.ActivationInfo.DeviceCode = "39E3882";
+            appModel.ActivationInfo.DeviceCode = "39E3885";
             appModel.PushNotificationToken.Token = "old";
             appModel.PushNotificationToken.DeploymentEnvironment = Environments.Sandbox;
 

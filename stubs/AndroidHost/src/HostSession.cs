@@ -69,7 +69,7 @@ namespace AndroidHost
                 case "": return;
                 case "tap": Step(() => _message = ScreenText.Tap(rest) || TapNotification(rest) ? null : $"Nothing to tap called \"{rest}\"."); break;
                 case "doubletap": Step(() => _message = ScreenText.Tap(rest, 2) ? null : $"Nothing to double-tap called \"{rest}\"."); break;
-                case "link": Step(() => _message = ScreenText.FollowLink(rest) ? null : "No web page on the screen."); break;
+                case "link": Step(() => _message = ScreenText.FollowLink(rest) ? null : $"No link to {rest} on the web page shown."); break;
                 case "type": Step(() => _message = ScreenText.Type(rest) ? null : $"No field for \"{rest}\"."); break;
                 case "back": Step(Back); break;
                 case "pause": Step(() => { if (Top is Activity a && _resumed.Contains(a)) { Pause(a); Stop(a); } }); break;
@@ -147,6 +147,12 @@ namespace AndroidHost
             {
                 // A dialog without buttons (loading) cannot be dismissed.
                 if (dialog.Buttons.Count > 0) dialog.Answer(null);
+                return;
+            }
+            // The browser in front closes, back to the app.
+            if (AndroidHostBridge.Browser != null)
+            {
+                AndroidHostBridge.Browser = null;
                 return;
             }
             Top?.OnBackPressed();

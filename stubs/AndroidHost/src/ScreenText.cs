@@ -12,7 +12,7 @@ using Application = Xamarin.Forms.Application;
 
 namespace AndroidHost
 {
-    static class ScreenText
+    static partial class ScreenText
     {
         /// <summary>A visible text on the screen and what tapping it does (null: nothing).</summary>
         sealed class Item
@@ -42,6 +42,13 @@ namespace AndroidHost
 
         public static void Write(StringBuilder text)
         {
+            if (BrowserPage() is WebPage browser)
+            {
+                text.AppendLine("== Browser: " + AndroidHostBridge.Browser.Url + " ==");
+                foreach (var item in browser.Items)
+                    text.AppendLine(item.Line);
+                return;
+            }
             var page = TopPage(out var where);
             if (page == null)
             {
@@ -67,7 +74,7 @@ namespace AndroidHost
             if (AndroidHostBridge.Dialogs.Count > 0)
                 return false;
             var page = TopPage(out _);
-            var items = page == null ? new List<Item>() : Items(page).Where(i => i.Tap != null && i.Taps <= taps).ToList();
+            var items = (BrowserPage()?.Items ?? (page == null ? new List<Item>() : Items(page))).Where(i => i.Tap != null && i.Taps <= taps).ToList();
             var hit = items.FirstOrDefault(i => Same(i.Key, target, false)) ?? items.FirstOrDefault(i => Same(i.Key, target, true));
             // "<text> #2": the second of several shown with the same text.
             var nth = hit == null ? System.Text.RegularExpressions.Regex.Match(target, @"^(.+) #(\d+)$") : null;
@@ -80,6 +87,8 @@ namespace AndroidHost
         /// <summary>"field text": types the text into the entry whose placeholder, name or automation id begins the line.</summary>
         public static bool Type(string fieldAndText)
         {
+            if (BrowserPage() is WebPage browser)
+                return TypeIn(browser, fieldAndText);
             var page = TopPage(out _);
             if (page == null)
                 return false;
@@ -89,7 +98,7 @@ namespace AndroidHost
                 .Where(f => fieldAndText.StartsWith(f.Name + " ", StringComparison.OrdinalIgnoreCase) || string.Equals(fieldAndText, f.Name, StringComparison.OrdinalIgnoreCase))
                 .OrderByDescending(f => f.Name.Length).FirstOrDefault();
             if (match.Field == null)
-                return false;
+                return page is ContentPage content && content.Content != null && WebViewIn(content.Content) is WebView web && TypeIn(PageIn(web), fieldAndText);
             var entry = match.Field;
             SetFocused(entry, true);
             entry.Text = fieldAndText.Length > match.Name.Length ? fieldAndText.Substring(match.Name.Length + 1) : "";
@@ -97,11 +106,17 @@ namespace AndroidHost
             return true;
         }
 
-        /// <summary>A tap on a link to <paramref name="url"/> in the web page shown: the app may cancel it (and open it elsewhere), else the web view loads it.</summary>
+        /// <summary>A tap on a link to <paramref name="url"/> that the web page shown holds: the app may cancel it (and open it elsewhere), else the web view loads it.</summary>
         public static bool FollowLink(string url)
         {
+            if (BrowserPage() is WebPage browser)
+            {
+                if (browser.Links.Contains(url))
+                    AndroidHostBridge.Browser.LoadUrl(url);
+                return browser.Links.Contains(url);
+            }
             var web = TopPage(out _) is ContentPage page && page.Content != null ? WebViewIn(page.Content) : null;
-            if (web == null)
+            if (web == null || !PageIn(web).Links.Contains(url))
                 return false;
             var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url);
             ((IWebViewController)web).SendNavigating(args);
@@ -197,6 +212,7 @@ namespace AndroidHost
                 case WebView web:
                     var address = web.Source is UrlWebViewSource url ? url.Url : web.Source is HtmlWebViewSource ? "(html page)" : "";
                     items.Add(new Item { Line = "WebView: " + address });
+                    items.AddRange(PageIn(web).Items);
                     return;
                 case ListView list:
                     WalkListView(list, items);

@@ -165,20 +165,20 @@ namespace BackendServer
                 return J(new { status = 200, success = true, url = Base(ctx) + "/payments/vault/" + vt });
             }));
 
-            app.MapGet("/payments/vault/{vt}", (string vt) =>
+            // Sending the card form (POST) is declined until then: the page hands its decline message to the app's callback.
+            app.MapMethods("/payments/vault/{vt}", new[] { "GET", "POST" }, (HttpContext ctx, string vt) =>
             {
                 lock (s)
                 {
                     var a = s.VaultTokens.TryGetValue(vt, out var pk) ? s.Seed.Accounts.FirstOrDefault(x => x.CustomerPk == pk) : null;
                     if (a == null) return Html("Card details", "<p>This card page has expired.</p>");
                     if (!s.CardBillingPaid)
-                        return Html("Card details", "<p>Enter your card to finish the activation.</p><form method=\"post\"><input name=\"card_number\" placeholder=\"Card number\"/><input name=\"expiry\" placeholder=\"MM/YY\"/><button>Save card</button></form><p>Payment not completed.</p>");
+                        return Html("Card details", (ctx.Request.Method == "POST" ? "<p>The card could not be charged.</p><script>invokeCSharpZenvariaAction(\"The card could not be charged. Payment not completed.\");</script>" : "")
+                            + "<p>Enter your card to finish the activation.</p><form method=\"post\"><input name=\"card_number\" placeholder=\"Card number\"/><input name=\"expiry\" placeholder=\"MM/YY\"/><button>Save card</button></form><p>Payment not completed.</p>");
                     a.CardOnFile = true;
                     return Html("Card details", "<p>Your card is on file.</p><script>invokeCSharpZenvariaAction(\"success\");</script>");
                 }
             });
-
-            app.MapPost("/payments/vault/{vt}", () => Html("Card details", "<p>The card could not be charged. Payment not completed.</p>"));
 
             app.MapGet("/legal/billing", (HttpContext ctx) => Authed(ctx, s, false, (_, q) =>
             {
@@ -279,7 +279,24 @@ namespace BackendServer
             app.MapGet("/market", () => Html("Zenvaria Market", string.Concat(s.Seed.Plans.Select(p => $"<h2>{WebUtility.HtmlEncode(p.Str("title"))}</h2><p>{WebUtility.HtmlEncode(p.Str("price"))}</p>"))));
 
             app.MapGet("/pages/{**name}", (string name) => s.Seed.Pages.TryGetValue(name, out var p)
-                ? Html(p.Title, "<p>" + WebUtility.HtmlEncode(p.Body) + "</p>") : Results.Content("<html><body><h1>Not found</h1></body></html>", "text/html", null, 404));
+                ? Html(p.Title, p.Html ?? "<p>" + WebUtility.HtmlEncode(p.Body) + "</p>") : Results.Content("<html><body><h1>Not found</h1></body></html>", "text/html", null, 404));
+
+            // Delete Account (opened in the browser): a form; sending the account's phone number and password deletes it and its sessions.
+            app.MapMethods("/pages/account-delete", new[] { "GET", "POST" }, async (HttpContext ctx) =>
+            {
+                var form = ctx.Request.HasFormContentType ? await ctx.Request.ReadFormAsync() : null;
+                var p = s.Seed.Pages["account-delete"];
+                lock (s)
+                {
+                    var a = form == null ? null : s.AccountByPhone(form["phone_number"]);
+                    if (a == null || a.Password != form["password"])
+                        return Html(p.Title, (form == null ? "" : "<p>The phone number or password is wrong.</p>") + "<p>" + WebUtility.HtmlEncode(p.Body) + "</p><form method=\"post\">"
+                            + "<input name=\"phone_number\" placeholder=\"Phone number\"/><input name=\"password\" type=\"password\" placeholder=\"Password\"/><button>Delete my account</button></form>");
+                    s.Seed.Accounts.Remove(a);
+                    foreach (var gone in s.Sessions.Values.Where(x => x.Account == a).ToList()) s.Sessions.Remove(gone.Token);
+                    return Html(p.Title, "<p>The Zenvaria account " + a.Phone + " and its data have been deleted.</p>");
+                }
+            });
 
             app.MapPost("/telo/lteservice", async (HttpContext ctx) =>
             {
@@ -293,12 +310,12 @@ namespace BackendServer
                     var now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                     if (lte == null) return J(new { status = 200, success = true, parameters = new Dictionary<string, string>(), timestamp = now });
                     var n = s.LteReadings++;
-                    var all = new Dictionary<string, string>
+                    // The connection type, carrier, band, rsrq and version numbers are the device's (seed.json "lteStatus").
+                    var all = new Dictionary<string, string>(d.LteStatus)
                     {
-                        ["device_registered"] = "true", ["zenvaria_service_status"] = "live", ["connection_type"] = lte.ConnectionType, ["lte_dongle"] = "active",
+                        ["device_registered"] = "true", ["zenvaria_service_status"] = "live", ["lte_dongle"] = "active",
                         ["lte_state"] = "up", ["imei"] = lte.Imei, ["iccid"] = lte.Iccid, ["sinr"] = (7 + n % 3).ToString(), ["rssi"] = (-68 - n % 5).ToString(),
-                        ["rsrq"] = "-12.0", ["rsrp"] = (-100 + n % 4).ToString(), ["band"] = "B41", ["bandwidth"] = "20MHz", ["signal_quality"] = "3",
-                        ["carrier"] = "LocalNet", ["telo_build_number"] = "240685", ["lte_manager_version"] = "1.1.16", ["sw_version"] = "2.4.1", ["fw_version"] = "0.3.2.17",
+                        ["rsrp"] = (-100 + n % 4).ToString(), ["signal_quality"] = "3",
                     };
                     var wanted = body["parameters"]?.AsArray().Select(p => p?.ToString()).ToList();
                     return J(new { status = 200, success = true, parameters = all.Where(kv => wanted == null || wanted.Contains(kv.Key)).ToDictionary(kv => kv.Key, kv => kv.Value), timestamp = now });
@@ -326,8 +343,8 @@ namespace BackendServer
                     status = 200, success = true,
                     services = new
                     {
-                        service_level = "Premier", system = new { name = "Zenvaria Telo", mac_address = mac, activation_code = d?.Code },
-                        subscriptions = new { tier = new { title = "Premier" } }, taxes_and_fees = new { value = true, title = "Taxes and Fees" },
+                        service_level = d?.Service, system = new { name = d?.Name, mac_address = mac, activation_code = d?.Code },
+                        subscriptions = new { tier = new { title = d?.Tier } }, taxes_and_fees = new { value = true, title = "Taxes and Fees" },
                         feature_subscriptions = session.Account.Lte == null ? new string[0] : new[] { session.Account.Lte.Plan.Str("title") },
                         feature_options = new { },
                     }
@@ -399,37 +416,10 @@ namespace BackendServer
         }
 
         /// <summary>
-        /// Test-only controls: only tests call these (nothing in the app knows them). Billing stays unpaid unless a test sets it here.
+        /// Read-only: the backend's data, for a look during a run. Billing is set paid only by a test's own code (BackendHost.State).
         /// </summary>
         static void MapTestControl(WebApplication app, BackendState s)
         {
-            app.MapPost("/test/billing/paid", (HttpContext ctx) =>
-            {
-                var q = Query(ctx);
-                var what = q.GetValueOrDefault("what") ?? "all";
-                var paid = q.GetValueOrDefault("paid") != "false";
-                lock (s)
-                {
-                    if (what is "card" or "all") s.CardBillingPaid = paid;
-                    if (what is "lte" or "all") s.LteBillingPaid = paid;
-                    return J(new { status = 200, card = s.CardBillingPaid, lte = s.LteBillingPaid });
-                }
-            });
-            app.MapPost("/test/tokens/revoke", (HttpContext ctx) =>
-            {
-                var tok = Query(ctx).GetValueOrDefault("token");
-                lock (s)
-                {
-                    var gone = tok == null ? s.Sessions.Keys.ToList() : s.Sessions.Keys.Where(k => k == tok).ToList();
-                    gone.ForEach(k => s.Sessions.Remove(k));
-                    return J(new { status = 200, revoked = gone.Count });
-                }
-            });
-            app.MapPost("/test/push/down", (HttpContext ctx) =>
-            {
-                lock (s) s.PushServerDown = Query(ctx).GetValueOrDefault("down") != "false";
-                return J(new { status = 200, down = s.PushServerDown });
-            });
             app.MapGet("/test/state", () =>
             {
                 lock (s)

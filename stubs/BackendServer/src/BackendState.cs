@@ -11,7 +11,7 @@ using System.Text.Json.Nodes;
 namespace BackendServer
 {
     public class Credentials { public string Username { get; set; } public string Password { get; set; } public string Locale { get; set; } }
-    public class LteService { public JsonNode Plan { get; set; } public string Imei { get; set; } public string Iccid { get; set; } public string ConnectionType { get; set; } = "ethernet"; }
+    public class LteService { public JsonNode Plan { get; set; } public string Imei { get; set; } public string Iccid { get; set; } }
     public class ZipCode { public string Zip { get; set; } public string City { get; set; } public string State { get; set; } public string Zip4 { get; set; } }
     public class TextPage { public string Title { get; set; } public string Body { get; set; } public string Html { get; set; } }
 
@@ -38,10 +38,13 @@ namespace BackendServer
         public string CustType { get; set; }
         public string PurchaserPk { get; set; }
         public string Service { get; set; }
+        public string Name { get; set; }
+        public string Tier { get; set; }
         public string HwRev { get; set; }
         public bool Activated { get; set; }
         public string OwnerPk { get; set; }
         public bool DongleRegistered { get; set; }
+        public Dictionary<string, string> LteStatus { get; set; } = new();
     }
 
     public class Seed
@@ -93,7 +96,7 @@ namespace BackendServer
         public List<Upload> Uploads { get; } = new();
         public int LteReadings { get; set; }
 
-        // Billing: unpaid unless a test's own call (POST /test/billing/paid or these setters) sets it paid.
+        // Billing: unpaid unless a test's own call (these setters) sets it paid.
         // Only tests change these; nothing in the server sets them.
         public bool CardBillingPaid { get; set; }
         public bool LteBillingPaid { get; set; }
@@ -120,13 +123,11 @@ namespace BackendServer
             return z.Length == 6 && char.IsLetter(z[0]) ? z.Substring(0, 3) + " " + z.Substring(3) : z;
         }
 
-        /// <summary>Exact code first; else the first six characters, which are the identity the base device reports (end of its myxid).</summary>
+        /// <summary>The device with exactly this code (trimmed, any case).</summary>
         public Device Device(string code)
         {
             code = (code ?? "").Trim().ToUpperInvariant();
-            if (code.Length < 6) return null;
-            return Seed.Devices.FirstOrDefault(d => d.Code == code)
-                ?? Seed.Devices.FirstOrDefault(d => d.Code.Substring(0, 6) == code.Substring(0, 6));
+            return Seed.Devices.FirstOrDefault(d => d.Code == code);
         }
 
         public Device DeviceByMyxid(string myxid) => Seed.Devices.FirstOrDefault(d => string.Equals(d.Myxid, myxid?.Replace("-", ""), StringComparison.OrdinalIgnoreCase));

@@ -143,7 +143,6 @@ namespace Xamarin.Essentials
         public static string Name => AndroidHostBridge.ApplicationType?.GetCustomAttribute<ApplicationAttribute>()?.Label ?? AndroidHostBridge.PackageName;
         public static string PackageName => AndroidHostBridge.PackageName;
         public static string VersionString => AndroidHostBridge.VersionName;
-        public static string BuildString => AndroidHostBridge.VersionCode.ToString(CultureInfo.InvariantCulture);
         public static void ShowSettingsUI() => AndroidHostBridge.Show("Opened: app settings of " + PackageName);
     }
 
@@ -221,7 +220,13 @@ namespace Xamarin.Essentials
         public static Task OpenAsync(string uri) => OpenAsync(uri, BrowserLaunchMode.SystemPreferred);
         public static Task OpenAsync(Uri uri) => OpenAsync(uri.ToString(), BrowserLaunchMode.SystemPreferred);
         public static Task OpenAsync(Uri uri, BrowserLaunchMode launchMode) => OpenAsync(uri.ToString(), launchMode);
-        public static Task OpenAsync(string uri, BrowserLaunchMode launchMode) { PhoneApps.Need("browser"); AndroidHostBridge.Show("Browser: " + uri); return Task.CompletedTask; }
+        public static Task OpenAsync(string uri, BrowserLaunchMode launchMode)
+        {
+            PhoneApps.Need("browser");
+            AndroidHostBridge.Show("Browser: " + uri);
+            (AndroidHostBridge.Browser = new Android.Webkit.WebView(Android.App.Application.Context)).LoadUrl(uri);
+            return Task.CompletedTask;
+        }
     }
 
     public enum EmailBodyFormat { PlainText = 0, Html = 1 }
@@ -234,8 +239,6 @@ namespace Xamarin.Essentials
         public string Body { get; set; }
         public EmailBodyFormat BodyFormat { get; set; }
         public List<string> To { get; set; } = new List<string>();
-        public List<string> Cc { get; set; } = new List<string>();
-        public List<string> Bcc { get; set; } = new List<string>();
     }
 
     public static class Email

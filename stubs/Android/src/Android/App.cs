@@ -65,7 +65,6 @@ namespace Android.App
         public static Context Context => _current ??= new Application();
 
         public virtual void OnCreate() { }
-        public virtual void OnTerminate() { }
     }
 
     public abstract class Service : Context { }
@@ -105,7 +104,6 @@ namespace Android.App
     {
         public IntentFilterAttribute(string[] actions) { Actions = actions; }
         public string[] Actions { get; }
-        public string[] Categories { get; set; }
     }
 
     [Flags]

@@ -30,7 +30,6 @@ namespace Android.Content
             _ => null,
         };
 
-        public virtual Context ApplicationContext => Application.Context;
         public virtual string PackageName => AndroidHostBridge.PackageName;
         public virtual PackageManager PackageManager { get; } = new PackageManager();
         public virtual Resources Resources { get; } = new Resources();

@@ -21,7 +21,6 @@ namespace Android.OS
         public void PutInt(string key, int value) => _values[key] = new Java.Lang.Integer(value);
         public void PutAll(Bundle other) { if (other != null) foreach (var kv in other._values) _values[kv.Key] = kv.Value; }
         public void Remove(string key) => _values.Remove(key);
-        public bool IsEmpty => _values.Count == 0;
         public override string ToString() => "{" + string.Join(", ", _values.Select(kv => kv.Key + "=" + kv.Value)) + "}";
     }
 

@@ -52,6 +52,9 @@ namespace Xamarin.Forms.Platform.Android
 
         static readonly System.Runtime.CompilerServices.ConditionalWeakTable<WebView, object> WebRenderers = new System.Runtime.CompilerServices.ConditionalWeakTable<WebView, object>();
 
+        /// <summary>The native web view a Forms web view is shown in (the host draws and fills its page).</summary>
+        public static AWebView NativeWebView(WebView web) => WebRenderers.TryGetValue(web, out var renderer) ? (renderer as WebViewRenderer)?.Control : null;
+
         protected override void OnStart()
         {
             base.OnStart();

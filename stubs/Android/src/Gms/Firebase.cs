@@ -37,7 +37,6 @@ namespace Android.Gms.Tasks
     public class Task : Java.Lang.Object
     {
         internal Task(Java.Lang.Object result, Java.Lang.Exception exception = null) { Result = result; Exception = exception; }
-        public bool IsComplete => true;
         public bool IsSuccessful => Exception == null;
         public Java.Lang.Object Result { get; }
         public Java.Lang.Exception Exception { get; }

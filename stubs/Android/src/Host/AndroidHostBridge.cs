@@ -34,6 +34,8 @@
 //                 PerformStart + PerformResume (App.OnResume).
 //   Screen        Show(text) + event Shown + ShownTexts: one-off outputs for the host's screen (notifications,
 //                 browser/launcher/e-mail/dialer/share requests, system screens opened).
+//   Browser       Browser: the phone's browser app, a native web view with the page Browser.OpenAsync opened, in
+//                 front of the app until the host closes it (sets null).
 //   Dialogs       Dialogs (open, last on top) + event DialogOpened: alerts and action sheets (Forms
 //                 DisplayAlert/DisplayActionSheet), Acr.UserDialogs alerts/confirms/loading, permission
 //                 requests. HostDialog.Answer(buttonText) closes one and hands the choice to the app;
@@ -95,7 +97,7 @@ namespace Android.App
 
         public static MainThreadQueue MainThread { get; } = new MainThreadQueue();
 
-        public static string PackageName { get; set; } = "com.quanobex.app";
+        public static string PackageName { get; set; } = "com.zenvaria.quanobex";
         public static string VersionName { get; set; } = "1.0";
         public static int VersionCode { get; set; } = 1;
 
@@ -119,6 +121,8 @@ namespace Android.App
         public static IDictionary<string, string> RemoteConfig { get; } = new ConcurrentDictionary<string, string>();
 
         public static bool? PermissionAnswer { get; set; }
+
+        public static Android.Webkit.WebView Browser { get; set; }
 
         public static void Show(string text)
         {
@@ -154,7 +158,7 @@ namespace Android.App
 
         public static void Reset()
         {
-            lock (Gate) { ShownList.Clear(); RecordedList.Clear(); DialogList.Clear(); Live.Clear(); _resumed = null; }
+            lock (Gate) { ShownList.Clear(); RecordedList.Clear(); DialogList.Clear(); Live.Clear(); _resumed = null; Browser = null; }
             MainThread.Clear();
         }
 
