@@ -46,12 +46,12 @@ namespace QuanoBex.Tests
             session.Type("back", "scan 4F21-A07");
             Assert.Contains("!! Invalid activation code", session.Screen());
 
-            session.Type("tap OK", "scan 4f21a07");
+            session.Type("tap OK", "scan 4f21a02");
             session.WaitFor("== TermsAndConditions ==");
-            Assert.Equal("4F21A07", AppModel.ActivationInfo.DeviceCode);
+            Assert.Equal("4F21A02", AppModel.ActivationInfo.DeviceCode);
             // Each read reaches the view model once, with the code's text.
             var reads = Regex.Matches(ContainerLocator.Current.Resolve<ICslRepository>().ExtractAllLogs(), "BarType ActivationCode, data ([^\"]*)").Select(m => m.Groups[1].Value);
-            Assert.Equal("4f21a07", reads.Last());
+            Assert.Equal("4f21a02", reads.Last());
             Assert.DoesNotContain("", reads);
         }
 
@@ -121,14 +121,14 @@ namespace QuanoBex.Tests
             session.Type("tap ACTIVATE A NEW ZENVARIA DEVICE", "tap Start activation >> #2");
             Assert.Equal("== GenieQrCodeNotWorking ==", session.Page());
             Assert.True(AppModel.ActivationInfo.HasPhoneGenieFeature());
-            session.Type("type ZenvariaTextEntryActivationCode 7c0d559", "tap NEXT");
+            session.Type("type ZenvariaTextEntryActivationCode 7c0d552", "tap NEXT");
             session.WaitFor("== TermsAndConditions ==");
 
             session.Type("back", "back", "tap Start activation >> #3");
             Assert.Equal("== GetNearbyTeloAir2 ==", session.Page());
             Assert.True(AppModel.ActivationInfo.HasLteAdapterFeature());
             Assert.False(AppModel.ActivationInfo.HasPhoneGenieFeature());
-            session.Type("tap I AM NEAR TELO", "scan 4F21A07");
+            session.Type("tap I AM NEAR TELO", "scan 4F21A02");
             session.WaitFor("== TermsAndConditions ==");
         }
 
@@ -153,10 +153,10 @@ namespace QuanoBex.Tests
             Assert.Equal(new[] { true, false, false, false }, new[] { "3517920900002900", "35179209000029", "35179209000029A", null }.Select(s => s.IsValidImei()));
 
             // Activation codes: 7 letters or digits, trimmed and upper-cased; the myxid is the vendor prefix and the first 6.
-            Assert.Equal("39E3882", service.VerifyTeloDeviceId(" 39e3882 "));
-            foreach (var bad in new[] { "4F21A07X", "39E38-2", null })
+            Assert.Equal("39E3885", service.VerifyTeloDeviceId(" 39e3885 "));
+            foreach (var bad in new[] { "4F21A02X", "39E38-2", null })
                 Assert.Null(service.VerifyTeloDeviceId(bad));
-            Assert.Equal("0018614F21A0", service.VerifyTeloDeviceId("4f21a07").GetMyxId());
+            Assert.Equal("0018614F21A0", service.VerifyTeloDeviceId("4f21a02").GetMyxId());
             Assert.Equal("", "4F21A0".GetMyxId());
 
             // Logged in with no stored code, the base's code is made from its MAC address; a stored code is used as it is.
@@ -171,7 +171,7 @@ namespace QuanoBex.Tests
         {
             var cache = new Dictionary<CacheServiceKeys, object>();
             var appModel = Fakes.NewAppModel();
-            appModel.ActivationInfo.DeviceCode = "39E3882";
+            appModel.ActivationInfo.DeviceCode = "39E3885";
             string askedMyxId = null;
             var parameters = new Dictionary<string, string>();
             var service = new LteStatusService(
