@@ -5,6 +5,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Zenvaria.DataStructures.Enums;
 using Zenvaria.DataStructures.Models.Config;
+using Zenvaria.Interfaces.Repositories.AppModel;
 using Zenvaria.Interfaces.Services;
 
 namespace Zenvaria.Services.Services
@@ -15,18 +16,17 @@ namespace Zenvaria.Services.Services
     /// </summary>
     public class ConfigService : IConfigService
     {
-        public const string BackendUrlVariable = "QUANOBEX_BACKEND_URL";
-
         private List<DeploymentEnvironment> _environmentList;
 
-        public ConfigService()
+        public ConfigService(IAppModel appModel)
         {
             using (var stream = typeof(ConfigService).Assembly.GetManifestResourceStream("Zenvaria.Services.config.json"))
             using (var reader = new StreamReader(stream))
             {
                 JsonConvert.PopulateObject(reader.ReadToEnd(), this);
             }
-            Environment = DefaultEnvironment;
+            // Starts on the environment the debug menu stored (AppModel.Environment).
+            Environment = appModel.Environment;
         }
 
         public class BaseUris
@@ -103,7 +103,7 @@ namespace Zenvaria.Services.Services
         {
             get
             {
-                var url = System.Environment.GetEnvironmentVariable(BackendUrlVariable);
+                var url = System.Environment.GetEnvironmentVariable("QUANOBEX_BACKEND_URL");
                 return string.IsNullOrWhiteSpace(url) ? null : url;
             }
         }

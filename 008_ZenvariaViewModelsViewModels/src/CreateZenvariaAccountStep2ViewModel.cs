@@ -14,6 +14,8 @@ namespace Zenvaria.ViewModels.ViewModels
     /// </summary>
     public class CreateZenvariaAccountStep2ViewModel : PersistentSettingsViewModelBase
     {
+        #region Constructor
+
         public CreateZenvariaAccountStep2ViewModel(
             IDeviceService deviceService,
             INavigationService navigationService,
@@ -22,6 +24,10 @@ namespace Zenvaria.ViewModels.ViewModels
             ILoggerService loggerService,
             ISharedLibraryService sharedLibraryService)
             : base(deviceService, navigationService, pageDialogService, appModel, loggerService, sharedLibraryService) { }
+
+        #endregion
+
+        #region Properties
 
         private string _password;
         public string Password
@@ -49,6 +55,10 @@ namespace Zenvaria.ViewModels.ViewModels
             }
         }
 
+        #endregion
+
+        #region Methods
+
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             AppModel.CurrentPage = AppPages.CreateZenvariaAccountStep2;
@@ -67,5 +77,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
             LoggerService.HandleExceptions(async () => await NavigateToUri("ServiceAddress"));
         }
+
+        #endregion
     }
 }

@@ -1,4 +1,3 @@
-using Zenvaria.DataStructures.Constants;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,5 +1,4 @@
 using Zenvaria.DataStructures.Enums;
-using Zenvaria.DataStructures.Constants;
 using Zenvaria.Interfaces.Repositories;
 using Zenvaria.Interfaces.Repositories.AppModel;
 using Zenvaria.Interfaces.Services;

@@ -1,5 +1,4 @@
 using Zenvaria.DataStructures.Enums;
-using Zenvaria.DataStructures.Constants;
 using Zenvaria.DataStructures.Models.Authentication;
 using Zenvaria.Interfaces.BleServices;
 using Zenvaria.Interfaces.Extensions;

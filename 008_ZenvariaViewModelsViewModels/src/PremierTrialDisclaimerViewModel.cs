@@ -2,7 +2,6 @@ using Zenvaria.Interfaces.Repositories;
 using Zenvaria.Interfaces.Repositories.AppModel;
 using Zenvaria.Interfaces.Repositories.PremierTrialDisclaimer;
 using Zenvaria.Interfaces.Services;
-using Zenvaria.DataStructures.Constants;
 using Zenvaria.DataStructures.Enums;
 using Zenvaria.ViewModels.ViewModels.Base;
 using Prism.Navigation;

@@ -90,8 +90,8 @@ namespace Zenvaria.ViewModels.ViewModels
     }
 
     /// <summary>
-    /// Falls back to Unknown when any link from AppModel down to the device country is null, so the
-    /// view can bind before activation info is loaded.
+    /// Falls back to Undefined when any link from AppModel down to the device country is null, so
+    /// the view can bind before activation info is loaded.
     /// </summary>
     public DataStructures.Models.States.SupportedCountry.PostalCodeTypes PostalCodeType => AppModel?.ActivationInfo?.DeviceInfo?.DeviceCountry()?.PostalCodeType ?? DataStructures.Models.States.SupportedCountry.PostalCodeTypes.Undefined;
 

@@ -171,8 +171,8 @@ namespace Zenvaria.ViewModels.ViewModels
 
                 if (response.IsSuccessful)
                 {
-                    // The Hub feature is recorded before navigating, so the next screen already
-                    // sees it.
+                    // The GtcLteAdapter feature is recorded before navigating, so the next screen
+                    // already sees it.
                     AppModel.ActivationInfo.AddFeature(ProductFeaturesEnum.GtcLteAdapter);
 
                     AnalyticRepository.SendEvent("ZenvariaActivate4GPlan", _billingPlan.Title);

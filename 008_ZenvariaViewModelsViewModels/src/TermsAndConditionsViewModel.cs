@@ -89,7 +89,7 @@ namespace Zenvaria.ViewModels.ViewModels
             AcceptedZenvariaInEnglishOnly = AppModel.AcceptedZenvariaInEnglishOnly || ReadOnlyMode;
 
             var countryCode = AppModel.DeviceCountry();
-            Url = ConfigService.TermsAndConditionsUri;
+            Url = ConfigService.GetTermsAndConditionUrl(countryCode.Name);
             IsCanada = countryCode == SupportedCountry.SupportedCountry_Canada;
 
             await base.InitializeAsync(parameters);

@@ -33,6 +33,7 @@ namespace QuanoBex
 
         public App(IPlatformInitializer initializer = null) : base(initializer)
         {
+            this.Container.Resolve<IAppModel>().InitializeAppModel();
         }
 
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
@@ -107,8 +108,6 @@ namespace QuanoBex
         protected override void OnInitialized()
         {
             InitializeComponent();
-            // The model is initialised before the stored-credentials check below reads it.
-            this.Container.Resolve<IAppModel>().InitializeAppModel();
             AppModel = this.Container.Resolve<IAppModel>();
             ZenvariaBleStatusService = this.Container.Resolve<IZenvariaBleStatusService>();
 
@@ -149,8 +148,8 @@ namespace QuanoBex
         {
             base.OnResume();
             CslRepository.LogSystemAppFg();
-            // Each return to the foreground logs the event and searches for the BLE device again.
-            ZenvariaBleStatusService.FindBleDevice();
+            // Each return to the foreground logs the event and restores the BLE connection: listening again, then the device's code.
+            ZenvariaBleStatusService.RestoreBleConnection();
         }
 
         bool LogCrashAndScheduleUpload()

@@ -122,6 +122,9 @@ namespace QuanoBex.Tests
             Type(session, "tap ACTIVATE A NEW ZENVARIA DEVICE", "tap Start activation >>", "tap I HAVE THIS", "tap I AM NEAR TELO",
                 "tap QR CODE NOT WORKING?", "type ZenvariaTextEntryActivationCode ZZZZZZZ", "tap NEXT", "wait 1");
             Assert.Contains("isn't a valid device ID", session.Screen());
+            Type(session, "tap OK", "type ZenvariaTextEntryActivationCode 1234567", "tap NEXT", "wait 1");
+            Assert.Contains("!! Device ID Issue", session.Screen());
+            Assert.Equal("", ContainerLocator.Current.Resolve<IAppModel>().ActivationInfo.DeviceCode);  // a rejected id is not stored
             Type(session, "tap OK", "type ZenvariaTextEntryActivationCode 4F21A07", "tap NEXT", "wait 1",
                 "tap " + Agree, "tap " + Aware, "tap I AGREE TO THE TERMS AND CONDITIONS", "type ZenvariaTextEntryFirstName Ana", "type ZenvariaTextEntryEmail ana@");
             Assert.Contains("[NEXT] (disabled)", session.Screen());  // missing last name, bad e-mail

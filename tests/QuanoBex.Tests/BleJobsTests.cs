@@ -79,6 +79,12 @@ namespace QuanoBex.Tests
             SimulatedBle.Device.SavedSsids.Add("Strong and Secure");
             ToTeloStatus();
             Until("== TeloStatus ==\nTelo Status\nEthernet\nDisconnected\nWi-Fi\nConnected\nStrong and Secure\nZenvaria Phone Service\nLive\nBluetooth\nConnected");
+            var status = ContainerLocator.Current.Resolve<IZenvariaBleStatusService>();
+            Type("pause");
+            Assert.False(status.ConnectedToTelo);  // OnSleep lets go of the base
+            Type("resume");
+            Until("Bluetooth\nConnected");  // OnResume listens again and finds it
+            Assert.True(status.ConnectedToTelo);
         }
 
         [Fact]

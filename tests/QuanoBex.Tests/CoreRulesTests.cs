@@ -42,7 +42,7 @@ namespace QuanoBex.Tests
             var service = new AuthenticationService(repository, Fakes.NewAppModel(),
                 Fake<ICrossDeviceInfoRepository>.Of(("GenerateAppId", a => "hard-1")),
                 Fake<IMd5HashRepository>.Of(("GetMd5HexDigest", a => Fakes.Md5((string)a[0]))),
-                new ConfigService(), new Lazy<IPushNotificationService>(() => null), new Lazy<IZenvariaBleStatusService>(() => null),
+                new ConfigService(Fakes.NewAppModel()), new Lazy<IPushNotificationService>(() => null), new Lazy<IZenvariaBleStatusService>(() => null),
                 null, null, null, null);
             return (service, signatures);
         }

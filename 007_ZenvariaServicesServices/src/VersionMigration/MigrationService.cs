@@ -40,8 +40,8 @@ namespace Zenvaria.Services.Services.VersionMigration
 
         private async Task MigrateIfNeeded()
         {
-            // Each step sets the next state, so a BeforeSupport install goes through both steps in
-            // one pass and ends at Current. No step runs twice.
+            // Each step sets the next state, so a DataMigrationCreated install goes through both
+            // steps in one pass and ends at ReworkedCacheService. No step runs twice.
             if (AppModel.VersionMigration == Migration.DataMigrationCreated)
             {
                 RemoveLoginCacheKeys();

@@ -115,7 +115,8 @@ namespace Zenvaria.ViewModels.ViewModels.Base
                     EnableScanning = true;
                     return;
                 }
-                if (!response.IsSuccessful)
+                // Unauthorized (a known device) is no failure here: it is routed below.
+                if (!response.IsSuccessful && response.Status != StatusPartner.Unauthorized)
                 {
                     // The title is "Communication Error" only for Unavailable. A non-empty server
                     // message is shown with its HTML tags stripped, otherwise a generic invalid-ID
@@ -129,6 +130,9 @@ namespace Zenvaria.ViewModels.ViewModels.Base
                             ? response.Message.StripHtmlTags()
                             : "The specified Telo ID isn't a valid device ID. Please try again."
                     };
+                    ShowErrorDetails(errorDetails);
+                    EnableScanning = true;
+                    return;
                 }
 
                 // Unauthorized is the status this method treats as a known device. With stored
@@ -195,10 +199,12 @@ namespace Zenvaria.ViewModels.ViewModels.Base
                                         // Bluetooth is off or the Telo wasn't reached. The
                                         // preference is saved again so the Wi-Fi screen can route
                                         // on to TeloStatus.
+                                        // It is set after the navigation, because the Dashboard
+                                        // clears it on the way.
                                         if (!await ZenvariaBleStatusService.IsBluetoothEnabled() || isTeloConnected != true)
                                         {
-                                            SetNavigationPref<VerifyTeloDeviceIdViewModelBase>(AppPages.TeloStatus, DefaultOverrideName);
                                             await NavigateToNewRootUri("/NavigationPage/Dashboard/ConnectToTeloWifi");
+                                            SetNavigationPref<VerifyTeloDeviceIdViewModelBase>(AppPages.TeloStatus, DefaultOverrideName);
                                             break;
                                         }
 

@@ -9,32 +9,72 @@ namespace QuanoBex.Controls
     /// </summary>
     public class CarouselViewPositionIndicator : StackLayout
     {
-        public static readonly BindableProperty SelectedIndicatorHeightProperty = Create(nameof(SelectedIndicatorHeight), typeof(double), 10d);
-        public static readonly BindableProperty SelectedIndicatorWidthProperty = Create(nameof(SelectedIndicatorWidth), typeof(double), 10d);
-        public static readonly BindableProperty UnselectedIndicatorHeightProperty = Create(nameof(UnselectedIndicatorHeight), typeof(double), 6d);
-        public static readonly BindableProperty UnselectedIndicatorWidthProperty = Create(nameof(UnselectedIndicatorWidth), typeof(double), 6d);
-        public static readonly BindableProperty SelectedIndicatorProperty = Create(nameof(SelectedIndicator), typeof(string), null);
-        public static readonly BindableProperty UnselectedIndicatorProperty = Create(nameof(UnselectedIndicator), typeof(string), null);
-        public static readonly BindableProperty ItemsSourceProperty = Create(nameof(ItemsSource), typeof(IEnumerable), null);
-        public static readonly BindableProperty PositionProperty = Create(nameof(Position), typeof(int), 0);
+        public static readonly BindableProperty SelectedIndicatorHeightProperty = BindableProperty.Create(nameof(SelectedIndicatorHeight), typeof(double), typeof(CarouselViewPositionIndicator), 10d, propertyChanged: OnIndicatorChanged);
+        public static readonly BindableProperty SelectedIndicatorWidthProperty = BindableProperty.Create(nameof(SelectedIndicatorWidth), typeof(double), typeof(CarouselViewPositionIndicator), 10d, propertyChanged: OnIndicatorChanged);
+        public static readonly BindableProperty UnselectedIndicatorHeightProperty = BindableProperty.Create(nameof(UnselectedIndicatorHeight), typeof(double), typeof(CarouselViewPositionIndicator), 6d, propertyChanged: OnIndicatorChanged);
+        public static readonly BindableProperty UnselectedIndicatorWidthProperty = BindableProperty.Create(nameof(UnselectedIndicatorWidth), typeof(double), typeof(CarouselViewPositionIndicator), 6d, propertyChanged: OnIndicatorChanged);
+        public static readonly BindableProperty SelectedIndicatorProperty = BindableProperty.Create(nameof(SelectedIndicator), typeof(string), typeof(CarouselViewPositionIndicator), null, propertyChanged: OnIndicatorChanged);
+        public static readonly BindableProperty UnselectedIndicatorProperty = BindableProperty.Create(nameof(UnselectedIndicator), typeof(string), typeof(CarouselViewPositionIndicator), null, propertyChanged: OnIndicatorChanged);
+        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(CarouselViewPositionIndicator), null, propertyChanged: OnIndicatorChanged);
+        public static readonly BindableProperty PositionProperty = BindableProperty.Create(nameof(Position), typeof(int), typeof(CarouselViewPositionIndicator), 0, propertyChanged: OnIndicatorChanged);
 
         public CarouselViewPositionIndicator()
         {
             Orientation = StackOrientation.Horizontal;
         }
 
-        public double SelectedIndicatorHeight { get => (double)GetValue(SelectedIndicatorHeightProperty); set => SetValue(SelectedIndicatorHeightProperty, value); }
-        public double SelectedIndicatorWidth { get => (double)GetValue(SelectedIndicatorWidthProperty); set => SetValue(SelectedIndicatorWidthProperty, value); }
-        public double UnselectedIndicatorHeight { get => (double)GetValue(UnselectedIndicatorHeightProperty); set => SetValue(UnselectedIndicatorHeightProperty, value); }
-        public double UnselectedIndicatorWidth { get => (double)GetValue(UnselectedIndicatorWidthProperty); set => SetValue(UnselectedIndicatorWidthProperty, value); }
-        public string SelectedIndicator { get => (string)GetValue(SelectedIndicatorProperty); set => SetValue(SelectedIndicatorProperty, value); }
-        public string UnselectedIndicator { get => (string)GetValue(UnselectedIndicatorProperty); set => SetValue(UnselectedIndicatorProperty, value); }
-        public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
-        public int Position { get => (int)GetValue(PositionProperty); set => SetValue(PositionProperty, value); }
+        public double SelectedIndicatorHeight
+        {
+            get => (double)GetValue(SelectedIndicatorHeightProperty);
+            set => SetValue(SelectedIndicatorHeightProperty, value);
+        }
 
-        private static BindableProperty Create(string name, System.Type type, object defaultValue) =>
-            BindableProperty.Create(name, type, typeof(CarouselViewPositionIndicator), defaultValue,
-                propertyChanged: (b, o, n) => ((CarouselViewPositionIndicator)b).UpdateIndicators());
+        public double SelectedIndicatorWidth
+        {
+            get => (double)GetValue(SelectedIndicatorWidthProperty);
+            set => SetValue(SelectedIndicatorWidthProperty, value);
+        }
+
+        public double UnselectedIndicatorHeight
+        {
+            get => (double)GetValue(UnselectedIndicatorHeightProperty);
+            set => SetValue(UnselectedIndicatorHeightProperty, value);
+        }
+
+        public double UnselectedIndicatorWidth
+        {
+            get => (double)GetValue(UnselectedIndicatorWidthProperty);
+            set => SetValue(UnselectedIndicatorWidthProperty, value);
+        }
+
+        public string SelectedIndicator
+        {
+            get => (string)GetValue(SelectedIndicatorProperty);
+            set => SetValue(SelectedIndicatorProperty, value);
+        }
+
+        public string UnselectedIndicator
+        {
+            get => (string)GetValue(UnselectedIndicatorProperty);
+            set => SetValue(UnselectedIndicatorProperty, value);
+        }
+
+        public IEnumerable ItemsSource
+        {
+            get => (IEnumerable)GetValue(ItemsSourceProperty);
+            set => SetValue(ItemsSourceProperty, value);
+        }
+
+        public int Position
+        {
+            get => (int)GetValue(PositionProperty);
+            set => SetValue(PositionProperty, value);
+        }
+
+        private static void OnIndicatorChanged(BindableObject bindable, object oldvalue, object newvalue)
+        {
+            ((CarouselViewPositionIndicator)bindable).UpdateIndicators();
+        }
 
         private void UpdateIndicators()
         {

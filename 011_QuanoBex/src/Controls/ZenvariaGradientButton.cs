@@ -28,8 +28,7 @@ namespace QuanoBex.Controls
             nameof(IsRounded),
             typeof(bool),
             typeof(ZenvariaGradientButton),
-            defaultValue: true,
-            propertyChanged: (b, o, n) => ((ZenvariaGradientButton)b).CornerRadius = (bool)n ? 2 : 0);
+            defaultValue: true);
 
         public bool IsRounded
         {

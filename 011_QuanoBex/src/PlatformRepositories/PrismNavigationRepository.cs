@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Prism.Navigation;
 using Xamarin.Forms;
 using Zenvaria.Interfaces.PlatformRepositories;
+using Zenvaria.ViewModels.ViewModels.Base;
 
 namespace QuanoBex.PlatformRepositories
 {
@@ -17,6 +18,6 @@ namespace QuanoBex.PlatformRepositories
         public Task NavigateToNewRoot(string path) => Device.InvokeOnMainThreadAsync(() => NavigationService.NavigateAsync(path));
 
         public Task NavigateToNewRoot(string path, object param) =>
-            Device.InvokeOnMainThreadAsync(() => NavigationService.NavigateAsync(path, new NavigationParameters { { "PARAMETER_KEY", param } }));
+            Device.InvokeOnMainThreadAsync(() => NavigationService.NavigateAsync(path, new NavigationParameters { { NavigationViewModelBase.PARAMETER_KEY, param } }));
     }
 }

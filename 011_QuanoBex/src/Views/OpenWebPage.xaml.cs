@@ -1,4 +1,3 @@
-using Zenvaria.DataStructures.Constants;
 using Zenvaria.Interfaces.Services;
 using System;
 using Xamarin.Forms;

@@ -12,8 +12,8 @@ namespace Zenvaria.Interfaces.Models.AppModel.Persisted
         }
 
         /// <summary>
-        /// Stored as an int and reads as Environments.Prd when unset, while AppModel.Environment
-        /// reads as Environments.Cp.
+        /// Stored as an int and reads as Environments.Production when unset, while
+        /// AppModel.Environment reads as Environments.Cp.
         /// </summary>
         [JsonProperty(PropertyName = "deployment_environment")]
         public Environments DeploymentEnvironment { get { return (Environments)GetValueOrDefault((int)Environments.Production); } set { AddOrUpdateValue((int)value); } }

@@ -1,4 +1,4 @@
-namespace Zenvaria.DataStructures.Constants
+namespace Zenvaria.ViewModels.ViewModels
 {
     /// <summary>
     /// Names the pages are registered under for navigation (their class names).
