@@ -69,6 +69,12 @@ namespace QuanoBex.Tests
             SimulatedBle.Device.SavedSsids.Add("Strong and Secure");
             ToTeloStatus();
             _session.WaitFor("== TeloStatus ==\nTelo Status\nEthernet\nDisconnected\nWi-Fi\nConnected\nStrong and Secure\nZenvaria Phone Service\nLive\nBluetooth\nConnected");
+            var status = ContainerLocator.Current.Resolve<IZenvariaBleStatusService>();
+            _session.Type("pause");
+            Assert.False(status.ConnectedToTelo);  // OnSleep lets go of the base
+            _session.Type("resume");
+            _session.WaitFor("Bluetooth\nConnected");  // OnResume listens again and finds it
+            Assert.True(status.ConnectedToTelo);
         }
 
         [Fact]
