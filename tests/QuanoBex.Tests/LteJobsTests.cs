@@ -50,7 +50,9 @@ namespace QuanoBex.Tests
             session.WaitFor("== TermsAndConditions ==");
             Assert.Equal("4F21A02", AppModel.ActivationInfo.DeviceCode);
             // Each read reaches the view model once, with the code's text.
-            var reads = Regex.Matches(ContainerLocator.Current.Resolve<ICslRepository>().ExtractAllLogs(), "BarType ActivationCode, data ([^\"]*)").Select(m => m.Groups[1].Value);
+            string logged;  // the records sent to the backend so far and those still kept
+            lock (backend.State) logged = string.Concat(backend.State.Uploads.Select(u => u.Body)) + ContainerLocator.Current.Resolve<ICslRepository>().ExtractAllLogs();
+            var reads = Regex.Matches(logged, "BarType ActivationCode, data ([^\"]*)").Select(m => m.Groups[1].Value);
             Assert.Equal("4f21a02", reads.Last());
             Assert.DoesNotContain("", reads);
         }
