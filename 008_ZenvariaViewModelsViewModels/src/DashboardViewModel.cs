@@ -392,9 +392,10 @@ namespace Zenvaria.ViewModels.ViewModels
                 _hideNotifications = true;
             }
 
-            // The callback runs once a second until it returns false.
+            // A zero interval makes the callback run again as soon as possible until it returns
+            // false.
             Device.StartTimer(
-                TimeSpan.FromSeconds(1L),
+                TimeSpan.FromSeconds(0L),
                 () => RunTimer(token.Token));
             RaisePropertyChanged(nameof(TimerIsActive));
             _runTimer = token;

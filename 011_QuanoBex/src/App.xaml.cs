@@ -149,8 +149,8 @@ namespace QuanoBex
         {
             base.OnResume();
             CslRepository.LogSystemAppFg();
-            // Each return to the foreground logs the event and searches for the BLE device again.
-            ZenvariaBleStatusService.FindBleDevice();
+            // Each return to the foreground logs the event and restores the BLE connection: listening again, then the device's code.
+            ZenvariaBleStatusService.RestoreBleConnection();
         }
 
         bool LogCrashAndScheduleUpload()

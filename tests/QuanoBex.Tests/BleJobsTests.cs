@@ -119,7 +119,7 @@ namespace QuanoBex.Tests
 
         /// <summary>The one long test: the app searches for the base for its fixed 30 s.</summary>
         [Fact]
-        public void BluetoothOffAsksToTurnItOnAndABaseOutOfRangeIsNotFound()
+        public void BluetoothOffAsksToTurnItOnAFailedConnectionCrashesAndABaseOutOfRangeIsNotFound()
         {
             ToTeloConnectionType();
             Type("tap USE WIFI NETWORK", "tap Ok", "tap Allow", "tap USE WIFI NETWORK", "ble off", "tap YES, GRANT ACCESS TO BLUETOOTH", "tap Allow");
@@ -129,7 +129,9 @@ namespace QuanoBex.Tests
             Type("tap Settings");
             Assert.Contains(">> Opened: android.settings.BLUETOOTH_SETTINGS", _session.Screen());
 
-            Type("ble on", "ble away", "tap CONNECT TO TELO");
+            Type("ble on", "ble fail", "tap CONNECT TO TELO");
+            Until("== ConnectionToTeloCrashed ==");  // the phone's Bluetooth stack reported "Connection failed - 133"
+            Type("back", "ble away", "tap CONNECT TO TELO");
             Assert.Contains("!! Connecting to Telo Air 2 [Cancel]", _session.Screen());
             Until("We couldn't find your Telo.", 35);
             Type("ble near", "tap CONNECT TO TELO");

@@ -180,8 +180,7 @@ namespace QuanoBex.Tests
             Assert.Contains($"WebView: {backend.Url}/pages/privacy/us", Do(session, "back", "tap Privacy policy"));
             Do(session, "back", "tap Push Notifications", "tap YES, KEEP ME UPDATED", "tap Allow");
             Assert.True(AndroidHostBridge.IsPermissionGranted(Android.Manifest.Permission.PostNotifications));
-            Do(session, "tap NOT NOW");
-            Assert.Equal("== DashboardOptions ==", session.Page());
+            Assert.Equal("== Dashboard: Dashboard ==", session.Page());
         }
 
         [Fact]

@@ -135,8 +135,6 @@ namespace QuanoBex.Tests
             session.Input("tap Push Notifications");
             session.Input("tap YES, KEEP ME UPDATED");
             session.Input("tap Allow");
-            session.Input("pause");
-            session.Input("resume");
             Assert.Equal("== Dashboard: Dashboard ==", session.Page());
         }
 
@@ -158,7 +156,7 @@ namespace QuanoBex.Tests
         }
 
         [Fact]
-        public void DebugMenuSendPushReachesThePushServer()
+        public void DebugMenuSendPushReachesThePushServerAndThePhone()
         {
             using var session = LogIn(out var backend);
             using var _ = backend;
@@ -167,6 +165,8 @@ namespace QuanoBex.Tests
             session.Input("tap Send Push Notification");
             var sent = Assert.Single(backend.State.SentPushes);
             Assert.Equal("00186139E388/TestPush/com.zenvaria.quanobex", $"{sent["name"]}/{sent["type"]}/{sent["app_name"]}");
+            session.Input("wait 1.5");  // the Firebase stand-in fetches it from the push service
+            Assert.Contains("!! Test push has been received.", session.Screen());
         }
 
         // PushNotificationService rules, over fakes.

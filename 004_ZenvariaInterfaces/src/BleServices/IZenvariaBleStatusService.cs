@@ -30,6 +30,8 @@ namespace Zenvaria.Interfaces.BleServices
 
         void FindBleDevice();
 
+        void RestoreBleConnection();
+
         /// <summary>
         /// Returns null when availability cannot be determined.
         /// </summary>

@@ -28,6 +28,7 @@ namespace AndroidHost
         readonly List<string> _shown = new List<string>();
         int _shownSeen;
         string _message;
+        Activity _covered;
 
         public bool Ended { get; private set; }
 
@@ -45,6 +46,7 @@ namespace AndroidHost
             AndroidHostBridge.ActivityFinishRequested += OnFinishRequested;
             AndroidHostBridge.ProcessKilled += OnProcessKilled;
             AndroidHostBridge.Shown += OnShown;
+            AndroidHostBridge.PermissionDialog += OnPermissionDialog;
             Step(() =>
             {
                 var appType = AndroidHostBridge.ApplicationType;
@@ -85,9 +87,9 @@ namespace AndroidHost
                     Settle();
                     break;
                 case "scan": Step(() => _message = ScannerCamera.Scan(rest) > 0 ? null : "The camera sees no scanner."); break;
-                case "ble": Step(() => _message = Shiny.BluetoothLE.SimulatedBle.Set(rest) ? null : "ble off|on|away|near [myxid]"); break;
+                case "ble": Step(() => _message = Shiny.BluetoothLE.SimulatedBle.Set(rest) ? null : "ble off|on|away|near [myxid]|fail"); break;
                 case "quit": Ended = true; break;
-                default: _message = "Commands: tap <text>, doubletap <image>, link <address>, type <field> <text>, back, pause, resume, wait <seconds>, push <key>=<value>..., scan <text>, ble off|on|away|near [myxid], quit"; break;
+                default: _message = "Commands: tap <text>, doubletap <image>, link <address>, type <field> <text>, back, pause, resume, wait <seconds>, push <key>=<value>..., scan <text>, ble off|on|away|near [myxid]|fail, quit"; break;
             }
         }
 
@@ -99,7 +101,7 @@ namespace AndroidHost
                 text.AppendLine("(the app is closed)");
             else if (Top == null)
                 text.AppendLine("(no activity)");
-            else if (!_resumed.Contains(Top))
+            else if (!_resumed.Contains(Top) && Top != _covered)
                 text.AppendLine("(home screen: the app is in the background)");
             else if (Top is Xamarin.Forms.Platform.Android.FormsAppCompatActivity)
                 ScreenText.Write(text);
@@ -121,6 +123,7 @@ namespace AndroidHost
             AndroidHostBridge.ActivityFinishRequested -= OnFinishRequested;
             AndroidHostBridge.ProcessKilled -= OnProcessKilled;
             AndroidHostBridge.Shown -= OnShown;
+            AndroidHostBridge.PermissionDialog -= OnPermissionDialog;
             while (PopupNavigation.Instance.PopupStack.Count > 0)
                 PopupNavigation.Instance.PopAsync();
         }
@@ -131,11 +134,18 @@ namespace AndroidHost
 
         void OnProcessKilled() => Ended = true;
 
+        /// <summary>A permission dialog covers the activity on top: it pauses as with `pause` and resumes once the dialog is answered.</summary>
+        void OnPermissionDialog(bool open)
+        {
+            if (open && Top is Activity a && _resumed.Contains(a)) { _covered = a; Pause(a); Stop(a); }
+            else if (!open && _covered is Activity c) { _covered = null; if (_stack.Contains(c)) { StartIfStopped(c); Resume(c); } }
+        }
+
         /// <summary>A tap in the notification shade: the newest notification whose title or text is <paramref name="text"/>.</summary>
         static bool TapNotification(string text)
         {
             var manager = (NotificationManager)Application.Context.GetSystemService(Context.NotificationService);
-            var hit = manager.ActiveNotifications.LastOrDefault(n => new[] { n.Value.ToString(), n.Value.ContentTitle }.Any(t => string.Equals(t, text, StringComparison.OrdinalIgnoreCase)));
+            var hit = manager.ActiveNotifications.LastOrDefault(n => new[] { n.Value.ToString(), n.Value.ContentTitle, n.Value.ContentText }.Any(t => string.Equals(t, text, StringComparison.OrdinalIgnoreCase)));
             if (hit.Value != null) manager.Open(hit.Key);
             return hit.Value != null;
         }

@@ -380,10 +380,24 @@ namespace BackendServer
                 return Push(ctx, () =>
                 {
                     if (string.IsNullOrEmpty(b.Str("app_name"))) return J(new { status = "error", error = "app_name is required" }, 400);
-                    var targets = s.PushRegistrations.Count(r => r.Name == b.Str("name") && r.AppName == b.Str("app_name"));
+                    var targets = s.PushRegistrations.Where(r => r.Name == b.Str("name") && r.AppName == b.Str("app_name")).ToList();
                     s.SentPushes.Add(b.DeepClone());
-                    return J(new { status = "success", sent = targets });
+                    // The push service: each phone registered under the name gets a data message (the type as its category).
+                    foreach (var r in targets)
+                        s.WaitingPushes.Add((r.Token, new Dictionary<string, string> { ["category"] = b.Str("type"), ["body"] = b.Str("text") }));
+                    return J(new { status = "success", sent = targets.Count });
                 });
+            });
+            // The phone's Firebase stand-in fetches the messages waiting for its token (each once).
+            app.MapGet("/push/messages", (HttpContext ctx) =>
+            {
+                var token = Query(ctx).GetValueOrDefault("token");
+                lock (s)
+                {
+                    var messages = s.WaitingPushes.Where(m => m.Token == token).Select(m => m.Data).ToList();
+                    s.WaitingPushes.RemoveAll(m => m.Token == token);
+                    return J(messages);
+                }
             });
 
             // Log upload from the native logging library: kept, answered with success.

@@ -90,6 +90,7 @@ namespace BackendServer
         public Dictionary<string, string> VaultTokens { get; } = new();
         public List<PushRegistration> PushRegistrations { get; } = new();
         public List<JsonNode> SentPushes { get; } = new();
+        public List<(string Token, Dictionary<string, string> Data)> WaitingPushes { get; } = new();
         public List<Upload> Uploads { get; } = new();
         public int LteReadings { get; set; }
 

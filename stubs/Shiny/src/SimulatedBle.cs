@@ -21,7 +21,10 @@ namespace Shiny.BluetoothLE
 
         public static SimulatedBaseDevice Device => Manager.Device;
 
-        /// <summary>The host's `ble` input: off/on switch the phone's Bluetooth, away/near take the device out of range and back ("near MYXID": another unit).</summary>
+        /// <summary>
+        /// The host's `ble` input: off/on switch the phone's Bluetooth, away/near take the device out of range and back ("near MYXID": another unit),
+        /// fail makes the next connection to it fail. Out of reach, a connected device reports Disconnected.
+        /// </summary>
         public static bool Set(string state)
         {
             var words = state.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -35,8 +38,10 @@ namespace Shiny.BluetoothLE
                 case "on": AccessState = AccessState.Available; break;
                 case "away": Device.InRange = false; break;
                 case "near": Device.InRange = true; break;
+                case "fail": Manager.FailNextConnection = true; break;
                 default: return false;
             }
+            if (!Manager.Reaches) Manager.LostReach();
             return true;
         }
     }
@@ -54,6 +59,9 @@ namespace Shiny.BluetoothLE
         public AccessState AccessState { get; set; } = AccessState.Available;
 
         public bool IsScanning => _scan != null;
+
+        /// <summary>The next connection fails as the phone's Bluetooth stack reports a failed GATT connection (status 133).</summary>
+        public bool FailNextConnection { get; set; }
 
         /// <summary>The phone's manager first asks the host for the Bluetooth runtime permissions (Android 12+).</summary>
         public bool AsksPermissions { get; set; }
@@ -114,6 +122,8 @@ namespace Shiny.BluetoothLE
         }
 
         internal bool Reaches => AccessState == AccessState.Available && Device.InRange;
+
+        internal void LostReach() => _peripheral.LostReach();
     }
 
     /// <summary>The base device as the phone sees it: one peripheral with its one service and characteristic.</summary>
@@ -122,6 +132,7 @@ namespace Shiny.BluetoothLE
         readonly SimulatedBleManager _manager;
         readonly Subject<ConnectionState> _status = new Subject<ConnectionState>();
         readonly Subject<GattCharacteristicResult> _notifications = new Subject<GattCharacteristicResult>();
+        readonly Subject<BleException> _failed = new Subject<BleException>();
         volatile bool _notifying;
         int _connection;
 
@@ -143,17 +154,30 @@ namespace Shiny.BluetoothLE
 
         public IObservable<ConnectionState> WhenStatusChanged() => _status;
 
-        public IObservable<BleException> WhenConnectionFailed() => Observable.Never<BleException>();
+        public IObservable<BleException> WhenConnectionFailed() => _failed;
 
-        /// <summary>Connected after a short while, or back to Disconnected when the device is out of reach.</summary>
+        /// <summary>Connected after a short while, or back to Disconnected when the device is out of reach or the connection fails.</summary>
         public void Connect(ConnectionConfig config)
         {
             var connection = SetStatus(ConnectionState.Connecting, true);
             Task.Delay(300).ContinueWith(_ =>
             {
+                if (connection != _connection)
+                    return;
+                var failed = _manager.FailNextConnection;
+                _manager.FailNextConnection = false;
+                if (failed)
+                    _failed.OnNext(new BleException("Connection failed - 133"));
                 if (connection == _connection)
-                    SetStatus(_manager.Reaches ? ConnectionState.Connected : ConnectionState.Disconnected, false);
+                    SetStatus(_manager.Reaches && !failed ? ConnectionState.Connected : ConnectionState.Disconnected, false);
             });
+        }
+
+        /// <summary>The device out of reach: a connection (or an attempt) ends Disconnected.</summary>
+        internal void LostReach()
+        {
+            if (Status != ConnectionState.Disconnected)
+                SetStatus(ConnectionState.Disconnected, true);
         }
 
         public void CancelConnection() => SetStatus(ConnectionState.Disconnected, true);

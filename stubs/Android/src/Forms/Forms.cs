@@ -99,10 +99,12 @@ namespace Xamarin.Forms
             /// <summary>Renderers never render here, so native views have no size of their own.</summary>
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
 
+            /// <summary>Each tick posts the next; a zero interval's next tick runs behind the work already posted (MainThreadQueue.PostTick).</summary>
             public void StartTimer(TimeSpan interval, Func<bool> callback)
             {
-                void Tick() { if (callback()) AndroidHostBridge.MainThread.PostDelayed(interval, Tick); }
-                AndroidHostBridge.MainThread.PostDelayed(interval, Tick);
+                void Tick() { if (callback()) Next(); }
+                void Next() { if (interval > TimeSpan.Zero) AndroidHostBridge.MainThread.PostDelayed(interval, Tick); else AndroidHostBridge.MainThread.PostTick(Tick); }
+                Next();
             }
         }
 

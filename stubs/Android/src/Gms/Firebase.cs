@@ -1,9 +1,13 @@
 // Stand-in for Google Play services (Android.Gms.*) and Firebase (app, messaging, remote config, analytics,
 // crashlytics): the members the app's code calls. Calls are recorded in AndroidHostBridge.Recorded; push
-// messages and remote-config values come from the host (AndroidHostBridge.DeliverPush / RemoteConfig).
+// messages come from the host (AndroidHostBridge.DeliverPush) and from the push service (the backend stand-in),
+// remote-config values from the host (RemoteConfig).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -154,8 +158,43 @@ namespace Firebase.Messaging
                 Store.Set("messaging", "token", token = "stand-in-token-" + Guid.NewGuid().ToString("N"));
                 FirebaseMessagingService.NewToken(token);
             }
+            if (System.Threading.Interlocked.Exchange(ref _receiving, 1) == 0)
+                System.Threading.Tasks.Task.Run(Receive);
             return new Task(new Java.Lang.String(token));
         }
+
+        static int _receiving;
+
+        /// <summary>
+        /// The push service's connection, open from the first token request: every second it fetches the messages waiting
+        /// for this install's token, and each arrives as AndroidHostBridge.DeliverPush delivers it.
+        /// </summary>
+        static async System.Threading.Tasks.Task Receive()
+        {
+            using var http = new HttpClient();
+            while (true)
+            {
+                await System.Threading.Tasks.Task.Delay(1000);
+                var token = Store.Get("messaging", "token");
+                if (token == null) continue;
+                try
+                {
+                    foreach (var data in await http.GetFromJsonAsync<List<Dictionary<string, string>>>(PushService + "/push/messages?token=" + Uri.EscapeDataString(token)))
+                        FirebaseMessagingService.Deliver(data);
+                }
+                catch (HttpRequestException) { }
+            }
+        }
+
+        /// <summary>The push service: the backend the app's settings name (QUANOBEX_BACKEND_URL, else its settings file's default environment).</summary>
+        static string PushService => System.Environment.GetEnvironmentVariable("QUANOBEX_BACKEND_URL") is { Length: > 0 } url ? url.TrimEnd('/') : SettingsBackend.Value;
+
+        static readonly Lazy<string> SettingsBackend = new Lazy<string>(() =>
+        {
+            using var file = System.Reflection.Assembly.Load("Zenvaria.Services").GetManifestResourceStream("Zenvaria.Services.config.json");
+            var settings = JsonNode.Parse(file);
+            return ((string)settings["EnvironmentUris"][(string)settings["DefaultEnvironment"]]["WebApiBaseUri"]).TrimEnd('/');
+        });
     }
 }
 

@@ -41,7 +41,9 @@
 //                 Forms sends a page's alerts only once the page is platform-enabled: LoadApplication marks the
 //                 app's tree and modal pages; a page shown outside it (e.g. a popup) needs IsPlatformEnabled = true.
 //   Permissions   IsPermissionGranted / SetPermission (kept in DataDir); PermissionAnswer: null = a request
-//                 opens an "Allow"/"Don't allow" dialog, true/false = requests are answered so at once.
+//                 opens an "Allow"/"Don't allow" dialog, true/false = requests are answered so at once. The
+//                 dialog covers the activity: event PermissionDialog(true) when it opens (the host pauses the
+//                 activity, as "pause"), (false) once answered, after the result (the host resumes it).
 //   Notifications (NotificationManager)Application.Context.GetSystemService(Context.NotificationService):
 //                 ActiveNotifications and Open(id) (a tap). AlarmManager: Alarms (they fire by themselves).
 //   Firebase      RemoteConfig: the values the remote-config server holds (FetchAndActivate takes them).
@@ -104,6 +106,7 @@ namespace Android.App
         public static event Action ProcessKilled;
         public static event Action<string> Shown;
         public static event Action<HostDialog> DialogOpened;
+        public static event Action<bool> PermissionDialog;
 
         public static Type ApplicationType => AppTypes(t => typeof(Application).IsAssignableFrom(t) && t.IsDefined(typeof(ApplicationAttribute))).FirstOrDefault();
         public static Type LauncherActivityType => AppTypes(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true).FirstOrDefault();
@@ -146,8 +149,13 @@ namespace Android.App
                 var results = permissions.Select(p => IsPermissionGranted(p) ? Permission.Granted : Permission.Denied).ToArray();
                 MainThread.Post(() => activity?.OnRequestPermissionsResult(requestCode, permissions, results));
             }
-            if (missing.Length == 0 || PermissionAnswer.HasValue) Answer(PermissionAnswer ?? true);
-            else OpenDialog("Permission", "Allow the app: " + string.Join(", ", missing) + "?", new[] { "Allow", "Don't allow" }, b => Answer(b == "Allow"));
+            if (missing.Length == 0 || PermissionAnswer.HasValue) { Answer(PermissionAnswer ?? true); return; }
+            MainThread.Post(() => PermissionDialog?.Invoke(true));
+            OpenDialog("Permission", "Allow the app: " + string.Join(", ", missing) + "?", new[] { "Allow", "Don't allow" }, b =>
+            {
+                Answer(b == "Allow");
+                MainThread.Post(() => PermissionDialog?.Invoke(false));
+            });
         }
 
         public static void DeliverPush(IDictionary<string, string> data) => Firebase.Messaging.FirebaseMessagingService.Deliver(data);
@@ -254,7 +262,8 @@ namespace Android.App
     public sealed class MainThreadQueue
     {
         readonly object _lock = new object();
-        readonly List<(long Due, Action Work)> _items = new List<(long, Action)>();
+        readonly List<(long Due, Action Work, long Seq)> _items = new List<(long, Action, long)>();
+        long _seq;
         readonly Stopwatch _clock = Stopwatch.StartNew();
         readonly SynchronizationContext _context;
         int _threadId = -1;
@@ -266,20 +275,29 @@ namespace Android.App
 
         public void Post(Action work) => PostDelayed(TimeSpan.Zero, work);
 
-        public void PostDelayed(TimeSpan delay, Action work)
+        public void PostDelayed(TimeSpan delay, Action work) => Add(delay, work, false);
+
+        /// <summary>
+        /// A zero-interval timer's next tick: due now, behind the work already posted. RunPending neither counts it as
+        /// work nor runs one posted while it runs, so a step still ends and the next input is read.
+        /// </summary>
+        public void PostTick(Action work) => Add(TimeSpan.Zero, work, true);
+
+        void Add(TimeSpan delay, Action work, bool tick)
         {
             lock (_lock)
             {
                 var due = _clock.ElapsedMilliseconds + (long)Math.Max(0, delay.TotalMilliseconds);
+                var item = (due, work, tick ? ++_seq : 0);
                 var i = _items.FindIndex(x => x.Due > due);
-                if (i < 0) _items.Add((due, work)); else _items.Insert(i, (due, work));
+                if (i < 0) _items.Add(item); else _items.Insert(i, item);
                 Monitor.PulseAll(_lock);
             }
         }
 
         public void Clear() { lock (_lock) _items.Clear(); }
 
-        /// <summary>Runs the work due now (and what it posts for now) on the calling thread; returns how many ran.</summary>
+        /// <summary>Runs the work due now (and what it posts for now) on the calling thread; returns how many ran (ticks aside).</summary>
         public int RunPending() => Pump(TimeSpan.Zero, null);
 
         /// <summary>Runs the queue for this long (real time), sleeping while nothing is due.</summary>
@@ -294,6 +312,8 @@ namespace Android.App
             var old = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(_context);
             var count = 0;
+            long ticksBefore;
+            lock (_lock) ticksBefore = _seq;
             try
             {
                 var end = _clock.ElapsedMilliseconds + (long)time.TotalMilliseconds;
@@ -303,12 +323,16 @@ namespace Android.App
                     lock (_lock)
                     {
                         var now = _clock.ElapsedMilliseconds;
-                        if (_items.Count > 0 && _items[0].Due <= now) { work = _items[0].Work; _items.RemoveAt(0); }
+                        if (_items.Count > 0 && _items[0].Due <= now && (time > TimeSpan.Zero ? now < end : _items[0].Seq <= ticksBefore))
+                        {
+                            work = _items[0].Work;
+                            if (_items[0].Seq == 0) count++;
+                            _items.RemoveAt(0);
+                        }
                         else if (now >= end) break;
                         else Monitor.Wait(_lock, (int)(Math.Min(end, _items.Count > 0 ? _items[0].Due : end) - now));
                     }
                     if (work == null) continue;
-                    count++;
                     try { work(); }
                     catch (Exception e) when (AndroidEnvironment.Raise(e)) { }
                 }
