@@ -115,7 +115,7 @@ namespace QuanoBex.Tests
 
         /// <summary>The one long test: the app searches for the base for its fixed 30 s.</summary>
         [Fact]
-        public void BluetoothOffAsksToTurnItOnAndABaseOutOfRangeIsNotFound()
+        public void BluetoothOffAsksToTurnItOnAFailedConnectionCrashesAndABaseOutOfRangeIsNotFound()
         {
             ToTeloConnectionType();
             _session.Type("tap USE WIFI NETWORK", "tap Ok", "tap Allow", "tap USE WIFI NETWORK", "ble off", "tap YES, GRANT ACCESS TO BLUETOOTH", "tap Allow");
@@ -125,7 +125,9 @@ namespace QuanoBex.Tests
             _session.Type("tap Settings");
             Assert.Contains(">> Opened: android.settings.BLUETOOTH_SETTINGS", _session.Screen());
 
-            _session.Type("ble on", "ble away", "tap CONNECT TO TELO");
+            _session.Type("ble on", "ble fail", "tap CONNECT TO TELO");
+            _session.WaitFor("== ConnectionToTeloCrashed ==");  // the phone's Bluetooth stack reported "Connection failed - 133"
+            _session.Type("back", "ble away", "tap CONNECT TO TELO");
             Assert.Contains("!! Connecting to Telo Air 2 [Cancel]", _session.Screen());
             _session.WaitFor("We couldn't find your Telo.", 35);
             _session.Type("ble near", "tap CONNECT TO TELO");

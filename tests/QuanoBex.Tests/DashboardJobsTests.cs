@@ -175,8 +175,7 @@ namespace QuanoBex.Tests
             Assert.Contains($"WebView: {backend.Url}/pages/privacy/us", session.Type("back", "tap Privacy policy"));
             session.Type("back", "tap Push Notifications", "tap YES, KEEP ME UPDATED", "tap Allow");
             Assert.True(AndroidHostBridge.IsPermissionGranted(Android.Manifest.Permission.PostNotifications));
-            session.Type("tap NOT NOW");
-            Assert.Equal("== DashboardOptions ==", session.Page());
+            Assert.Equal("== Dashboard: Dashboard ==", session.Page());
         }
 
         [Fact]
@@ -194,13 +193,13 @@ namespace QuanoBex.Tests
             Assert.Contains("[Done!]", session.Type("tap Send CSL logs", "wait 0.5"));
             Assert.True(backend.State.Uploads.Count > uploads);
 
+            uploads = backend.State.Uploads.Count;
             var data = session.Type("tap View Debug Data", "tap Allow");
             foreach (var part in new[] { "# No product features are assigned.", "# Camera perm. is granted:", "# Active Environment: Cp", "# Device name:",
                          "# No push tokens to delete", "# TeloAir2 BLE is connected:", "# LTE data is unavailable", "# Firebase options:" })
                 Assert.Contains(part, data);
 
             // Going to the background writes its record, then sends what the app has logged since the last upload.
-            uploads = backend.State.Uploads.Count;
             session.Type("pause");
             string Sent() { lock (backend.State) return string.Concat(backend.State.Uploads.Skip(uploads).Select(u => u.Body)); }
             for (var i = 0; i < 50 && !Sent().Contains("\"app_bg\""); i++)
