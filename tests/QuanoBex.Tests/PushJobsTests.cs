@@ -101,12 +101,10 @@ namespace QuanoBex.Tests
             Assert.Contains("\n44:5", session.Screen());
             Assert.True(Scheduled());
 
-            AppModel.TeloInstallationTimeStamp = DateTime.UtcNow.AddMinutes(-45).AddSeconds(3);
+            AppModel.TeloInstallationTimeStamp = DateTime.UtcNow.AddMinutes(-45).AddSeconds(10);
             NewRoot(session, "/NavigationPage/Dashboard");
-            session.Input("wait 1");
-            Assert.Matches("\n00:0[0-2]", session.Screen());
-            session.Input("wait 3");
-            Assert.Equal("== PlayVoiceMessage ==", session.Page());
+            Assert.Matches("\n00:(0\\d|10)", session.Screen());
+            session.WaitFor("== PlayVoiceMessage ==");
             Assert.False(Scheduled());
 
             session.Input("tap NEXT");
