@@ -1,5 +1,4 @@
 using System.Linq;
-using Android.App;
 using AndroidHost;
 using Prism.Ioc;
 using Xunit;
@@ -26,27 +25,20 @@ namespace QuanoBex.Tests
         [Fact]
         public void LogInShowsTheDashboardAndStoredCredentialsOpenItOnTheNextStart()
         {
-            using var backend = BackendServer.Program.Start("http://127.0.0.1:0");
-            System.Environment.SetEnvironmentVariable("QUANOBEX_BACKEND_URL", backend.Url);
-            string dataDir;
-            using (var session = HostTest.Start())
-            {
-                dataDir = AndroidHostBridge.DataDir;
-                session.Type("tap MANAGE AN EXISTING ZENVARIA DEVICE", "type ZenvariaTextEntryPhoneNumber 9255550100");
-                Assert.Contains("[LOG IN] (disabled)", session.Screen());
-                session.LogIn(password: "wrong");
-                Assert.Contains("don't recognize", session.Screen());
-                session.Type("tap OK");
-                session.LogIn();
-                Assert.Equal("== PermissionForPushNotifications ==", session.Page());  // the first dashboard opens it
-                session.Type("tap NOT NOW", "back");
-                Assert.Equal("== Dashboard: Dashboard ==", session.Page());
-                Assert.Contains("925 555 0100", session.Screen());
-            }
-            AndroidHostBridge.Reset();
-            AndroidHostBridge.DataDir = dataDir;
-            using var again = new HostSession();
-            again.Start();
+            using var session = HostTest.StartWithBackend(out var backend);
+            using var _ = backend;
+            session.Type("tap MANAGE AN EXISTING ZENVARIA DEVICE", "type ZenvariaTextEntryPhoneNumber 9255550100");
+            Assert.Contains("[LOG IN] (disabled)", session.Screen());
+            session.LogIn(password: "wrong");
+            Assert.Contains("don't recognize", session.Screen());
+            session.Type("tap OK");
+            session.LogIn();
+            Assert.Equal("== PermissionForPushNotifications ==", session.Page());  // the first dashboard opens it
+            session.Type("tap NOT NOW", "back");
+            Assert.Equal("== Dashboard: Dashboard ==", session.Page());
+            Assert.Contains("925 555 0100", session.Screen());
+
+            using var again = session.Restart();
             again.Input("wait 1");
             Assert.Equal("== Dashboard: Dashboard ==", again.Page());
         }

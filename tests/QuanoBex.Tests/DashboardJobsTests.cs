@@ -54,18 +54,6 @@ namespace QuanoBex.Tests
             Assert.Equal("== GuideToStatusLights ==", session.Page());
         }
 
-        /// <summary>The app started again on the same data folder (stored login and activation kept).</summary>
-        static HostSession Restart(HostSession session)
-        {
-            var dataDir = AndroidHostBridge.DataDir;
-            session.Dispose();
-            AndroidHostBridge.Reset();
-            AndroidHostBridge.DataDir = dataDir;
-            var next = new HostSession();
-            next.Start();
-            return next;
-        }
-
         [Fact]
         public void CanadianCustomersSeeNoLteButtons()
         {
@@ -74,7 +62,7 @@ namespace QuanoBex.Tests
             ToDashboard(first);
             // The device's country is known from its activation on this phone.
             ContainerLocator.Current.Resolve<IAppModel>().ActivationInfo.DeviceInfo.PartnerId = "ZENVARIA_VIP_ca";
-            using var session = Restart(first);
+            using var session = first.Restart();
             Assert.Equal("== Dashboard: Dashboard ==", session.Page());
             var screen = session.Screen();
             Assert.Contains("[CONFIGURE TELO AIR 2]", screen);
@@ -214,7 +202,7 @@ namespace QuanoBex.Tests
             using var _ = backend;
             Assert.Contains("The app crashed", session.Type("doubletap oomalogo.png", "tap Produce Crash"));
             Assert.True(session.Ended);
-            using var next = Restart(session);
+            using var next = session.Restart();
             next.Input("wait 5.5");
             Assert.Contains(backend.State.Uploads, u => u.Body.Contains("Exception,Killed") && u.Body.Contains("This is a test Crashlytics exception"));
         }

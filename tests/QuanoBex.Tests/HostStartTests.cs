@@ -36,6 +36,18 @@ namespace QuanoBex.Tests
             return Start();
         }
 
+        /// <summary>Ends the app and starts it again on the same data folder (stored login and activation kept).</summary>
+        public static HostSession Restart(this HostSession session)
+        {
+            var dataDir = AndroidHostBridge.DataDir;
+            session.Dispose();
+            AndroidHostBridge.Reset();
+            AndroidHostBridge.DataDir = dataDir;
+            var next = new HostSession();
+            next.Start();
+            return next;
+        }
+
         public static string Page(this HostSession session) => session.Screen().Split('\n')[0].Trim();
 
         /// <summary>Types the lines into the host, one step each, and returns the screen after the last.</summary>
