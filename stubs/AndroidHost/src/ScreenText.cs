@@ -111,9 +111,10 @@ namespace AndroidHost
         {
             if (BrowserPage() is WebPage browser)
             {
-                if (browser.Links.Contains(url))
+                var linked = browser.Links.Contains(url);
+                if (linked)
                     AndroidHostBridge.Browser.LoadUrl(url);
-                return browser.Links.Contains(url);
+                return linked;
             }
             var web = TopPage(out _) is ContentPage page && page.Content != null ? WebViewIn(page.Content) : null;
             if (web == null || !PageIn(web).Links.Contains(url))
