@@ -148,7 +148,8 @@ namespace QuanoBex
         {
             base.OnResume();
             CslRepository.LogSystemAppFg();
-            // Each return to the foreground logs the event and restores the BLE connection: listening again, then the device's code.
+            // Each return to the foreground logs the event and restores the BLE connection:
+            // listening again, then the device's code.
             ZenvariaBleStatusService.RestoreBleConnection();
         }
 

@@ -73,8 +73,9 @@ namespace QuanoBex.Tests
             _session.Type("pause");
             Assert.False(status.ConnectedToTelo);  // OnSleep lets go of the base
             _session.Type("resume");
-            _session.WaitFor("Bluetooth\nConnected");  // OnResume listens again and finds it
+            _session.WaitFor("Live\nBluetooth\nConnected");  // OnResume listens again and finds it
             Assert.True(status.ConnectedToTelo);
+            Assert.DoesNotContain("Retrieving status...", _session.Type("wait 1"));  // the one loading overlay is gone
         }
 
         [Fact]

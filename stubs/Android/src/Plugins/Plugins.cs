@@ -61,17 +61,30 @@ namespace Acr.UserDialogs
             public void HideLoading() { _loading?.Dispose(); _loading = null; }
         }
 
-        /// <summary>A loading overlay: a dialog without buttons (or with the cancel button) until hidden.</summary>
+        /// <summary>A loading overlay: a dialog without buttons (or with the cancel button) until hidden. As the
+        /// library's one shared overlay: showing one replaces the one shown, and hiding any closes the one shown.</summary>
         sealed class Progress : IProgressDialog
         {
+            static readonly object Gate = new object();
+            static HostDialog _shown;
             readonly string _title, _cancelText;
             readonly Action _onCancel;
             HostDialog _dialog;
 
             public Progress(string title, Action onCancel, string cancelText) { _title = title; _onCancel = onCancel; _cancelText = cancelText; }
             public bool IsShowing => _dialog?.IsOpen == true;
-            public void Show() { if (!IsShowing) _dialog = AndroidHostBridge.OpenDialog(_title, null, new[] { _cancelText }, b => { if (b != null) _onCancel?.Invoke(); }); }
-            public void Hide() => _dialog?.Close();
+
+            public void Show()
+            {
+                lock (Gate)
+                {
+                    if (IsShowing) return;
+                    _shown?.Close();
+                    _dialog = _shown = AndroidHostBridge.OpenDialog(_title, null, new[] { _cancelText }, b => { if (b != null) _onCancel?.Invoke(); });
+                }
+            }
+
+            public void Hide() { lock (Gate) { _shown?.Close(); _shown = null; } }
             public void Dispose() => Hide();
         }
     }
