@@ -13,9 +13,6 @@ namespace Acr.UserDialogs
 {
     public interface IProgressDialog : IDisposable
     {
-        bool IsShowing { get; }
-        void Show();
-        void Hide();
     }
 
     public interface IUserDialogs
@@ -23,8 +20,6 @@ namespace Acr.UserDialogs
         Task AlertAsync(string message, string title = null, string okText = null, CancellationToken? cancelToken = null);
         Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null);
         IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true);
-        void ShowLoading(string title = null);
-        void HideLoading();
     }
 
     public static class UserDialogs
@@ -34,8 +29,6 @@ namespace Acr.UserDialogs
 
         sealed class HostDialogs : IUserDialogs
         {
-            IProgressDialog _loading;
-
             static Task<string> Ask(string title, string message, string[] buttons, CancellationToken? cancelToken)
             {
                 var answer = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
@@ -56,36 +49,29 @@ namespace Acr.UserDialogs
                 if (show) progress.Show();
                 return progress;
             }
-
-            public void ShowLoading(string title = null) { HideLoading(); _loading = Loading(title); }
-            public void HideLoading() { _loading?.Dispose(); _loading = null; }
         }
 
         /// <summary>A loading overlay: a dialog without buttons (or with the cancel button) until hidden. As the
-        /// library's one shared overlay: showing one replaces the one shown, and hiding any closes the one shown.</summary>
+        /// library's one shared overlay: showing one replaces the one shown, and disposing any closes the one shown.</summary>
         sealed class Progress : IProgressDialog
         {
             static readonly object Gate = new object();
             static HostDialog _shown;
             readonly string _title, _cancelText;
             readonly Action _onCancel;
-            HostDialog _dialog;
 
             public Progress(string title, Action onCancel, string cancelText) { _title = title; _onCancel = onCancel; _cancelText = cancelText; }
-            public bool IsShowing => _dialog?.IsOpen == true;
 
             public void Show()
             {
                 lock (Gate)
                 {
-                    if (IsShowing) return;
                     _shown?.Close();
-                    _dialog = _shown = AndroidHostBridge.OpenDialog(_title, null, new[] { _cancelText }, b => { if (b != null) _onCancel?.Invoke(); });
+                    _shown = AndroidHostBridge.OpenDialog(_title, null, new[] { _cancelText }, b => { if (b != null) _onCancel?.Invoke(); });
                 }
             }
 
-            public void Hide() { lock (Gate) { _shown?.Close(); _shown = null; } }
-            public void Dispose() => Hide();
+            public void Dispose() { lock (Gate) { _shown?.Close(); _shown = null; } }
         }
     }
 }
