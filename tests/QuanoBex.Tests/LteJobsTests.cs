@@ -75,8 +75,9 @@ namespace QuanoBex.Tests
             Assert.Contains("- Telo Backup", session.Screen());
             Assert.Equal("89011202000235358162", AppModel.ActivationInfo.Iccid);
 
-            session.Type("tap LEARN MORE", "tap SELECT THIS PLAN", "tap I agree to the Standard Terms and Conditions above.");
-            Assert.Equal("== TermsAndConditionsLte ==", session.Page());
+            session.Type("tap LEARN MORE", "tap SELECT THIS PLAN");
+            session.WaitFor("== TermsAndConditionsLte ==");  // the app navigates from a background task
+            session.Type("tap I agree to the Standard Terms and Conditions above.");
             Assert.Contains("[I AGREE TO THE TERMS AND CONDITIONS] (disabled)", session.Screen());
             session.Type("tap " + Terms911, "tap I AGREE TO THE TERMS AND CONDITIONS");
             session.WaitFor("!! Activation failed Payment declined");
