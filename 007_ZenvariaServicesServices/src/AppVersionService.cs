@@ -31,9 +31,8 @@ namespace Zenvaria.Services.Services
         /// <inheritdoc cref="IAppVersionService.GetAppVersionTextForAnalytics"/>
         public string GetAppVersionTextForAnalytics()
         {
-            // Adds a further "v." in front of the display text, so the same values give "v.v2.3.1
-            // (418)"; anything that parses analytics versions sees both prefixes.
-            return "v." + GetAppVersionText();
+            // "v." in place of the display text's "v", so the same values give "v.2.3.1 (418)".
+            return "v." + SystemInfoRepository.GetAppVersion() + " (" + SystemInfoRepository.GetBuildNumber() + ")";
         }
 
         /// <summary>

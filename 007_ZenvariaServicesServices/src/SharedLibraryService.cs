@@ -141,11 +141,12 @@ namespace Zenvaria.Services.Services
         /// <summary>
         /// A stored crash message is logged once, under the CrashId that was current when it was
         /// stored. Crashlytics is then given the CrashId on every call, whether or not a crash was
-        /// logged.
+        /// logged. Returns whether a crash was logged.
         /// </summary>
         public bool LogCrashIfNeeded()
         {
-            if (!string.IsNullOrEmpty(AppModel.CrashMessage))
+            bool crashLogged = !string.IsNullOrEmpty(AppModel.CrashMessage);
+            if (crashLogged)
             {
                 LogException(AppModel.CrashMessage, true);
                 // Clearing the message stops the next call from logging the same crash again.
@@ -154,7 +155,7 @@ namespace Zenvaria.Services.Services
                 UpdateUserData();
             }
             CrashlyticsRepository.SetCrashId(AppModel.CrashId);
-            return false;
+            return crashLogged;
         }
 
         /// <summary>

@@ -171,8 +171,9 @@ namespace Zenvaria.Services.Services
         where TResponseType : IZenvariaRestResponse, new()
         {
             // Cancellation is not logged and yields default, which is null for reference types.
-            // Callers must check for null before reading the result.
-            if (e is TaskCanceledException)
+            // Callers must check for null before reading the result. The client's own timeout
+            // (inner TimeoutException) is no cancellation and gets the error response below.
+            if (e is TaskCanceledException && !(e.InnerException is TimeoutException))
             {
                 return default;
             }

@@ -44,7 +44,7 @@ namespace GalriTo.RestApi
             postRequest.Headers.Add("x-api-key", CslConfigService.ApiKey);
             postRequest.Headers.Add("x-user-key", CslConfigService.UserKey);
 
-            var httpRequestMessage = new HttpRequestMessage
+            using var httpRequestMessage = new HttpRequestMessage
             {
                 Content = postRequest,
                 Method = httpMethod,
@@ -53,14 +53,15 @@ namespace GalriTo.RestApi
 					try
 					{
 						// Blocks on the async call; a null response or content gives an empty
-						// string, never null.
-						return (CslHttpClientService.SendAsync(httpRequestMessage).Result?.Content?.ReadAsStringAsync().Result) ?? string.Empty;
+						// string, never null. Request and response are disposed once read.
+						using var response = CslHttpClientService.SendAsync(httpRequestMessage).Result;
+						return (response?.Content?.ReadAsStringAsync().Result) ?? string.Empty;
 					}
 					catch(Exception e)
 					{
 						// Any exception becomes a reply in the service's error format with status
-						// -1, so callers parse one shape.
-						return "{\"status\":-1,\"error\":{\"root_cause\":{\"type\":\"C# exception\",\"reason\":\"" + e.Message + "\"}}}";
+						// -1, so callers parse one shape; the message is escaped as a JSON string.
+						return "{\"status\":-1,\"error\":{\"root_cause\":{\"type\":\"C# exception\",\"reason\":\"" + System.Text.Json.JsonEncodedText.Encode(e.Message) + "\"}}}";
 					}
         }
 

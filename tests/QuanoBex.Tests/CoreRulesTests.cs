@@ -1,15 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using GalriTo.DataStructures.Interfaces;
 using Xunit;
+using Zenvaria.DataStructures.Models.Base;
 using Zenvaria.DataStructures.Models.Authentication;
 using Zenvaria.Interfaces.BleServices;
 using Zenvaria.Interfaces.PlatformRepositories;
 using Zenvaria.Interfaces.Repositories;
 using Zenvaria.Interfaces.Repositories.Authentication;
 using Zenvaria.Interfaces.Services;
+using Zenvaria.Repositories.BaseRepositories;
 using Zenvaria.Services.Services;
 
 namespace QuanoBex.Tests
@@ -56,6 +60,20 @@ namespace QuanoBex.Tests
             Assert.Null(response.AccessToken);
             Assert.Equal(HttpStatusCode.BadRequest, response.HttpStatusCode);
             Assert.Single(signatures);
+        }
+
+        [Fact]
+        public async Task ServerThatNeverAnswers_TimesOutIntoAnErrorResponse()
+        {
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            var rest = new ZenvariaRestService(Fake<ILoggerService>.Of(), Fake<ICslRepository>.Of(), Fake<IJsonDataFilterService>.Of(),
+                new HttpClientRepository { Timeout = TimeSpan.FromMilliseconds(300) }, null, null);
+
+            var response = await rest.GetData<ZenvariaServiceRestResponse>(new Uri($"http://127.0.0.1:{((IPEndPoint)silent.LocalEndpoint).Port}/"), CancellationToken.None);
+
+            Assert.Equal(HttpStatusCode.RequestTimeout, response?.HttpStatusCode);
+            silent.Stop();
         }
     }
 }
