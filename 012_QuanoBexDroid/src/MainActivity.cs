@@ -276,6 +276,17 @@ namespace QuanoBex.Droid
             CslRepository.LogSystemAppStop();
         }
 
+        protected override void OnDestroy()
+        {
+            // The crash handlers subscribed in OnCreate are static events, so a recreated activity
+            // would otherwise add another set and keep this one alive.
+            AppDomain.CurrentDomain.UnhandledException -= CurrentDomainOnUnhandledException;
+            TaskScheduler.UnobservedTaskException -= TaskSchedulerOnUnobservedTaskException;
+            AndroidEnvironment.UnhandledExceptionRaiser -= AndroidEnvironmentOnUnhandledExceptionRaiser;
+
+            base.OnDestroy();
+        }
+
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);

@@ -49,9 +49,9 @@ namespace QuanoBex.Droid.Effects
             {
                 if (motionEvent.Action == MotionEventActions.Up)
                 {
-                    // RawX is in screen coordinates while Right is relative to the parent, so the
-                    // hit test only lines up when the field starts at the screen's left edge.
-                    if (motionEvent.RawX >= (editText.Right - editText.GetCompoundDrawables()[2].Bounds.Width()))
+                    // GetX and the field's width are both in the field's own coordinates, so the
+                    // hit test lines up wherever the field is laid out.
+                    if (motionEvent.GetX() >= (editText.Right - editText.Left - editText.GetCompoundDrawables()[2].Bounds.Width()))
                     {
                         // A null TransformationMethod means the text is showing, so this tap masks
                         // it again and puts back the matching icon.

@@ -21,10 +21,10 @@ namespace QuanoBex.Droid.PlatformRepositories
         const string CHANNEL_ID = "default_channel";
         const string CATEGORY = "category";
         /// <summary>
-        /// The icon is given as a raw resource id, which must match the id of a drawable in the
-        /// built resources.
+        /// The icon is the generated id of the notification_icon drawable, so it follows the built
+        /// resources.
         /// </summary>
-        const int NOTIFICATION_ICON = 2131165348;
+        const int NOTIFICATION_ICON = Resource.Drawable.notification_icon;
 
         /// <summary>
         /// The one fixed request code means each new schedule replaces the earlier one, because
@@ -139,7 +139,10 @@ namespace QuanoBex.Droid.PlatformRepositories
         /// </summary>
         public void SetBadgeCount(int badgeCount)
         {
-            var builder = new Notification.Builder(Android.App.Application.Context)
+            // Android 8 and later drop a notification without an existing channel.
+            CreateNotificationChannel();
+
+            var builder = new NotificationCompat.Builder(Android.App.Application.Context, CHANNEL_ID)
                             .SetSmallIcon(NOTIFICATION_ICON)
                             .SetLargeIcon(BitmapFactory.DecodeResource(Android.App.Application.Context.Resources, NOTIFICATION_ICON))
                             .SetTicker("Test")

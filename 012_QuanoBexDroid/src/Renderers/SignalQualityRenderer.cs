@@ -18,7 +18,8 @@ namespace QuanoBex.Droid.Renderers
         protected override void OnElementChanged(ElementChangedEventArgs<SignalQuality> e)
         {
             base.OnElementChanged(e);
-            // The native control is created only once, for the first element that is not null.
+            // The native control is created only once, for the first element that is not null; a
+            // later element (a reused renderer) gives it its own value.
             if (Control == null && e.NewElement != null)
             {
                 var control = new AndroidSignalQuality(this.Context)
@@ -26,6 +27,10 @@ namespace QuanoBex.Droid.Renderers
                     BarValue = e.NewElement.BarValue
                 };
                 SetNativeControl(control);
+            }
+            else if (e.NewElement != null)
+            {
+                Control.BarValue = e.NewElement.BarValue;
             }
         }
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)

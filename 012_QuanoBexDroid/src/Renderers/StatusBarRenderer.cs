@@ -19,8 +19,8 @@ namespace QuanoBex.Droid.Renderers
         protected override void OnElementChanged(ElementChangedEventArgs<StatusBar> e)
         {
             base.OnElementChanged(e);
-            // The native control is created only once. Later changes reach it through
-            // OnElementPropertyChanged.
+            // The native control is created only once and takes a later element's values (a reused
+            // renderer). Later changes reach it through OnElementPropertyChanged.
             if (Control == null && e.NewElement != null)
             {
                 var control = new AndroidStatusBar(this.Context)
@@ -30,6 +30,12 @@ namespace QuanoBex.Droid.Renderers
                     BarColor = e.NewElement.BarColor.ToAndroid()
                 };
                 SetNativeControl(control);
+            }
+            else if (e.NewElement != null)
+            {
+                Control.MaxValue = e.NewElement.MaxValue;
+                Control.Progress = e.NewElement.Progress;
+                Control.BarColor = e.NewElement.BarColor.ToAndroid();
             }
         }
         /// <summary>

@@ -44,7 +44,9 @@ namespace QuanoBex.Droid.Renderers
 
         private void UpdateCornerRadius()
         {
-            this.SetBackground(new CheckboxDrawable(Element));
+            // The background drawable reads the corner radius when it draws, so it is redrawn
+            // rather than replaced by a second one subscribed to the frame.
+            Background?.InvalidateSelf();
         }
 
         /// <summary>

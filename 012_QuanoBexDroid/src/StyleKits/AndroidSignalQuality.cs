@@ -29,9 +29,9 @@ namespace QuanoBex.Droid.StyleKits
 
         protected override void OnDraw(Canvas canvas)
         {
-            // The view's own Left/Top/Right/Bottom are passed as the target, so the drawing is
-            // placed by the view's position in its parent.
-            SignalQualityStyleKit.DrawSignalCanvas(canvas, new RectF(Left, Top, Right, Bottom), SignalQualityStyleKit.ResizingBehavior.AspectFit, BarValue);
+            // The canvas is the view's own, so the target starts at 0,0 and spans the view's size,
+            // wherever the view sits in its parent.
+            SignalQualityStyleKit.DrawSignalCanvas(canvas, new RectF(0, 0, Right - Left, Bottom - Top), SignalQualityStyleKit.ResizingBehavior.AspectFit, BarValue);
         }
     }
 }

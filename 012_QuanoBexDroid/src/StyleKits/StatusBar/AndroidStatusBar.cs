@@ -53,7 +53,7 @@ namespace QuanoBex.Droid.StyleKits.StatusBar
         protected override void OnDraw(Canvas canvas)
         {
             // MaxValue must be non-zero before drawing, as the drawing code divides by it.
-            StatusBarStyleKit.DrawStatusBar(canvas, new RectF(Left, Top, Right, Bottom), StatusBarStyleKit.ResizingBehavior.AspectFit, MaxValue, Progress, BarColor);
+            StatusBarStyleKit.DrawStatusBar(canvas, new RectF(0, 0, Right - Left, Bottom - Top), StatusBarStyleKit.ResizingBehavior.AspectFit, MaxValue, Progress, BarColor);
         }
     }
 }

@@ -239,17 +239,6 @@ namespace Android.App
         public PendingIntent ContentIntent { get; internal set; }
         public bool AutoCancel { get; internal set; }
         public override string ToString() => string.Join(": ", new[] { ContentTitle, ContentText ?? Ticker }.Where(t => !string.IsNullOrEmpty(t)));
-
-        public class Builder : Java.Lang.Object
-        {
-            readonly Notification _n = new Notification();
-            public Builder(Context context) { }
-            public Builder SetSmallIcon(int icon) { _n.SmallIcon = icon; return this; }
-            public Builder SetLargeIcon(Android.Graphics.Bitmap icon) { _n.LargeIcon = icon; return this; }
-            public Builder SetTicker(string ticker) { _n.Ticker = ticker; return this; }
-            public Builder SetNumber(int number) { _n.Number = number; return this; }
-            public Notification Build() => _n;
-        }
     }
 
     /// <summary>Keeps the notifications posted, by id, and shows each on the host's screen when posted.</summary>

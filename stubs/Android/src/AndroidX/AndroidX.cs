@@ -29,6 +29,7 @@ namespace AndroidX.Core.App
             public Builder SetAutoCancel(bool autoCancel) { _n.AutoCancel = autoCancel; return this; }
             public Builder SetSmallIcon(int icon) { _n.SmallIcon = icon; return this; }
             public Builder SetLargeIcon(Android.Graphics.Bitmap icon) { _n.LargeIcon = icon; return this; }
+            public Builder SetTicker(string ticker) { _n.Ticker = ticker; return this; }
             public Builder SetNumber(int number) { _n.Number = number; return this; }
             public Builder SetContentIntent(PendingIntent intent) { _n.ContentIntent = intent; return this; }
             public Builder SetContentTitle(string title) { _n.ContentTitle = title; return this; }
