@@ -10,6 +10,8 @@ using Zenvaria.Interfaces.PlatformRepositories;
 using Zenvaria.Interfaces.Repositories;
 using Zenvaria.Interfaces.Repositories.Authentication;
 using Zenvaria.Interfaces.Services;
+using Zenvaria.DataStructures.Models.ResAccount;
+using Zenvaria.RestRepositories.Repositories.DeviceInfo;
 using Zenvaria.Services.Services;
 
 namespace QuanoBex.Tests
@@ -56,6 +58,27 @@ namespace QuanoBex.Tests
             Assert.Null(response.AccessToken);
             Assert.Equal(HttpStatusCode.BadRequest, response.HttpStatusCode);
             Assert.Single(signatures);
+        }
+
+        [Fact]
+        public async Task AuthenticatedRequest_RenewsARefusedTokenOnceOnTheNewerApi()
+        {
+            // The backend refuses the held token and then the renewed one too.
+            var uris = new List<Uri>();
+            var rest = Fake<IZenvariaRestService>.Of(("GetData", a =>
+            {
+                uris.Add((Uri)a[0]);
+                return Task.FromResult(new ActivatedDeviceInfo { HttpStatusCode = uris.Count < 5 ? HttpStatusCode.Unauthorized : HttpStatusCode.OK });
+            }));
+            var authentication = Fake<IAuthenticationService>.Of(
+                ("AddAccessTokenToParamsAsync", a => { ((IDictionary<string, object>)a[0]).TryAdd("access_token", "held"); return Task.FromResult(false); }),
+                ("ResetAccessTokenParamAsync", a => { ((IDictionary<string, object>)a[0])["access_token"] = "renewed"; return Task.CompletedTask; }));
+            var repository = new ActivatedAccountDeviceRepository(null, new ConfigService(Fakes.NewAppModel()), null, authentication, null, null, null, null, rest);
+
+            var info = await repository.GetActivatedDeviceInfoAsync("39E388");
+
+            Assert.Equal(HttpStatusCode.Unauthorized, info.HttpStatusCode);
+            Assert.Equal(new[] { "/v2/account/device/39E388?access_token=held", "/v2/account/device/39E388?access_token=renewed" }, uris.ConvertAll(u => u.PathAndQuery));
         }
     }
 }

@@ -165,12 +165,12 @@ namespace Zenvaria.Repositories.BaseRepositories
                     if (cancellationToken.IsCancellationRequested)
                         return default(TResponseType);
 
-                    // The retry calls this same override rather than the base method, so the token
-                    // is added to the parameters again and the unauthorized check runs again on
-                    // the new result. A further unauthorized answer with no token added therefore
-                    // leads to another reset and another request.
+                    // The retry calls the base method rather than this override, once, with the
+                    // parameters the reset has just given the new token. A further unauthorized
+                    // answer is returned as it is, whether or not the reset got a token, and
+                    // leads to no other reset or request.
                     result = await
-                        CustomRequestJsonData<TResponseType>(
+                        base.CustomRequestJsonData<TResponseType>(
                             dataUri, baseUri, cancellationToken,
                             method, queryParams, jsonObject
                         );
@@ -248,10 +248,10 @@ namespace Zenvaria.Repositories.BaseRepositories
                     if (cancellationToken.IsCancellationRequested)
                         return default(TResponseType);
 
-                    // The retry goes through this override, not the base, so the token is added
-                    // again and the same unauthorized check applies to the repeated result.
+                    // The retry goes once through the base with the token the reset added, so a
+                    // repeated unauthorized answer is returned and not retried again.
                     result = await
-                        GetData<TResponseType>(dataUrl, cancellationToken, queryParams);
+                        base.GetData<TResponseType>(dataUrl, cancellationToken, queryParams);
 
                     // Even a completed retry gives default once cancellation is requested.
                     if (cancellationToken.IsCancellationRequested)
@@ -331,10 +331,10 @@ namespace Zenvaria.Repositories.BaseRepositories
                     if (cancellationToken.IsCancellationRequested)
                         return default(TResponseType);
 
-                    // The retry goes through this override, so the token is added again and the
-                    // unauthorized check runs once more on the new answer.
+                    // The retry goes once through the base with the token the reset added, so a
+                    // repeated unauthorized answer is returned and not retried again.
                     result = await
-                        PostData<TResponseType>(
+                        base.PostData<TResponseType>(
                             dataUri, cancellationToken,
                             queryParams, formData
                         );
@@ -413,10 +413,10 @@ namespace Zenvaria.Repositories.BaseRepositories
                     if (cancellationToken.IsCancellationRequested)
                         return default(TResponseType);
 
-                    // The retry goes through this override, so the token is added again and the
-                    // unauthorized check applies to the repeated result as well.
+                    // The retry goes once through the base with the token the reset added, so a
+                    // repeated unauthorized answer is returned and not retried again.
                     result = await
-                        PostJsonData<TResponseType>(
+                        base.PostJsonData<TResponseType>(
                             dataUri, cancellationToken,
                             queryParams, jsonObject
                         );
@@ -496,10 +496,10 @@ namespace Zenvaria.Repositories.BaseRepositories
                     if (cancellationToken.IsCancellationRequested)
                         return default(TResponseType);
 
-                    // The retry goes through this override, so the token is added again and the
-                    // unauthorized check runs again on the new result.
+                    // The retry goes once through the base with the token the reset added, so a
+                    // repeated unauthorized answer is returned and not retried again.
                     result = await
-                        DeleteJsonData<TResponseType>(
+                        base.DeleteJsonData<TResponseType>(
                             dataUri, cancellationToken,
                             queryParams, jsonObject
                         );

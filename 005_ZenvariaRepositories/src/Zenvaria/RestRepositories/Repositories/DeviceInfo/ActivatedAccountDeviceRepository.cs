@@ -36,8 +36,8 @@ namespace Zenvaria.RestRepositories.Repositories.DeviceInfo
 
         /// <summary>
         /// Same as the base version except that the newer API prefix is used. With no query
-        /// parameters the path is returned bare, with neither prefix, so only queried calls reach
-        /// the newer API version.
+        /// parameters the path is returned bare, with neither prefix; the authenticated requests
+        /// always pass the access token as one, so they reach the newer API version.
         /// </summary>
         protected override string RestUriFromDataUri(string dataUrl, Dictionary<string, object> queryParams = null)
         {
@@ -51,8 +51,8 @@ namespace Zenvaria.RestRepositories.Repositories.DeviceInfo
         }
 
         /// <summary>
-        /// Passes no query parameters, so the request path is the bare "/account/device/{myxId}"
-        /// resolved against the base URI.
+        /// Passes no query parameters of its own; GetData adds the access token, so the request
+        /// path is "/v2/account/device/{myxId}?access_token=..." resolved against the base URI.
         /// </summary>
         public async Task<ActivatedDeviceInfo> GetActivatedDeviceInfoAsync(string myxId)
         {
