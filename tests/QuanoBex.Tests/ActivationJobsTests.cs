@@ -143,8 +143,20 @@ namespace QuanoBex.Tests
             Assert.Contains("  - San Ramon", session.Screen());
             lock (backend.State) Assert.Single(backend.State.Sessions);
 
+            // The NEXT button declared IsRounded="False" is square; cities reported missing from another thread clear the city on the main thread.
+            session.Type("tap San Ramon");
+            var page = (Xamarin.Forms.ContentPage)((Xamarin.Forms.NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage;
+            Assert.Equal(0, ((Xamarin.Forms.StackLayout)page.Content).Children.OfType<QuanoBex.Controls.ZenvariaGradientButton>().Single().CornerRadius);
+            var onMainThread = new System.Collections.Generic.List<bool>();
+            ((Xamarin.Forms.Label)page.FindByName("CityPickerLabel")).PropertyChanged += (_, e) => { if (e.PropertyName == "Text") onMainThread.Add(Android.App.AndroidHostBridge.MainThread.IsMainThread); };
+            var publisher = new System.Threading.Thread(() => ContainerLocator.Current.Resolve<Prism.Events.IEventAggregator>().GetEvent<Zenvaria.ViewModels.Events.CitiesRetrievedForAreaCodeEvent>().Publish(false));
+            publisher.Start();
+            publisher.Join();
+            session.Type("wait 0.5");
+            Assert.Equal(new[] { true }, onMainThread);
+
             // A number someone else reserved meanwhile is refused with the backend's message.
-            session.Type("tap San Ramon", "tap NEXT", "wait 0.5");
+            session.Type("tap Danville", "tap San Ramon", "tap NEXT", "wait 0.5");
             lock (backend.State) backend.State.Reserve("9255550102", "another-purchaser");
             session.Type("tap 925-555-0102", "tap CONFIRM NUMBER", "wait 1");
             Assert.Contains("!! Number Reservation Issue The number 9255550102 is no longer available.", session.Screen());

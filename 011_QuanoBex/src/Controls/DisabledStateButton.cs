@@ -32,6 +32,8 @@ namespace QuanoBex.Controls
 
         private void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // A Style set after construction (as markup does) is the one re-enabling restores.
+            if (e.PropertyName == nameof(Style) && Style != DisabledStyle) _normalStyle = Style;
             // Without a DisabledStyle, enabling and disabling leave Style untouched.
             if (e.PropertyName == nameof(IsEnabled) && DisabledStyle != null)
             {

@@ -54,6 +54,14 @@ namespace QuanoBex.Controls
             }
         }
 
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+
+            // A visibility set before the item had a page is applied once it has one.
+            OnIsVisibleChanged(this, true, IsVisible);
+        }
+
         protected override void OnBindingContextChanged()
         {
             // Detach first so the handler is never attached twice; it is reattached only when the

@@ -28,7 +28,8 @@ namespace QuanoBex.Controls
             nameof(IsRounded),
             typeof(bool),
             typeof(ZenvariaGradientButton),
-            defaultValue: true);
+            defaultValue: true,
+            propertyChanged: (bindable, oldvalue, newvalue) => ((ZenvariaGradientButton)bindable).CornerRadius = (bool)newvalue ? 2 : 0);
 
         public bool IsRounded
         {
@@ -45,7 +46,8 @@ namespace QuanoBex.Controls
 
                 SetValue(IsRoundedProperty, value);
 
-                // Only this setter updates CornerRadius, so 2 when rounded and 0 otherwise.
+                // XAML and bindings set the value without this setter; the property's callback
+                // updates CornerRadius for them too, so 2 when rounded and 0 otherwise.
                 this.CornerRadius = IsRounded ? 2 : 0;
             }
         }

@@ -198,8 +198,8 @@ namespace QuanoBex.Controls
                         // With Width 300, dragging 60 right from star 2 gives 60 / 30 / 2 + 2 = 3.
                         // Ties round to even, so 2.5 becomes 2.
                         var modifyingAmount = e.TotalX / singleUnit / 2 + currentStar;
-                        // Results at or below zero, as when dragging far left, become 1.
-                        modifyingAmount = modifyingAmount > 0
+                        // Results that would round to zero or below, as when dragging left from star 1, become 1.
+                        modifyingAmount = modifyingAmount > 0.5
                             ? Math.Round(modifyingAmount)
                             : 1;
                         // Dragging past the last star is capped at 5.

@@ -19,6 +19,7 @@ namespace QuanoBex.StyleKits
         private volatile Action<List<float>> _customAnimation;
         private volatile Action<List<float>> _endAnimation;
         private volatile List<float> _currentValue;
+        private volatile int _cycle;
 
         /// <summary>
         /// endList needs at least startList's count. Nothing runs if the callback is null, all
@@ -55,8 +56,11 @@ namespace QuanoBex.StyleKits
         private async Task RunCycle()
         {
             _currentValue = _startList.ToList();
+            // A loop that a later start has replaced ends at its next check, even if it was
+            // stopped and started again while it awaited its delay.
+            var cycle = ++_cycle;
 
-            while (_animationIsRunning)
+            while (_animationIsRunning && cycle == _cycle)
             {
                 int smallerDuration = _durationMilliseconds;
                 var nextStep = false;  // Flag which tells if any of animation value has been

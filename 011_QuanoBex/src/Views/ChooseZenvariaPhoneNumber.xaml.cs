@@ -48,8 +48,8 @@ namespace QuanoBex.Views
         {
             if (validNpa == true)
             {
-                // Focus is marshalled to the main thread because the event may be published off
-                // the UI thread.
+                // Focus (and the label below) is marshalled to the main thread because the event
+                // may be published off the UI thread.
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     CityPicker.Focus();
@@ -57,7 +57,10 @@ namespace QuanoBex.Views
             }
             else
             {
-                CityPickerLabel.Text = null;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    CityPickerLabel.Text = null;
+                });
             }
         }
 
