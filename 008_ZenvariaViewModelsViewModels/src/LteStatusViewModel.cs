@@ -170,11 +170,12 @@ namespace Zenvaria.ViewModels.ViewModels
 
         private void ShowMore()
         {
-            // ShowAdditionalDetails is toggled but AdapterSoftwareVersionText is not raised here,
-            // so the shortened or full version text only updates on the next status refresh.
+            // AdapterSoftwareVersionText is raised with the toggle, so the shortened or full
+            // version text follows it at once.
             ShowAdditionalDetails = !ShowAdditionalDetails;
             RaisePropertyChanged(nameof(ShowAdditionalDetails));
             RaisePropertyChanged(nameof(ShowAdditionalDetailsText));
+            RaisePropertyChanged(nameof(AdapterSoftwareVersionText));
         }
 
         /// <summary>

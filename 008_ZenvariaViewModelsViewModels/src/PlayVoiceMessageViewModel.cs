@@ -32,7 +32,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            AppModel.CurrentPage = AppPages.ConfirmVoiceMessage;
+            AppModel.CurrentPage = AppPages.PlayVoiceMessage;
             base.OnNavigatedTo(parameters);
         }
 

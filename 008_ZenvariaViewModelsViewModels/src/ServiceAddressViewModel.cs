@@ -20,6 +20,8 @@ using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
 
+using Newtonsoft.Json;
+
 namespace Zenvaria.ViewModels.ViewModels
 {
   /// <summary>
@@ -105,6 +107,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
         _address.PostalCode = value;
         RaisePropertyChanged(nameof(PostalCode));
+        RaisePropertyChanged(nameof(IsPostalCodeValid));
         RaisePropertyChanged(nameof(IsFormValid));
       }
     }
@@ -231,10 +234,11 @@ namespace Zenvaria.ViewModels.ViewModels
 
         var needToVerifyAgain = false;
 
-        // Loops while the service rejects the address but sends corrections, so the corrected
-        // address is verified again before moving on.
+        // Loops while the service rejects the address but sends corrections that change it, so the
+        // corrected address is verified again before moving on.
         do
         {
+          var sentAddress = JsonConvert.SerializeObject(_address);
           response = await AddressVerificationRepository.VerifyAddressAsync(_address);
 
           // A canceled or timed-out request leaves the screen as is, without saving or navigating.
@@ -253,9 +257,9 @@ namespace Zenvaria.ViewModels.ViewModels
           // may go on to review.
           AppModel.ActivationInfo.Address.Copy(_address);
 
-          // A rejected response without corrections ends the loop and falls through to the confirm
-          // dialog below.
-          needToVerifyAgain = (response?.Verified == false) && (response.Corrections?.Address?.AnyAssignedProperties() == true);
+          // A rejected response without corrections, or whose corrections leave the address as it was
+          // sent, ends the loop and falls through to the confirm dialog below.
+          needToVerifyAgain = (response?.Verified == false) && (response.Corrections?.Address?.AnyAssignedProperties() == true) && JsonConvert.SerializeObject(_address) != sentAddress;
 
           if (needToVerifyAgain)
             continue;

@@ -173,10 +173,13 @@ namespace Zenvaria.ViewModels.ViewModels
                     _cancellationTokenSource = new CancellationTokenSource();
 
                     // The popup is created on the main thread, and the field is set only when this
-                    // queued action runs.
+                    // queued action runs. By then loading may have ended, an earlier queued action
+                    // may have made the popup, or a sleep may have cancelled the source: then it
+                    // makes none.
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        _loadingStatusPopup = UserDialogRepository.Progress(_cancellationTokenSource,
+                        if (InLoadingStatus && _loadingStatusPopup == null && !_cancellationTokenSource.IsCancellationRequested)
+                            _loadingStatusPopup = UserDialogRepository.Progress(_cancellationTokenSource,
                                                                             "Retrieving status...");
                     });
                 }

@@ -133,9 +133,9 @@ namespace Zenvaria.ViewModels.ViewModels
 
         protected override void PersistSettings()
         {
-            // Checks the non-LTE agreement flag, which this method never sets, so every save is
-            // logged until the other terms screen has been accepted.
-            if (!AppModel.AgreedToTermsAndConditions)
+            // This check must come before the assignments below. Once the LTE agreement flag is
+            // stored as true, later saves are no longer logged.
+            if (!AppModel.AgreedToTermsAndConditionsLteAdapter)
             {
                 SharedLibraryService.LogTelosetupTermsAndCondAccepted();
             }

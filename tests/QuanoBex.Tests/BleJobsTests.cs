@@ -70,7 +70,7 @@ namespace QuanoBex.Tests
             ToTeloStatus();
             _session.WaitFor("== TeloStatus ==\nTelo Status\nEthernet\nDisconnected\nWi-Fi\nConnected\nStrong and Secure\nZenvaria Phone Service\nLive\nBluetooth\nConnected");
             var status = ContainerLocator.Current.Resolve<IZenvariaBleStatusService>();
-            _session.Type("pause");
+            Assert.DoesNotContain("Retrieving status...", _session.Type("pause"));  // no loading overlay made after the sleep
             Assert.False(status.ConnectedToTelo);  // OnSleep lets go of the base
             _session.Type("resume");
             _session.WaitFor("Live\nBluetooth\nConnected");  // OnResume listens again and finds it

@@ -95,8 +95,11 @@ namespace QuanoBex.Tests
             using var session = HostTest.StartLoggedIn(out var backend, "3035550150", "quano-pass-2");  // the base with a 4G adapter
             using var _ = backend;
             session.WaitFor("== Dashboard: Dashboard ==");
+            lock (backend.State) backend.State.Seed.Devices.Single(d => d.Code == "5D6E7F0").LteStatus["sw_version"] = "2.4.1 Build on: 2024-03-05";
             session.Type("tap 4G ADAPTER STATUS");
             session.WaitFor("Zenvaria Phone Service\nLive\n");
+            Assert.Contains("Adapter Software\n2.4.1 Build on: 2024-03-05\n", session.Type("tap Show additional details"));  // the full text with the details
+            Assert.Contains("Adapter Software\n2.4.1\n", session.Type("tap Hide additional details"));
             var screen = session.Screen();
             foreach (var shown in new[] { "Good\n", "Zenvaria Phone Service\nLive\n", "Internet\nEthernet\n", "4G Adapter Plugged In\nYes\n", "4G Network Found\nYes\n", "IMEI\n351792090000290\n" })
                 Assert.Contains(shown, screen);

@@ -13,13 +13,16 @@ using Zenvaria.DataStructures.Enums;
 using Zenvaria.DataStructures.Models.Cities;
 using Zenvaria.DataStructures.Models.DeviceInfo;
 using Zenvaria.DataStructures.Models.LteService;
+using Zenvaria.DataStructures.Models.Verification.Address;
 using Zenvaria.Interfaces.BleServices;
 using Zenvaria.Interfaces.Extensions;
+using Zenvaria.Interfaces.PlatformRepositories;
 using Zenvaria.Interfaces.Repositories;
 using Zenvaria.Interfaces.Repositories.AppModel;
 using Zenvaria.Interfaces.Repositories.Cities;
 using Zenvaria.Interfaces.Repositories.DeviceInfo;
 using Zenvaria.Interfaces.Repositories.LMS;
+using Zenvaria.Interfaces.Repositories.Verification.Address;
 using Zenvaria.ServiceLocator;
 using Zenvaria.ViewModels.ViewModels;
 using Zenvaria.ViewModels.ViewModels.Base;
@@ -158,6 +161,13 @@ namespace QuanoBex.Tests
             vm.ProceedCommand.Execute(null);
             Assert.Equal("/NavigationPage/Dashboard", _navigations.Last());
 
+            // From the base's status, a cancelled connecting dialog (no answer) leads to the dashboard only.
+            NavigationPreferencesViewModelBase.SetNavigationPref<VerifyTeloDeviceIdViewModelBase>(AppPages.TeloStatus);
+            _appModel.ActivationInfo.AddFeature(ProductFeaturesEnum.TeloAir2);
+            _navigations.Clear();
+            vm.ProceedCommand.Execute(null);
+            Assert.Equal(new[] { "/NavigationPage/Dashboard" }, _navigations);
+
             // From the LTE setup, with no camera: the manual entry; with a registered adapter: its status.
             NavigationPreferencesViewModelBase.SetNavigationPref<VerifyTeloDeviceIdViewModelBase>(AppPages.LteStatus);
             _appModel.HasNoCamera = true;
@@ -170,6 +180,25 @@ namespace QuanoBex.Tests
             Assert.Equal("/NavigationPage/Dashboard/LteStatus", _navigations.Last());
             Assert.True(_appModel.ActivationInfo.HasLteAdapterFeature());
             Assert.Empty(_dialogs);
+        }
+
+        [Fact]
+        public void ServiceAddress_ThePostalCodeRequeriesItsCheckAndCorrectionsThatChangeNothingEndInTheDialog()
+        {
+            var sent = 0;
+            _container.RegisterInstance<IAddressVerificationRepository>(Fake<IAddressVerificationRepository>.Of(("VerifyAddressAsync", a => Task.FromResult(
+                new AddressVerificationResponse { Verified = ++sent > 5, Corrections = new Correction { Address = new Address { City = "San Ramon" } } }))));
+            _container.RegisterInstance<IUserDialogRepository>(Fake<IUserDialogRepository>.Of(("ConfirmAsync", a => { _dialogs.Add((string)a[1]); return Task.FromResult(false); })));
+            var vm = Resolve<ServiceAddressViewModel>();
+            var requeried = 0;
+            vm.VerifyPostalCodeCommand.CanExecuteChanged += (s, e) => requeried++;
+            vm.PostalCode = "94583";
+            Assert.Equal(1, requeried);
+
+            vm.ProceedCommand.Execute(null);
+            Assert.Equal(2, sent);  // the city corrected once, then the same correction ends the loop
+            Assert.Equal(new[] { "Possibly Invalid Address" }, _dialogs);
+            Assert.Empty(_navigations);  // Review
         }
 
         private const int StatusPartnerUnauthorized = Zenvaria.DataStructures.Models.Base.StatusPartner.Unauthorized;

@@ -43,7 +43,7 @@ namespace Zenvaria.ViewModels.ViewModels.Base
         protected async Task VerifyTeloIsConnectedBeforeNavigating(string destinationUri)
         {
             var deviceWasActivated = AppModel.ActivationInfo.CanCommunicateOverBle();
-            var cancelSource = new CancellationTokenSource();
+            using var cancelSource = new CancellationTokenSource();
             bool? isTeloConnected = ZenvariaBleStatusService.ActivationCodeIsValid();
 
             if (ZenvariaBleStatusService.UnresolvableErrorHappened && deviceWasActivated)

@@ -44,7 +44,7 @@ namespace Zenvaria.ViewModels.ViewModels.Tutorials.Telo {
                 bool? success;
                 // The token is handed to the progress dialog as well as to SetWifi, so cancelling
                 // the dialog can cancel the request.
-                var cts = new CancellationTokenSource ();
+                using var cts = new CancellationTokenSource ();
 
                 // Disposing the progress handle closes the dialog before any navigation happens.
                 using (UserDialogRepository.Progress (cts, "Connecting your Telo to your Wi-Fi network")) {
