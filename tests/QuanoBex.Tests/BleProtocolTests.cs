@@ -1,11 +1,15 @@
 using System;
 using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using System.Threading;
 using System.Threading.Tasks;
 using GalriTo.DataStructures.Interfaces;
 using Shiny.BluetoothLE;
 using Xunit;
+using Zenvaria.Ble.Classes;
 using Zenvaria.Ble.Services;
+using Zenvaria.Interfaces.BleServices;
 using Zenvaria.Interfaces.PlatformRepositories;
 using Zenvaria.Interfaces.Repositories;
 using Zenvaria.Interfaces.Repositories.AppModel;
@@ -53,18 +57,62 @@ namespace QuanoBex.Tests
             wrong.Devices.SetActivationCode(null);
         }
 
+        /// <summary>An empty or cut reply is a Bluetooth error: the app lets go of the code and the device.</summary>
+        [Fact]
+        public async Task AnEmptyOrCutReplyIsReportedAsAnError()
+        {
+            foreach (var length in new[] { 0, 20 })
+            {
+                var session = await BleSession.Start(new SimulatedBaseDevice { MaxReplyLength = length });
+                Assert.True(await BleSession.Eventually(() => session.Devices.ActivationCode == null, 10));
+            }
+        }
+
+        [Fact]
+        public async Task AStoppedDeviceConnectsAgainOnStart()
+        {
+            var found = await new SimulatedBleManager(new SimulatedBaseDevice()).Scan(new ScanConfig()).FirstAsync();
+            var device = new BleDevice(found.Peripheral, Fake<IBleActivationCodeService>.Of(("get_ActivationCode", _ => BleSession.ActivationCode)),
+                new ZenvariaBleConfigService(), Fake<ILoggerService>.Of(), Fake<ICslRepository>.Of(), Fake<IJsonDataFilterService>.Of());
+            for (var run = 0; run < 2; run++)
+            {
+                Assert.True(await device.Start().FirstAsync().Timeout(TimeSpan.FromSeconds(10)));
+                await Task.Delay(500);  // the check's reply is handled through
+                device.Stop();
+            }
+        }
+
+        /// <summary>A device published in place of another, with no null between, alone feeds the status.</summary>
+        [Fact]
+        public void ANewDeviceAloneFeedsTheStatus()
+        {
+            IBleDevice Device(IObservable<string> values) => Fake<IBleDevice>.Of(("get_InLoadingStatus", _ => Observable.Return(false)),
+                ("get_ServiceType", _ => values), ("get_InService", _ => values), ("get_ConnectedWifiName", _ => values), ("get_BuildNumber", _ => values));
+            var feed = new Subject<IBleDevice>();
+            var status = new ZenvariaBleStatusService(new ZenvariaBleConfigService(), Fake<IZenvariaBleDeviceService>.Of(("get_ActivationTelo", _ => feed)),
+                Fake<ILoggerService>.Of(), Fake<IUserPermissionRepository>.Of(), Fake<IAppModel>.Of());
+            var old = new Subject<string>();
+            feed.OnNext(Device(old));
+            feed.OnNext(Device(Observable.Return("wired")));
+            old.OnNext("wifi");
+            Assert.Equal("wired", status.ServiceType);
+        }
+
         [Fact]
         public async Task AccessPointRoundsFetchEveryNetworkTheDeviceSees()
         {
             var device = new SimulatedBaseDevice();
             var single = new SimulatedBaseDevice();
             single.AccessPoints.RemoveRange(1, single.AccessPoints.Count - 1);
-            var sessions = new[] { await BleSession.Start(device), await BleSession.Start(single) };
+            var none = new SimulatedBaseDevice();
+            none.AccessPoints.Clear();
+            var sessions = new[] { await BleSession.Start(device), await BleSession.Start(single), await BleSession.Start(none) };
 
-            var lists = await Task.WhenAll(sessions.Select(s => s.Status.GetAvailableWifiConnections(new CancellationTokenSource(TimeSpan.FromSeconds(30)).Token)));
+            var lists = await Task.WhenAll(sessions.Select(s => s.Status.GetAvailableWifiConnections(new CancellationTokenSource(TimeSpan.FromSeconds(30)).Token))).WaitAsync(TimeSpan.FromSeconds(40));
 
             Assert.Equal(device.AccessPoints.Select(a => (a.Ssid, a.Rssi.ToString(), a.Security != "none")), lists[0].Select(w => (w.Ssid, w.Rssi, w.SecurityUI)));
             Assert.Equal(new[] { "Strong and Secure" }, lists[1].Select(w => w.Ssid));
+            Assert.Empty(lists[2]);  // a scan that sees no network is a finished round too
             foreach (var session in sessions)
                 session.Devices.SetActivationCode(null);
         }

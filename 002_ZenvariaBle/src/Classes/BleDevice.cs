@@ -147,6 +147,10 @@ namespace Zenvaria.Ble.Classes
 
         /***** private variables *****/
         private IPeripheral _bleDevice = null;
+        /// <summary>
+        /// The peripheral given at construction: Stop clears _bleDevice, and Start sets it again.
+        /// </summary>
+        private readonly IPeripheral _peripheral;
         private string _myMyxid = null;
         /// <summary>
         /// Incremented only under the lock in WriteCommand, and reset to 1 by Start and Stop.
@@ -169,6 +173,7 @@ namespace Zenvaria.Ble.Classes
 
         /***** IDisposables *****/
         private IDisposable _deviceStatusSubscription = null;
+        private IDisposable _connectionFailedSubscription = null;
 
         private IDisposable _serviceSubscription = null;
         private IDisposable _characterSubscription = null;
@@ -271,7 +276,7 @@ namespace Zenvaria.Ble.Classes
             JsonDataFilterService = jsonDataFilterService;
             _serviceTypeBehaviorSubject.OnNext(ZenvariaBleConfigService.WiFiStatusNotConnectedConstant);
             _inServiceBehaviorSubject.OnNext(ZenvariaBleConfigService.ZenvariaServiceOfflineConstant);
-            _bleDevice = device;
+            _bleDevice = _peripheral = device;
         }
 
         ~BleDevice()
@@ -291,7 +296,9 @@ namespace Zenvaria.Ble.Classes
                 if (!_running)
                 {
                     _running = true;
+                    _bleDevice = _peripheral;
                     _wifiQueryRounds = 0; // allow a scan when switch to this device
+                    _stopWifiScan = false; // a session stopped during SetWifi left scanning prevented
                     // Fresh composites are needed because a disposed CompositeDisposable disposes
                     // anything added later. Their IsDisposed also serves as the session-ended flag
                     // checked across methods.
@@ -314,7 +321,7 @@ namespace Zenvaria.Ble.Classes
                         (status) => TeloAirStatus(status),
                         (exception) => { OnBleError(exception); });
 
-                    _bleDevice.WhenConnectionFailed().Subscribe(
+                    _connectionFailedSubscription = _bleDevice.WhenConnectionFailed().Subscribe(
                         (ConnectionFailureReasons) => { OnBleError(ConnectionFailureReasons); });
 
                     _bleDevice.ConnectIf(connectionConfig);
@@ -345,6 +352,8 @@ namespace Zenvaria.Ble.Classes
                     _enableNotificationsSubscription = null;
                     _deviceStatusSubscription?.Dispose();
                     _deviceStatusSubscription = null;
+                    _connectionFailedSubscription?.Dispose();
+                    _connectionFailedSubscription = null;
                     _serviceSubscription?.Dispose();
                     _serviceSubscription = null;
                     _characterSubscription?.Dispose();
@@ -596,6 +605,7 @@ namespace Zenvaria.Ble.Classes
                     return;
                 }
                 _commandQueueTimerSubscription.Dispose();
+                _commandQueueTimerSubscription = null;
                 _outstandingPacket = null;
 
                 if (_statusMonitoringSubscription.IsDisposed)
@@ -615,10 +625,11 @@ namespace Zenvaria.Ble.Classes
             BleResponse response;
             try
             {
-                response = JsonConvert.DeserializeObject<BleResponse>(str);
+                // An empty notification deserializes to null and is reported like malformed JSON.
+                response = JsonConvert.DeserializeObject<BleResponse>(str) ?? throw new JsonSerializationException("Empty BLE notification");
                 LoggerService.Debug("                          : " + response.ToString());
             }
-            catch (JsonSerializationException exception)
+            catch (JsonException exception)
             {
                 OnUserErrorDelegate.Invoke(exception);
                 return;
@@ -707,6 +718,8 @@ namespace Zenvaria.Ble.Classes
                             }
                             else if (myCount == 0)
                             {
+                                // A round with no access points is finished too.
+                                _wifiQueryRounds++;
                                 RestartWiFiListScanning();
                             }
                             else

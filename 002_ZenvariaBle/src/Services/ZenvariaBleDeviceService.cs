@@ -74,9 +74,9 @@ namespace Zenvaria.Ble.Services
 
         private void SubscribeOnStatusUpdate()
         {
-            // Distinct keeps a repeated publish of the same device from stopping and then
-            // reassigning it; any new value stops the previous device first.
-            ActivationBehaviorSubject.Distinct()
+            // DistinctUntilChanged keeps a repeated publish of the same device from stopping and
+            // then reassigning it; any new value stops the previous device first.
+            ActivationBehaviorSubject.DistinctUntilChanged()
                                    .Subscribe(value =>
                                    {
                                        lock (this)
@@ -214,7 +214,10 @@ namespace Zenvaria.Ble.Services
                         }
                         else
                         {
-                            RestartBleDevice(deviceUuid);
+                            lock (this)
+                            {
+                                RestartBleDevice(deviceUuid);
+                            }
                         }
                         isValidBleDeviceSubscription.Dispose();
                     }, OnSubscriptionError));

@@ -75,6 +75,8 @@ namespace Zenvaria.Ble.Services
 
             if (_bleDevice != null)
             {
+                // A device that replaces another without a null in between drops its streams too.
+                _bleStatusSubscription.Clear();
                 _bleStatusSubscription.Add(_bleDevice.InLoadingStatus.Subscribe((v) =>
                 {
                     InLoadingStatus = v;

@@ -57,6 +57,8 @@ namespace Shiny.BluetoothLE
         /// <summary>How long after an inserted network a Wi-Fi test is refused as busy.</summary>
         public TimeSpan BusyTime { get; set; } = TimeSpan.Zero;
         public static readonly TimeSpan ReplyDelay = TimeSpan.FromMilliseconds(80);
+        /// <summary>A reply longer than this is cut there, as a too small MTU cuts it; null: whole.</summary>
+        public int? MaxReplyLength { get; set; }
 
         readonly Dictionary<string, string> _passwords = new Dictionary<string, string>();
         List<SimulatedAccessPoint> _scanned = new List<SimulatedAccessPoint>();
@@ -135,12 +137,13 @@ namespace Shiny.BluetoothLE
                         code = 404;
                         break;
                 }
-                return new JsonObject
+                var answer = new JsonObject
                 {
                     ["req"] = req,
                     ["tid"] = frame["tid"]?.DeepClone(),
                     ["resp"] = new JsonObject { ["code"] = code, ["data"] = reply }
                 }.ToJsonString();
+                return answer.Length > MaxReplyLength ? answer.Substring(0, MaxReplyLength.Value) : answer;
             }
         }
 
