@@ -44,11 +44,9 @@ namespace QuanoBex.Controls
                     return;
                 }
 
+                // The property's callback updates CornerRadius, so 2 when rounded and 0 otherwise,
+                // also for XAML and bindings, which set the value without this setter.
                 SetValue(IsRoundedProperty, value);
-
-                // XAML and bindings set the value without this setter; the property's callback
-                // updates CornerRadius for them too, so 2 when rounded and 0 otherwise.
-                this.CornerRadius = IsRounded ? 2 : 0;
             }
         }
 
