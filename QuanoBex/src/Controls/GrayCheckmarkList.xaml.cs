@@ -12,8 +12,8 @@ namespace QuanoBex.Controls
         /// Only assigning a different list triggers this; editing the same List raises no change.
         /// </summary>
         public static readonly BindableProperty ItemsProperty = BindableProperty.Create(nameof(Items), typeof(List<string>), typeof(GrayCheckmarkList), propertyChanged: OnItemsChanged);
-        public static readonly BindableProperty LineBreakModePropery = BindableProperty.Create(nameof(LineBreakMode), typeof(LineBreakMode), typeof(GrayCheckmarkList), LineBreakMode.WordWrap, propertyChanged: OnItemsChanged);
-        public static readonly BindableProperty MaxItemsPropery = BindableProperty.Create(nameof(MaxItems), typeof(int), typeof(GrayCheckmarkList), int.MaxValue, propertyChanged: OnItemsChanged);
+        public static readonly BindableProperty LineBreakModeProperty = BindableProperty.Create(nameof(LineBreakMode), typeof(LineBreakMode), typeof(GrayCheckmarkList), LineBreakMode.WordWrap, propertyChanged: OnItemsChanged);
+        public static readonly BindableProperty MaxItemsProperty = BindableProperty.Create(nameof(MaxItems), typeof(int), typeof(GrayCheckmarkList), int.MaxValue, propertyChanged: OnItemsChanged);
 
         public GrayCheckmarkList()
         {
@@ -28,14 +28,14 @@ namespace QuanoBex.Controls
 
         public LineBreakMode LineBreakMode
         {
-            get => (LineBreakMode)GetValue(LineBreakModePropery);
-            set => SetValue(LineBreakModePropery, value);
+            get => (LineBreakMode)GetValue(LineBreakModeProperty);
+            set => SetValue(LineBreakModeProperty, value);
         }
 
         public int MaxItems
         {
-            get => (int)GetValue(MaxItemsPropery);
-            set => SetValue(MaxItemsPropery, value);
+            get => (int)GetValue(MaxItemsProperty);
+            set => SetValue(MaxItemsProperty, value);
         }
 
         private static void OnItemsChanged(BindableObject bindable, object oldvalue, object newvalue)

@@ -40,15 +40,15 @@ namespace QuanoBex.Controls
             }
 
             var items = page.ToolbarItems;
-            var val = (bool)newvalue;
+            var isVisible = (bool)newvalue;
 
-            if (val && !items.Contains(item))
+            if (isVisible && !items.Contains(item))
             {
                 // Queued to the main thread so the toolbar collection is changed on the UI thread,
                 // whichever thread raised the change.
                 Device.BeginInvokeOnMainThread(() => { items.Add(item); });
             }
-            else if (!val && items.Contains(item))
+            else if (!isVisible && items.Contains(item))
             {
                 Device.BeginInvokeOnMainThread(() => { items.Remove(item); });
             }
@@ -68,9 +68,9 @@ namespace QuanoBex.Controls
             // context can log taps.
             Clicked -= OnClicked;
 
-            if (BindingContext is ILoggerViewModel address)
+            if (BindingContext is ILoggerViewModel loggerViewModel)
             {
-                LoggerViewModel = address;
+                LoggerViewModel = loggerViewModel;
                 Clicked += OnClicked;
             }
 

@@ -11,7 +11,7 @@ namespace QuanoBex.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            SelectedItemChangedEventArgs itemTappedEventArgs = value as SelectedItemChangedEventArgs;
+            SelectedItemChangedEventArgs selectedItemChangedEventArgs = value as SelectedItemChangedEventArgs;
             // Null or any other type throws. The returned SelectedItem can still be null, for
             // example after deselection.
             if (!(value is SelectedItemChangedEventArgs))
@@ -19,7 +19,7 @@ namespace QuanoBex.Converters
                 throw new ArgumentException("Expected SelectedItemChangedEventArgs as value", "value");
             }
 
-            return itemTappedEventArgs.SelectedItem;
+            return selectedItemChangedEventArgs.SelectedItem;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

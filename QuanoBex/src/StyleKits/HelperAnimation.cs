@@ -34,10 +34,10 @@ namespace QuanoBex.StyleKits
             _customAnimation = customAnimation;
             _endAnimation = animationEnd;
 
-            var statusEqad = true;
-            for (var i = 0; i < _startList.Count; i++) { statusEqad = (_startList[i] == _endList[i]) && statusEqad; }
+            var allValuesEqual = true;
+            for (var i = 0; i < _startList.Count; i++) { allValuesEqual = (_startList[i] == _endList[i]) && allValuesEqual; }
 
-            if (_customAnimation != null && !statusEqad && !_animationIsRunning)
+            if (_customAnimation != null && !allValuesEqual && !_animationIsRunning)
             {
                 _animationIsRunning = true;
                 await RunCycle();
