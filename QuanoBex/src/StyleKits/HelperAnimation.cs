@@ -76,7 +76,7 @@ namespace QuanoBex.StyleKits
 
                     // Delay for this value's step, e.g. 1000 ms over 0→100 in steps of 10 gives
                     // 100 ms; the shortest delay wins.
-                    var currentDuration = Convert.ToInt32(Math.Round((double)(_durationMilliseconds / Math.Abs((_startList[i] - _endList[i]) / _step))));
+                    var currentDuration = Convert.ToInt32(Math.Round(_durationMilliseconds / Math.Abs((_startList[i] - _endList[i]) / _step)));
                     var isChanged = false;
 
                     if (smallerDuration > currentDuration) { smallerDuration = currentDuration; }

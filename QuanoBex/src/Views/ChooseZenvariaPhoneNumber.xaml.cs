@@ -46,7 +46,7 @@ namespace QuanoBex.Views
         /// </summary>
         void CitiesRetrievedForAreaCode(bool validNpa)
         {
-            if (validNpa == true)
+            if (validNpa)
             {
                 // Focus (and the label below) is marshalled to the main thread because the event
                 // may be published off the UI thread.
