@@ -15,7 +15,7 @@ namespace QuanoBex.Droid.Classes
         public override void OnReceive(Context context, Intent intent)
         {
             // These extra keys must match the ones written when the alarm is scheduled.
-            var group = intent.GetStringExtra("category");
+            var category = intent.GetStringExtra("category");
             string message = intent.GetStringExtra("message");
             string title = intent.GetStringExtra("title");
             int badgeCount = intent.GetIntExtra("badgeCount", 0);
@@ -28,7 +28,7 @@ namespace QuanoBex.Droid.Classes
 
             // Uses the overload without a time so the notification shows at once rather than being
             // scheduled again.
-            PushNotificationRepository.SendLocalNotification(title, message, group, badgeCount);
+            PushNotificationRepository.SendLocalNotification(title, message, category, badgeCount);
         }
 
         public static IPushNotificationRepository PushNotificationRepository { get; set; }

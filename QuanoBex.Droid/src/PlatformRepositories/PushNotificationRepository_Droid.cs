@@ -66,18 +66,18 @@ namespace QuanoBex.Droid.PlatformRepositories
             {
                 // Tapping the notification opens MainActivity and passes the category along, and
                 // ClearTop reuses the existing task.
-                var intentCatch = new Intent(Android.App.Application.Context, typeof(MainActivity));
-                intentCatch.AddFlags(ActivityFlags.ClearTop);
-                intentCatch.PutExtra(CATEGORY, category);
+                var notificationIntent = new Intent(Android.App.Application.Context, typeof(MainActivity));
+                notificationIntent.AddFlags(ActivityFlags.ClearTop);
+                notificationIntent.PutExtra(CATEGORY, category);
 
                 PendingIntent pendingIntent = null;
                 if (Build.VERSION.SdkInt >= BuildVersionCodes.S)
                 {
-                    pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, REQUEST_ID, intentCatch, PendingIntentFlags.OneShot | PendingIntentFlags.Mutable);
+                    pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, REQUEST_ID, notificationIntent, PendingIntentFlags.OneShot | PendingIntentFlags.Mutable);
                 }
                 else
                 {
-                    pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, REQUEST_ID, intentCatch, PendingIntentFlags.OneShot);
+                    pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, REQUEST_ID, notificationIntent, PendingIntentFlags.OneShot);
                 }
 
                 var builder = new NotificationCompat.Builder(Android.App.Application.Context, CHANNEL_ID)

@@ -24,10 +24,10 @@ namespace QuanoBex.Droid.StyleKits
             var transparentColor = (int)Android.Graphics.Color.Argb(0, 255, 255, 255);
             // Thresholds: shortest bar above 0, second at 2 or more, third at 3 or more, tallest
             // only above 3. A value of 1.5 fills one bar; a value of 3 fills three.
-            var color1 = value > 3 ? secondaryColor : transparentColor;
-            var color = value > 0 ? secondaryColor : transparentColor;
-            var color3 = value >= 2 ? secondaryColor : transparentColor;
-            var color4 = value >= 3 ? secondaryColor : transparentColor;
+            var tallestBarColor = value > 3 ? secondaryColor : transparentColor;
+            var shortestBarColor = value > 0 ? secondaryColor : transparentColor;
+            var secondBarColor = value >= 2 ? secondaryColor : transparentColor;
+            var thirdBarColor = value >= 3 ? secondaryColor : transparentColor;
 
             // The outer save pairs with the final Restore so the translate and scale below never
             // leak into the caller's canvas.
@@ -55,7 +55,7 @@ namespace QuanoBex.Droid.StyleKits
             bezierPath.SetFillType(Path.FillType.EvenOdd);
             cachePaint.SetStyle(Paint.Style.Fill);
             // Unfilled bars use a fully transparent colour, so only the outline shows for them.
-            cachePaint.Color = new Android.Graphics.Color((color1));
+            cachePaint.Color = new Android.Graphics.Color(tallestBarColor);
             canvas.DrawPath(bezierPath, cachePaint);
 
             // Every bar gets an outline in the secondary colour whether or not it is filled, so
@@ -83,7 +83,7 @@ namespace QuanoBex.Droid.StyleKits
             cachePaint.Reset();
             cachePaint.Flags = PaintFlags.AntiAlias;
             cachePaint.SetStyle(Paint.Style.Fill);
-            cachePaint.Color = new Android.Graphics.Color(color4);
+            cachePaint.Color = new Android.Graphics.Color(thirdBarColor);
             canvas.DrawPath(bezier2Path, cachePaint);
 
             cachePaint.Reset();
@@ -109,7 +109,7 @@ namespace QuanoBex.Droid.StyleKits
             cachePaint.Reset();
             cachePaint.Flags = PaintFlags.AntiAlias;
             cachePaint.SetStyle(Paint.Style.Fill);
-            cachePaint.Color = new Android.Graphics.Color(color3);
+            cachePaint.Color = new Android.Graphics.Color(secondBarColor);
             canvas.DrawPath(bezier3Path, cachePaint);
 
             cachePaint.Reset();
@@ -135,7 +135,7 @@ namespace QuanoBex.Droid.StyleKits
             cachePaint.Reset();
             cachePaint.Flags = PaintFlags.AntiAlias;
             cachePaint.SetStyle(Paint.Style.Fill);
-            cachePaint.Color = new Android.Graphics.Color(color);
+            cachePaint.Color = new Android.Graphics.Color(shortestBarColor);
             canvas.DrawPath(bezier4Path, cachePaint);
 
             cachePaint.Reset();

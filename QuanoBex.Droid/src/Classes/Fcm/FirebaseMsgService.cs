@@ -58,15 +58,15 @@ namespace QuanoBex.Droid.Classes.Fcm
                 // Copies the string values into an object-valued dictionary because that is the
                 // payload type the handler takes. A duplicate key cannot occur, since the source
                 // is itself a dictionary.
-                System.Collections.Generic.Dictionary<string, object> result = new System.Collections.Generic.Dictionary<string, object>();
+                System.Collections.Generic.Dictionary<string, object> payload = new System.Collections.Generic.Dictionary<string, object>();
 
                 foreach (var dataPiece in data)
                 {
-                    result.Add(dataPiece.Key, dataPiece.Value);
+                    payload.Add(dataPiece.Key, dataPiece.Value);
                 }
 
                 // Always reported as Foreground, whatever the app's real state.
-                await PushNotificationService.ProcessPushNotificationPayload(result, AppLifecycleStateEnum.Foreground);
+                await PushNotificationService.ProcessPushNotificationPayload(payload, AppLifecycleStateEnum.Foreground);
             }
             catch (Exception e)
             {

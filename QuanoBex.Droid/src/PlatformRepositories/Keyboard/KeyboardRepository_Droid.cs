@@ -21,8 +21,8 @@ namespace QuanoBex.Droid.PlatformRepositories.Keyboard
                 var activity = CurrentContext as Android.App.Activity;
                 // With nothing focused the token is null, and the hide request has no window to
                 // act on.
-                var finalView = activity.CurrentFocus?.WindowToken;
-                inputManager.HideSoftInputFromWindow(finalView, HideSoftInputFlags.None);
+                var windowToken = activity.CurrentFocus?.WindowToken;
+                inputManager.HideSoftInputFromWindow(windowToken, HideSoftInputFlags.None);
 
                 // Clear focus on currently focused element
                 activity.Window.DecorView.ClearFocus();
