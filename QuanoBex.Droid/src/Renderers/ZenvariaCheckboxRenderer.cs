@@ -70,7 +70,7 @@ namespace QuanoBex.Droid.Renderers
                 // The cast yields null for a Frame that is not a ZenvariaCheckbox, and drawing
                 // would then fail on _checkbox.
                 _checkbox = frame as ZenvariaCheckbox;
-                // The handler is subscribed here and never removed in the code shown.
+                // The handler is subscribed here and never removed.
                 frame.PropertyChanged += FrameOnPropertyChanged;
             }
 
