@@ -322,7 +322,7 @@ namespace Zenvaria.Ble.Classes
                         (exception) => { OnBleError(exception); });
 
                     _connectionFailedSubscription = _bleDevice.WhenConnectionFailed().Subscribe(
-                        (ConnectionFailureReasons) => { OnBleError(ConnectionFailureReasons); });
+                        (exception) => { OnBleError(exception); });
 
                     _bleDevice.ConnectIf(connectionConfig);
                 }
@@ -1049,14 +1049,14 @@ namespace Zenvaria.Ble.Classes
             LoggerService.Exception(exception);
         }
 
-        private void CharacteristicWritten(GattCharacteristicResult readResult)
+        private void CharacteristicWritten(GattCharacteristicResult writeResult)
         {
-            if (readResult.Data == null)
+            if (writeResult.Data == null)
             {
                 LoggerService.Debug("Packet written: null");
                 return;
             }
-            string str = Encoding.UTF8.GetString(readResult.Data, 0, readResult.Data.Length);
+            string str = Encoding.UTF8.GetString(writeResult.Data, 0, writeResult.Data.Length);
             // Packets holding a password are logged as hidden.
             LoggerService.Debug("Packet written: " + (str.Contains("\"password\"") ? "<hidden>" : str));
         }
@@ -1077,21 +1077,21 @@ namespace Zenvaria.Ble.Classes
                     return;
                 }
 
-                StringBuilder bob = new StringBuilder();
-                bob.Append("{\"req\":");
-                bob.Append((int)cmd);
-                bob.Append(",\"tid\":");
-                bob.Append(_tid++);
+                StringBuilder frame = new StringBuilder();
+                frame.Append("{\"req\":");
+                frame.Append((int)cmd);
+                frame.Append(",\"tid\":");
+                frame.Append(_tid++);
                 if (data != null)
                 {
-                    bob.Append(",\"data\":{");
-                    bob.Append(data);
-                    bob.Append("}");
+                    frame.Append(",\"data\":{");
+                    frame.Append(data);
+                    frame.Append("}");
                 }
-                bob.Append("}");
+                frame.Append("}");
 
-                _commandQueue.Enqueue(bob.ToString());
-                LoggerService.Debug("Queue command: " + cmd.ToString() + "  " + (cmd == BleCommand.insert_ssid ? JsonDataFilterService.FilterPasswordJsonData(data) : bob.ToString()));
+                _commandQueue.Enqueue(frame.ToString());
+                LoggerService.Debug("Queue command: " + cmd.ToString() + "  " + (cmd == BleCommand.insert_ssid ? JsonDataFilterService.FilterPasswordJsonData(data) : frame.ToString()));
                 string logDataStr = cmd == BleCommand.insert_ssid ? JsonDataFilterService.FilterPasswordJsonData(data) : data;
                 logDataStr = string.IsNullOrWhiteSpace(logDataStr) ? string.Empty : (", data: " + logDataStr);
                 CslRepository.LogDebugMessage($"BLE command has been sent: {cmd:G}{logDataStr}");

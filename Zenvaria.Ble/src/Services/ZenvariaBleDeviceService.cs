@@ -167,9 +167,9 @@ namespace Zenvaria.Ble.Services
             }
         }
 
-        void FoundDevice(ScanResult device)
+        void FoundDevice(ScanResult scanResult)
         {
-            string deviceUuid = device.Peripheral.Uuid;
+            string deviceUuid = scanResult.Peripheral.Uuid;
             lock (this)
             {
                 // A device already seen is only checked for being stuck; removing it lets the next
@@ -188,11 +188,11 @@ namespace Zenvaria.Ble.Services
                 }
                 else
                 {
-                    LoggerService.Debug($@"Found device: {device.Peripheral.Name}");
+                    LoggerService.Debug($@"Found device: {scanResult.Peripheral.Name}");
 
                     LoggerService.Info($@"BLE Device checking...");
 
-					var bleDevice = new BleDevice(device.Peripheral, this, ZenvariaBleConfigService, LoggerService, CslRepository, JsonDataFilterService)
+					var bleDevice = new BleDevice(scanResult.Peripheral, this, ZenvariaBleConfigService, LoggerService, CslRepository, JsonDataFilterService)
 					{
                         OnUserErrorDelegate = OnBleError
                     };
@@ -345,8 +345,8 @@ namespace Zenvaria.Ble.Services
         {
             // Asks for access again instead of using the stored Status, so it works before
             // StartListening.
-            var oldStatus = await BleManager.RequestAccess();
-            return oldStatus == AccessState.Available;
+            var accessState = await BleManager.RequestAccess();
+            return accessState == AccessState.Available;
         }
         #endregion
     }
