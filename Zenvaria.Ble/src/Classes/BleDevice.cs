@@ -142,7 +142,7 @@ namespace Zenvaria.Ble.Classes
         /// <summary>
         /// 1 | 2 | 4 = 7: in-service, service type and Wi-Fi name have all been received.
         /// </summary>
-        private const int ALL_UPDATED_BIT_MASK = 1 << 0 | 1 << 1 | 1 << 2;
+        private const int ALL_UPDATED_BIT_MASK = IN_SERVICE_UPDATED_BIT_MASK | SERVICE_TYPE_UPDATED_BIT_MASK | WIFI_NAME_UPDATED_BIT_MASK;
         private const int IN_LOADING_BIT_MASK = 0;
 
         /***** private variables *****/
