@@ -259,8 +259,7 @@ namespace Zenvaria.Ble.Services
 
         public async Task<bool> IsBluetoothEnabled()
         {
-            var result = await ZenvariaBleDeviceService.IsBluetoothEnabled();
-                return result;
+            return await ZenvariaBleDeviceService.IsBluetoothEnabled();
             
         }
         public bool ActivationCodeIsValid()
