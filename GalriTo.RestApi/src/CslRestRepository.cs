@@ -16,7 +16,7 @@ namespace GalriTo.RestApi
   
         public string SendRequest(string path, string method, string contenttype, string data)
         {
-            var postRequest = new StringContent(data, Encoding.UTF8, contenttype);
+            var requestContent = new StringContent(data, Encoding.UTF8, contenttype);
 
             HttpMethod httpMethod;
             // Case-sensitive match: any other value, including null or lowercase verbs, is sent as
@@ -41,12 +41,12 @@ namespace GalriTo.RestApi
             }
             // The keys go on the content headers, so every request, GET and DELETE included,
             // carries a body built from data.
-            postRequest.Headers.Add("x-api-key", CslConfigService.ApiKey);
-            postRequest.Headers.Add("x-user-key", CslConfigService.UserKey);
+            requestContent.Headers.Add("x-api-key", CslConfigService.ApiKey);
+            requestContent.Headers.Add("x-user-key", CslConfigService.UserKey);
 
             using var httpRequestMessage = new HttpRequestMessage
             {
-                Content = postRequest,
+                Content = requestContent,
                 Method = httpMethod,
                 RequestUri = new Uri(path)
             };
