@@ -6,7 +6,7 @@ namespace GalriTo.DataStructures.Interfaces
     public interface ICslConfigService
     {
         /// <summary>
-        /// Has no doc comment of its own; it is read-only like every member here.
+        /// User key
         /// </summary>
         string UserKey { get; }
 
@@ -36,7 +36,7 @@ namespace GalriTo.DataStructures.Interfaces
         string OsVersion { get; }
 
         /// <summary>
-        /// Read-only like the rest; its format is not fixed by this interface.
+        /// OS locale, e.g. en-US
         /// </summary>
         string OsLocale { get; }
 

@@ -61,7 +61,7 @@ namespace GalriTo.DataStructures.Interfaces
         void LogSystemAppStart();
 
         /// <summary>
-        /// Has no doc comment; takes no arguments and returns nothing.
+        /// Asks the logger to upload its stored records
         /// </summary>
         void WillUpload();
 
