@@ -61,8 +61,7 @@ namespace Zenvaria.DataStructures.Models.Base
         string JsonMsg { get; set; }
 
         /// <summary>
-        /// Exists alongside JsonMsg; the shown code does not set either value, so implementing
-        /// classes decide how each is filled.
+        /// Exists alongside JsonMsg; implementing classes decide how each is filled.
         /// </summary>
         string JsonMessage { get; set; }
     }

@@ -5,8 +5,8 @@ using Zenvaria.DataStructures.Models.Base;
 namespace Zenvaria.DataStructures.Models.Cities
 {
     /// <summary>
-    /// Cities is not mapped to JSON. ApiResult receives the raw nested arrays, which are flattened
-    /// into it elsewhere.
+    /// Cities is not mapped to JSON. ApiResult receives the raw nested arrays, which the
+    /// constructor below flattens into it.
     /// </summary>
     public class CitiesForAreaCodeResponse : ZenvariaWebApiRestResponse
     {
