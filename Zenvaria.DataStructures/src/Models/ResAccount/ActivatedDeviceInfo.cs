@@ -34,22 +34,22 @@ namespace Zenvaria.DataStructures.Models.ResAccount
     /// </summary>
     public class DeviceDetails
     {
-        [JsonProperty(("DeviceID"))]
+        [JsonProperty("DeviceID")]
         public string DeviceId { get; set; }
 
-        [JsonProperty(("PurchCustPK"))]
+        [JsonProperty("PurchCustPK")]
         public string PurchCustPk { get; set; }
 
-        [JsonProperty(("RegCustPK"))]
+        [JsonProperty("RegCustPK")]
         public string RegCustPk { get; set; }
 
-        [JsonProperty(("Status"))]
+        [JsonProperty("Status")]
         public string Status { get; set; }
 
-        [JsonProperty(("PartnerID"))]
+        [JsonProperty("PartnerID")]
         public string PartnerId { get; set; }
 
-        [JsonProperty(("attributes"))]
+        [JsonProperty("attributes")]
         public DeviceDetailsAttributes Attributes { get; set; }
     }
 
@@ -59,7 +59,7 @@ namespace Zenvaria.DataStructures.Models.ResAccount
     /// </summary>
     public class DeviceDetailsAttributes
     {
-        [JsonProperty(("hwRev"))]
+        [JsonProperty("hwRev")]
         public string HwRev { get; set; }
     }
 }
