@@ -66,8 +66,7 @@ namespace Zenvaria.Interfaces.Models.AppModel
             {
                 // Assigning null stores the JSON null literal, which then reads back as a null
                 // list instead of an empty one.
-                var s = JsonConvert.SerializeObject(value);
-                AddOrUpdateValue(s);
+                AddOrUpdateValue(JsonConvert.SerializeObject(value));
             }
         }
         public PersistedUserState UserState { get { return GetChildModel<PersistedUserState>(); } }

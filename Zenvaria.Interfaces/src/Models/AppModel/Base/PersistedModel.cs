@@ -262,8 +262,7 @@ namespace Zenvaria.Interfaces.Models.AppModel.Base
             public PersistedChildModel(ISettingRepository settingRepository, PersistedModel container, string childModelName)
             {
                 Container = new WeakReference<PersistedModel>(container);
-                var childModel = (TPersistedModelType)Activator.CreateInstance(typeof (TPersistedModelType), settingRepository);
-                ChildModel = childModel;
+                ChildModel = (TPersistedModelType)Activator.CreateInstance(typeof (TPersistedModelType), settingRepository);
                 // Set before the name; the child reads its key lazily, so the order does not
                 // matter until the child is first used.
                 ChildModel.Container = this;

@@ -33,8 +33,7 @@ namespace Zenvaria.Interfaces.Models.AppModel.Persisted
             get { return JsonConvert.DeserializeObject<List<ProductFeaturesEnum>>(GetValueOrDefault(JsonConvert.SerializeObject(new List<ProductFeaturesEnum>()))); }
             set
             {
-                var s = JsonConvert.SerializeObject(value);
-                AddOrUpdateValue(s);
+                AddOrUpdateValue(JsonConvert.SerializeObject(value));
             }
         }
 
