@@ -23,7 +23,7 @@ namespace Zenvaria.Interfaces.Services
         void LogControlTapping(string controlTitle);
         void TestSharedLibrary();
         
-        // telospotup
+        // telosetup
         void LogTelosetupQrBar(string barType, string data);
         void LogTelosetupActCodeEnteredManually(string data);
         void LogTelosetupTermsAndCondAccepted();
