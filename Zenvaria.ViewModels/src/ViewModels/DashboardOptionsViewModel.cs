@@ -196,11 +196,11 @@ namespace Zenvaria.ViewModels.ViewModels
                 {
                     // This source is never cancelled here, so the call ends only by completing or
                     // by its own timeout.
-                    var token = new CancellationTokenSource();
+                    var cancelSource = new CancellationTokenSource();
 
                     RevokeTokenResponse response;
                     using (UserDialogRepository.Progress("Logging out"))
-                        response = await AuthenticationService.TryLogoutAsync(token.Token);
+                        response = await AuthenticationService.TryLogoutAsync(cancelSource.Token);
 
                     // A cancelled or timed-out logout leaves the user on this page; otherwise the
                     // stack is reset to the start page.

@@ -27,9 +27,9 @@ namespace Zenvaria.ViewModels.ViewModels
         /// and lifecycle handlers all touch them.
         /// </summary>
         private volatile string _timerValue;
-        private DateTime _installationTimer;
+        private DateTime _installationTimerEnd;
         private volatile bool _hideNotifications;
-        private CancellationTokenSource _runTimer;
+        private CancellationTokenSource _timerCancelSource;
 
         #region Constructor
 
@@ -119,7 +119,7 @@ namespace Zenvaria.ViewModels.ViewModels
         public DelegateCommand BrowseZenvariaStoreCommand =>
             _browseZenvariaStoreCommand ?? (_browseZenvariaStoreCommand = new DelegateCommand(BrowseZenvariaStore));
 
-        public DelegateCommand OpenHelpCommand => _openHelpCommand ?? (_openHelpCommand = new DelegateCommand(OpenHelpStore));
+        public DelegateCommand OpenHelpCommand => _openHelpCommand ?? (_openHelpCommand = new DelegateCommand(OpenHelp));
 
         #region LTE Properties
 
@@ -143,7 +143,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
         #endregion LTE Properties
 
-        public bool TimerIsActive => _installationTimer > DateTime.Now;
+        public bool TimerIsActive => _installationTimerEnd > DateTime.Now;
 
         public string TimeValue
         {
@@ -172,7 +172,7 @@ namespace Zenvaria.ViewModels.ViewModels
                     "Setup completed!",
                     "Please, check your device.",
                     "TeloInstallationComplete",
-                    _installationTimer.AddSeconds(2),
+                    _installationTimerEnd.AddSeconds(2),
                     0);
                 AppModel.UserState.InstallationNotificationScheduled = true;
             }
@@ -185,9 +185,9 @@ namespace Zenvaria.ViewModels.ViewModels
         {
             base.OnNavigatedFrom(parameters);
             _hideNotifications = false;
-            // Stops the running timer loop; StartTimerIfNeeded sets _runTimer first, and
+            // Stops the running timer loop; StartTimerIfNeeded sets _timerCancelSource first, and
             // OnNavigatedTo always runs it.
-            _runTimer.Cancel();
+            _timerCancelSource.Cancel();
         }
 
         public override void Initialize(INavigationParameters parameters)
@@ -196,7 +196,7 @@ namespace Zenvaria.ViewModels.ViewModels
                 DefaultOverrideName);
             // The countdown ends 45 minutes after the install time stamp, in local time; for
             // example an install at 10:00 gives an end of 10:45.
-            _installationTimer = AppModel.TeloInstallationTimeStamp.ToLocalTime().AddMinutes(45);
+            _installationTimerEnd = AppModel.TeloInstallationTimeStamp.ToLocalTime().AddMinutes(45);
 
             // The push permission page is opened on the first dashboard load only, tracked by
             // NotifPermRetrievedOnce.
@@ -227,7 +227,7 @@ namespace Zenvaria.ViewModels.ViewModels
         {
             base.OnSleep();
             _hideNotifications = false;
-            _runTimer.Cancel();
+            _timerCancelSource.Cancel();
         }
 
         private void UpdateTeloAir2FeatureStatus()
@@ -369,7 +369,7 @@ namespace Zenvaria.ViewModels.ViewModels
                 });
         }
 
-        private void OpenHelpStore()
+        private void OpenHelp()
         {
             LoggerService.HandleExceptions(
                 async () =>
@@ -384,7 +384,7 @@ namespace Zenvaria.ViewModels.ViewModels
         /// </summary>
         private void StartTimerIfNeeded()
         {
-            var token = new CancellationTokenSource();
+            var cancelSource = new CancellationTokenSource();
             if (TimerIsActive)
             {
                 // Set only when the countdown was running at start; when it ends, RunTimer cancels
@@ -396,22 +396,22 @@ namespace Zenvaria.ViewModels.ViewModels
             // false.
             Device.StartTimer(
                 TimeSpan.FromSeconds(0L),
-                () => RunTimer(token.Token));
+                () => RunTimer(cancelSource.Token));
             RaisePropertyChanged(nameof(TimerIsActive));
-            _runTimer = token;
+            _timerCancelSource = cancelSource;
         }
 
         /// <summary>
         /// Returning true keeps the timer running; it stops once the countdown ends or the token is
         /// cancelled.
         /// </summary>
-        private bool RunTimer(CancellationToken runTimer)
+        private bool RunTimer(CancellationToken token)
         {
-            if (TimerIsActive && !runTimer.IsCancellationRequested)
+            if (TimerIsActive && !token.IsCancellationRequested)
             {
                 // Shows the time left as minutes and seconds, for example 12:05 remaining gives
                 // "12:05".
-                TimeValue = _installationTimer.Subtract(DateTime.Now).ToString("mm\\:ss");
+                TimeValue = _installationTimerEnd.Subtract(DateTime.Now).ToString("mm\\:ss");
                 RaisePropertyChanged(nameof(TimerIsActive));
                 return true;
             }

@@ -62,7 +62,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
         #endregion
 
-        #region Overrides of SaveSettingsViewModelBase
+        #region Overrides of PersistentSettingsViewModelBase
 
         protected override void PersistSettings()
         {

@@ -94,11 +94,11 @@ namespace Zenvaria.ViewModels.ViewModels
                 RaisePropertyChanged(nameof(IsFormValid));
             }
 
-            var countryCode = AppModel.DeviceCountry();
+            var country = AppModel.DeviceCountry();
              
             Url = ConfigService.TermsAndConditionsUri;
             // Set through the property so that IsFormValid is raised again.
-            IsCanada = countryCode == SupportedCountry.SupportedCountry_Canada;
+            IsCanada = country == SupportedCountry.SupportedCountry_Canada;
 
             await base.InitializeAsync(parameters);
         }

@@ -88,9 +88,9 @@ namespace Zenvaria.ViewModels.ViewModels
             AcceptedRead911Description = AppModel.AcceptedRead911Description || ReadOnlyMode;
             AcceptedZenvariaInEnglishOnly = AppModel.AcceptedZenvariaInEnglishOnly || ReadOnlyMode;
 
-            var countryCode = AppModel.DeviceCountry();
-            Url = ConfigService.GetTermsAndConditionUrl(countryCode.Name);
-            IsCanada = countryCode == SupportedCountry.SupportedCountry_Canada;
+            var country = AppModel.DeviceCountry();
+            Url = ConfigService.GetTermsAndConditionUrl(country.Name);
+            IsCanada = country == SupportedCountry.SupportedCountry_Canada;
 
             await base.InitializeAsync(parameters);
         }

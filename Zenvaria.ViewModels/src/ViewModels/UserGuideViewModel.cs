@@ -39,12 +39,12 @@ namespace Zenvaria.ViewModels.ViewModels
             }
         }
 
-        DelegateCommand _openTeloLightsGuide;
+        DelegateCommand _openTeloLightsGuideCommand;
         /// <summary>
         /// Commands are created lazily and cached, so the menu options bound on first navigation
         /// keep pointing at the same instances.
         /// </summary>
-        public DelegateCommand OpenTeloLightsGuideCommand => _openTeloLightsGuide = _openTeloLightsGuide ?? new DelegateCommand(OpenTeloLightsGuide);
+        public DelegateCommand OpenTeloLightsGuideCommand => _openTeloLightsGuideCommand = _openTeloLightsGuideCommand ?? new DelegateCommand(OpenTeloLightsGuide);
 
         DelegateCommand _openUserGuideCommand;
         public DelegateCommand OpenUserGuideCommand => _openUserGuideCommand ?? (_openUserGuideCommand = new DelegateCommand(OpenUserGuide));

@@ -168,10 +168,10 @@ namespace Zenvaria.ViewModels.ViewModels.Base
 
                         // The preference is written by VerifyTeloIsConnectedViewModelBase before
                         // it redirects, and again below. When it is null, nothing navigates.
-                        AppPages? pageProperty = GetNavigationPref<VerifyTeloDeviceIdViewModelBase>(DefaultOverrideName);
-                        if (pageProperty != null)
+                        AppPages? preferredPage = GetNavigationPref<VerifyTeloDeviceIdViewModelBase>(DefaultOverrideName);
+                        if (preferredPage != null)
                         {
-                            switch (pageProperty)
+                            switch (preferredPage)
                             {
                                 case AppPages.TeloStatus:
                                     if (AppModel.ActivationInfo.CanCommunicateOverBle())
