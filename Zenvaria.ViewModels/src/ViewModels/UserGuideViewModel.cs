@@ -167,8 +167,7 @@ namespace Zenvaria.ViewModels.ViewModels
         {
             LoggerService.HandleExceptions(async () =>
             {
-				var targetSiteUriString = "GuideToStatusLights";
-                await NavigateToUri(targetSiteUriString);
+                await NavigateToUri("GuideToStatusLights");
             });
         }
 
@@ -176,9 +175,7 @@ namespace Zenvaria.ViewModels.ViewModels
         {
             LoggerService.HandleExceptions(async () =>
             {
-                var targetSiteUriString = ConfigService.UserGuideUri;
-
-                await NavigateToUri("OpenWebPage", targetSiteUriString);
+                await NavigateToUri("OpenWebPage", ConfigService.UserGuideUri);
             });
         }
 

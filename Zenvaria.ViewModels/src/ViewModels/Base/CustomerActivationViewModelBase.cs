@@ -53,7 +53,7 @@ namespace Zenvaria.ViewModels.ViewModels.Base
 			{
 				response = await CustomerActivationRepository.ActivateCustomerAsync();
 
-				if ((response is DataStructures.Models.Activation.CustomerActivationResponse customerActivationResponse))
+				if (response is DataStructures.Models.Activation.CustomerActivationResponse customerActivationResponse)
 				{
 					// A null key from the service leaves any stored key untouched.
 					if (customerActivationResponse.CustomerPrimaryKey != null)

@@ -87,14 +87,12 @@ namespace Zenvaria.ViewModels.ViewModels.Base
 
 		protected static ErrorDetails GetTimedOutErrorDetails()
 		{
-			var message = "A request expired without receiving a response from the Zenvaria servers. Please try again.";
-			var resendEmailTimeoutErrorDetails = new ErrorDetails
+			return new ErrorDetails
 			{
 				Title = "Request Timed Out",
-				Message = message,
+				Message = "A request expired without receiving a response from the Zenvaria servers. Please try again.",
 				CanRetry = true
 			};
-			return resendEmailTimeoutErrorDetails;
 		}
 
 		protected class ErrorDetails

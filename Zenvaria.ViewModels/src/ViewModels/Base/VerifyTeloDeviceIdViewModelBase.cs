@@ -156,7 +156,7 @@ namespace Zenvaria.ViewModels.ViewModels.Base
                 SharedLibraryService.UpdateUserData();
 
                 if (!AppModel.ActivationInfo.CanCommunicateOverBle())
-                    ZenvariaBleStatusService.SetActivationCode((string) null); // bypass updating command status for this step
+                    ZenvariaBleStatusService.SetActivationCode(null); // bypass updating command status for this step
 
                 // Known device: with credentials, route by the stored navigation preference;
                 // without them, go to login. This branch always returns.
