@@ -156,7 +156,7 @@ namespace Zenvaria.ViewModels.ViewModels.Base
                 SharedLibraryService.UpdateUserData();
 
                 if (!AppModel.ActivationInfo.CanCommunicateOverBle())
-                    ZenvariaBleStatusService.SetActivationCode((string) null); // bypass updating command status for this step
+                    ZenvariaBleStatusService.SetActivationCode(null); // bypass updating command status for this step
 
                 // Known device: with credentials, route by the stored navigation preference;
                 // without them, go to login. This branch always returns.
@@ -168,10 +168,10 @@ namespace Zenvaria.ViewModels.ViewModels.Base
 
                         // The preference is written by VerifyTeloIsConnectedViewModelBase before
                         // it redirects, and again below. When it is null, nothing navigates.
-                        AppPages? pageProperty = GetNavigationPref<VerifyTeloDeviceIdViewModelBase>(DefaultOverrideName);
-                        if (pageProperty != null)
+                        AppPages? preferredPage = GetNavigationPref<VerifyTeloDeviceIdViewModelBase>(DefaultOverrideName);
+                        if (preferredPage != null)
                         {
-                            switch (pageProperty)
+                            switch (preferredPage)
                             {
                                 case AppPages.TeloStatus:
                                     if (AppModel.ActivationInfo.CanCommunicateOverBle())
