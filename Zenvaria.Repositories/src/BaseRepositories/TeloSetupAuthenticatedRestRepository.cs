@@ -119,7 +119,7 @@ namespace Zenvaria.Repositories.BaseRepositories
 
                 // Add the access token. if it exists, to the query
                 // parameters for this data request.
-                var hasAuthToken = await AuthenticationService.
+                var fetchedNewToken = await AuthenticationService.
                     AddAccessTokenToParamsAsync(queryParams, cancellationToken);
 
                 // Cancellation is checked after every await and gives default(TResponseType),
@@ -151,7 +151,7 @@ namespace Zenvaria.Repositories.BaseRepositories
                 (
                     result != null
                     && result.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized
-                    && !hasAuthToken
+                    && !fetchedNewToken
                 )
                 {
                     // Reset the stale access token and get a new one from
@@ -215,7 +215,7 @@ namespace Zenvaria.Repositories.BaseRepositories
 
                 // Add the access token. if it exists, to the query
                 // parameters for this data request.
-                var hasAuthToken = await AuthenticationService.
+                var fetchedNewToken = await AuthenticationService.
                     AddAccessTokenToParamsAsync(queryParams, cancellationToken);
 
                 // No request is sent if cancellation came in while the token was being added.
@@ -235,7 +235,7 @@ namespace Zenvaria.Repositories.BaseRepositories
                 (
                     result != null
                     && result.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized
-                    && !hasAuthToken
+                    && !fetchedNewToken
                 )
                 {
                     // Reset the stale access token and get a new one from
@@ -295,7 +295,7 @@ namespace Zenvaria.Repositories.BaseRepositories
 
                 // Add the access token. if it exists, to the query
                 // parameters for this data request.
-                var hasAuthToken = await AuthenticationService.
+                var fetchedNewToken = await AuthenticationService.
                     AddAccessTokenToParamsAsync(queryParams, cancellationToken);
 
                 // No request is sent if cancellation came in while the token was being added.
@@ -318,7 +318,7 @@ namespace Zenvaria.Repositories.BaseRepositories
                 (
                     result != null
                     && result.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized
-                    && !hasAuthToken
+                    && !fetchedNewToken
                 )
                 {
                     // Reset the stale access token and get a new one from
@@ -377,7 +377,7 @@ namespace Zenvaria.Repositories.BaseRepositories
 
                 // Add the access token. if it exists, to the query
                 // parameters for this data request.
-                var hasAuthToken = await AuthenticationService.
+                var fetchedNewToken = await AuthenticationService.
                     AddAccessTokenToParamsAsync(queryParams, cancellationToken);
 
                 // No request is sent if cancellation came in while the token was being added.
@@ -400,7 +400,7 @@ namespace Zenvaria.Repositories.BaseRepositories
                 (
                     result != null
                     && result.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized
-                    && !hasAuthToken
+                    && !fetchedNewToken
                 )
                 {
                     // Reset the stale access token and get a new one from
@@ -460,7 +460,7 @@ namespace Zenvaria.Repositories.BaseRepositories
 
                 // Add the access token. if it exists, to the query
                 // parameters for this data request.
-                var hasAuthToken = await AuthenticationService.
+                var fetchedNewToken = await AuthenticationService.
                     AddAccessTokenToParamsAsync(queryParams, cancellationToken);
 
                 // No request is sent if cancellation came in while the token was being added.
@@ -483,7 +483,7 @@ namespace Zenvaria.Repositories.BaseRepositories
                 (
                     result != null
                     && result.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized
-                    && !hasAuthToken
+                    && !fetchedNewToken
                 )
                 {
                     // Reset the stale access token and get a new one from

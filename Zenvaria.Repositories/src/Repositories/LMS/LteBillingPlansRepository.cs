@@ -54,11 +54,11 @@ namespace Zenvaria.Repositories.Repositories.LMS
             {
                 if (response?.IsSuccessful ?? false)
                 {
-                    var list = new List<string>();
+                    var invalidPropertyNames = new List<string>();
                     // If the plan list is empty, FirstOrDefault gives null and "options" is
                     // checked as missing.
-                    AddPropertyIfInvalid(list, response.PlanList.FirstOrDefault()?.Title, "options");
-                    await ShowDebugMessageIfInvalidPropertiesAsync(list, uri, response.Message.StripHtmlTags());
+                    AddPropertyIfInvalid(invalidPropertyNames, response.PlanList.FirstOrDefault()?.Title, "options");
+                    await ShowDebugMessageIfInvalidPropertiesAsync(invalidPropertyNames, uri, response.Message.StripHtmlTags());
                 }
             }
             return response;

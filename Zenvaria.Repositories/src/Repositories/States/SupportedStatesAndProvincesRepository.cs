@@ -112,8 +112,8 @@ namespace Zenvaria.Repositories.Repositories.States
         /// </summary>
         public async Task<List<SupportedStateOrProvince>> GetSupportedStatesOrProvincesAsync(SupportedCountry country)
         {
-            var SupportedStatesOrProvinces = GetListForCountry(country);
-            return await Task.FromResult(SupportedStatesOrProvinces);
+            var supportedStatesOrProvinces = GetListForCountry(country);
+            return await Task.FromResult(supportedStatesOrProvinces);
         }
 
         /// <summary>
@@ -122,8 +122,8 @@ namespace Zenvaria.Repositories.Repositories.States
         /// </summary>
         public async Task<SupportedStateOrProvince> GetSupportedStateOrProvinceFromAbbreviationAsync(SupportedCountry country, string abbreviation)
         {
-            var SupportedStatesOrProvinces = GetListForCountry(country);
-            return await Task.FromResult(SupportedStatesOrProvinces?.FirstOrDefault(state => state.Abbreviation == abbreviation));
+            var supportedStatesOrProvinces = GetListForCountry(country);
+            return await Task.FromResult(supportedStatesOrProvinces?.FirstOrDefault(state => state.Abbreviation == abbreviation));
         }
     }
 }

@@ -77,9 +77,9 @@ namespace Zenvaria.Repositories.Repositories.Verification.Address
                 locale = "CA";
             }
 
-            // Every field is sent as a query parameter rather than a body, so RestUriFromDataUri
-            // always takes the path that adds the newer API prefix.
-            var QueryParams = new Dictionary<string, object>
+            // Every field is sent as form data. The base class always passes query parameters
+            // (the access token), so RestUriFromDataUri adds the newer API prefix.
+            var formData = new Dictionary<string, object>
             {
                 { "address[address_line1]", address.StreetAddress },
                 { "address[address_line2]", address.StreetAddress2 },
@@ -95,8 +95,9 @@ namespace Zenvaria.Repositories.Repositories.Verification.Address
             // post is in flight.
             using (UserDialogRepository.Progress(cancelSource, "Verifying Address"))
             {
-                // The body argument is null because the address goes only in the query string.
-                var result = await PostData<AddressVerificationResponse>("/address/validate", cancelSource.Token, null, QueryParams);
+                // The query parameters argument is null because the address goes only in the form
+                // data.
+                var result = await PostData<AddressVerificationResponse>("/address/validate", cancelSource.Token, null, formData);
                 if (result == null)
                 {
                     return null;
