@@ -63,7 +63,7 @@ namespace Zenvaria.Repositories.BaseRepositories
                 }
             }
 
-            return await Task.FromResult(result);
+            return result;
         }
 
         private IUserDialogRepository UserDialogRepository { get; }

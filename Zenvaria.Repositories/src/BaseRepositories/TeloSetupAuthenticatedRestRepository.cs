@@ -128,13 +128,10 @@ namespace Zenvaria.Repositories.BaseRepositories
                 if (cancellationToken.IsCancellationRequested)
                     return default(TResponseType);
 
-                // The result stays default until the base call returns. A null result skips the
-                // unauthorized check and is returned unchanged.
-                TResponseType result = default(TResponseType);
-
                 // The parameter dictionary passed here is the one the authentication service has
-                // just changed. Building a fresh dictionary would drop the token.
-                result = await
+                // just changed. Building a fresh dictionary would drop the token. A null result
+                // skips the unauthorized check and is returned unchanged.
+                TResponseType result = await
                     base.CustomRequestJsonData<TResponseType>(
                         dataUri, baseUri, cancellationToken,
                         method, queryParams, jsonObject

@@ -21,8 +21,7 @@ namespace Zenvaria.Repositories.RepositoryMockups
         {
             // The token in the query string is literal placeholder text, so this address is not
             // authorized.
-            var url = "https://portal-qa.example/products?access_token=YOUR_ACCESS_TOKEN";
-            return url;
+            return "https://portal-qa.example/products?access_token=YOUR_ACCESS_TOKEN";
         }
     }
 }

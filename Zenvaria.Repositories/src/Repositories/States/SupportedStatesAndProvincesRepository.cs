@@ -112,8 +112,7 @@ namespace Zenvaria.Repositories.Repositories.States
         /// </summary>
         public async Task<List<SupportedStateOrProvince>> GetSupportedStatesOrProvincesAsync(SupportedCountry country)
         {
-            var supportedStatesOrProvinces = GetListForCountry(country);
-            return await Task.FromResult(supportedStatesOrProvinces);
+            return await Task.FromResult(GetListForCountry(country));
         }
 
         /// <summary>

@@ -97,13 +97,7 @@ namespace Zenvaria.Repositories.Repositories.Verification.Address
             {
                 // The query parameters argument is null because the address goes only in the form
                 // data.
-                var result = await PostData<AddressVerificationResponse>("/address/validate", cancelSource.Token, null, formData);
-                if (result == null)
-                {
-                    return null;
-                }
-
-                return result;
+                return await PostData<AddressVerificationResponse>("/address/validate", cancelSource.Token, null, formData);
             }
         }
     }
