@@ -9,7 +9,7 @@ using System.Collections.ObjectModel;
 namespace Zenvaria.Repositories.RepositoryMockups.BLE
 {
     /// <summary>
-    /// Stands in for the base-station status service. It always reports a connected wired device
+    /// Mock of the base-station status service. It always reports a connected wired device
     /// and fakes device and Wi-Fi delays.
     /// </summary>
     public class MockZenvariaBleStatusService : IZenvariaBleStatusService

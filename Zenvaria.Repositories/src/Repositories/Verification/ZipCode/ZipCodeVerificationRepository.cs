@@ -27,7 +27,7 @@ namespace Zenvaria.Repositories.Repositories.Verification.ZipCode
 		{
             var cts = new CancellationTokenSource();
 			
-			// Unlike the other repositories, the source is handed to the progress dialog as well,
+			// The source is handed to the progress dialog as well,
 			// so the dialog and the request share one cancellation source.
 			using (UserDialogRepository.Progress(cts, "Verifying Zip Code"))
             {
