@@ -25,6 +25,6 @@ namespace Zenvaria.Interfaces.Repositories
          /// <summary>
          /// Runs the task and handles any exception it throws.
          /// </summary>
-         void HandleExceptions(Func<Task> f);
+         void HandleExceptions(Func<Task> action);
     }
 }

@@ -19,10 +19,10 @@ namespace Zenvaria.Interfaces.Services
         void Clear(string key);
         void Clear(CacheServiceKeys key);
 
-        void Set(CacheServiceKeys key, string obj);
-        void Set(CacheServiceKeys key, bool obj);
-        void Set(CacheServiceKeys key, DateTime obj);
-        void Set<TObjectType>(CacheServiceKeys key, TObjectType obj) where TObjectType : class, new();
+        void Set(CacheServiceKeys key, string value);
+        void Set(CacheServiceKeys key, bool value);
+        void Set(CacheServiceKeys key, DateTime value);
+        void Set<TObjectType>(CacheServiceKeys key, TObjectType value) where TObjectType : class, new();
 
     }
 }

@@ -260,8 +260,8 @@ namespace Zenvaria.Services.Services
                 }
 
                 string appVersion = CrossDeviceInfoRepository.GetCurrentTrackingVersion();
-                string os = "android_app";
-                var requestTokenResponse = await AuthenticationRepository.GetRequestTokenAsync(timestamp, hardId, os, hash, appVersion, cancellationToken);
+                string appId = "android_app";
+                var requestTokenResponse = await AuthenticationRepository.GetRequestTokenAsync(timestamp, hardId, appId, hash, appVersion, cancellationToken);
 
                 if (requestTokenResponse?.RequestToken != null)
                 {
@@ -313,33 +313,33 @@ namespace Zenvaria.Services.Services
             if (AppModel.AccessToken == null)
             {
                 result = true;
-                AccessTokenResponse accessToken = null;
+                AccessTokenResponse accessTokenResponse = null;
                 if (AppModel.HasExistingCredentials)
                 {
-                    accessToken = await GetAccessTokenAsync(AppModel.ExistingAccountPhoneNumber, AppModel.ExistingAccountPassword, cancellationToken);
+                    accessTokenResponse = await GetAccessTokenAsync(AppModel.ExistingAccountPhoneNumber, AppModel.ExistingAccountPassword, cancellationToken);
                 }
                 else
                 {
-                    accessToken = await GetAccessTokenAsync(cancellationToken);
+                    accessTokenResponse = await GetAccessTokenAsync(cancellationToken);
                 }
 
                 // Cancellation, a null response or a timeout return false so the caller can retry;
                 // any other response without a token throws below.
-                if (cancellationToken.IsCancellationRequested || accessToken == null || accessToken.HttpStatusCode == System.Net.HttpStatusCode.RequestTimeout)
+                if (cancellationToken.IsCancellationRequested || accessTokenResponse == null || accessTokenResponse.HttpStatusCode == System.Net.HttpStatusCode.RequestTimeout)
                 {
                     return false;
                 }
 
-                if (accessToken.AccessToken != null)
+                if (accessTokenResponse.AccessToken != null)
                 {
-                    AppModel.AccessToken = accessToken.AccessToken;
-                    AppModel.UserLocale = accessToken.Locale;
+                    AppModel.AccessToken = accessTokenResponse.AccessToken;
+                    AppModel.UserLocale = accessTokenResponse.Locale;
                 }
                 else
                 {
                     // Reached for every non-timeout failure, including request-token errors copied
                     // into the response by GetAccessTokenAsync.
-                    throw new ZenvariaAuthenticationException(accessToken.Message, false);
+                    throw new ZenvariaAuthenticationException(accessTokenResponse.Message, false);
                 }
             }
             return result;
@@ -352,7 +352,7 @@ namespace Zenvaria.Services.Services
             ClearTokens();
 
             // remove from request
-            RemoveAccessTokenFromParamsAsync(requestParams);
+            RemoveAccessTokenFromParams(requestParams);
 
             // update
             await AddAccessTokenToParamsAsync(requestParams, cancellationToken);
@@ -368,19 +368,19 @@ namespace Zenvaria.Services.Services
                 return false;
             }
 
-            var success = await UpdateAccessTokenAsync(cancellationToken);
+            var fetchedNewToken = await UpdateAccessTokenAsync(cancellationToken);
 
-            // Checked separately from success because success is false when a token already
+            // Checked separately from fetchedNewToken because it is false when a token already
             // existed, yet that token still has to be added.
             if (AppModel.AccessToken != null)
             {
                 requestParams[ACCESS_TOKEN_PARAM_NAME] = AppModel.AccessToken;
             }
 
-            return success;
+            return fetchedNewToken;
         }
 
-        private static void RemoveAccessTokenFromParamsAsync(IDictionary<string, object> requestParams)
+        private static void RemoveAccessTokenFromParams(IDictionary<string, object> requestParams)
         {
             if (requestParams.ContainsKey(ACCESS_TOKEN_PARAM_NAME))
             {

@@ -113,30 +113,30 @@ namespace Zenvaria.Services.Services
         /// Sets a value in the cache service given the cache service key.
         /// </summary>
         /// <param name="key">The <see cref="CacheServiceKeys"/> to set the object with.</param>
-        /// <param name="obj">A String object to set</param>
-        public void Set(CacheServiceKeys key, string obj)
+        /// <param name="value">A String object to set</param>
+        public void Set(CacheServiceKeys key, string value)
         {
-            SettingRepository.AddOrUpdateValue(string.Format("cache.{0}", (int)key), obj);
+            SettingRepository.AddOrUpdateValue(string.Format("cache.{0}", (int)key), value);
         }
 
         /// <summary>
         /// Sets a value in the cache service given the cache service key.
         /// </summary>
         /// <param name="key">The <see cref="CacheServiceKeys"/> to set the object with.</param>
-        /// <param name="obj">A Boolean object to set</param>
-        public void Set(CacheServiceKeys key, bool obj)
+        /// <param name="value">A Boolean object to set</param>
+        public void Set(CacheServiceKeys key, bool value)
         {
-            SettingRepository.AddOrUpdateValue(string.Format("cache.{0}", (int)key), obj);
+            SettingRepository.AddOrUpdateValue(string.Format("cache.{0}", (int)key), value);
         }
 
         /// <summary>
         /// Sets a value in the cache service given the cache service key.
         /// </summary>
         /// <param name="key">The <see cref="CacheServiceKeys"/> to set the object with.</param>
-        /// <param name="obj">A DateTime object to set</param>
-        public void Set(CacheServiceKeys key, DateTime obj)
+        /// <param name="value">A DateTime object to set</param>
+        public void Set(CacheServiceKeys key, DateTime value)
         {
-            SettingRepository.AddOrUpdateValue(string.Format("cache.{0}", (int)key), obj);
+            SettingRepository.AddOrUpdateValue(string.Format("cache.{0}", (int)key), value);
         }
 
         /// <summary>
@@ -144,13 +144,13 @@ namespace Zenvaria.Services.Services
         /// </summary>
         /// <typeparam name="TObjectType">The object type that will be set</typeparam>
         /// <param name="key">The CacheServiceKey</param>
-        /// <param name="obj">The Object that will get cached</param>
-        public void Set<TObjectType>(CacheServiceKeys key, TObjectType obj) where TObjectType : class, new()
+        /// <param name="value">The Object that will get cached</param>
+        public void Set<TObjectType>(CacheServiceKeys key, TObjectType value) where TObjectType : class, new()
         {
-            var JsonObj = JsonConvert.SerializeObject(obj);
+            var json = JsonConvert.SerializeObject(value);
             // Objects are stored as JSON text under the same key scheme as plain strings, so
             // GetString on that key returns the raw JSON.
-            SettingRepository.AddOrUpdateValue(string.Format("cache.{0}", (int)key), JsonObj);
+            SettingRepository.AddOrUpdateValue(string.Format("cache.{0}", (int)key), json);
         }
 
         #endregion

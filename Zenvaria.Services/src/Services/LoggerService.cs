@@ -49,11 +49,11 @@ namespace Zenvaria.Services.Services
         /// <summary>
         /// Runs the work without waiting for it; whatever it throws is logged, not rethrown.
         /// </summary>
-        public async void HandleExceptions(Func<Task> f)
+        public async void HandleExceptions(Func<Task> action)
         {
             try
             {
-                await f();
+                await action();
             }
             catch (Exception e)
             {

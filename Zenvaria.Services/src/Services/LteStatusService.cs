@@ -131,20 +131,20 @@ namespace Zenvaria.Services.Services
 
         public string GetColorByRsrp(int rsrp)
         {
-            var transratedRsrp = ConvertRsrpToProgressBar(rsrp);
+            var progressBarValue = ConvertRsrpToProgressBar(rsrp);
             // The thresholds are checked in ascending order and each later match overwrites the
             // earlier one, so the highest threshold passed wins. Comparisons are strict: a bar
             // value of exactly 15 (RSRP -115) stays in the lowest colour.
             string result = "#FFE52626";
-            if (transratedRsrp > RSRP_FAIR)
+            if (progressBarValue > RSRP_FAIR)
             {
                 result = "#FFFF9B2B";
             }
-            if (transratedRsrp > RSRP_GOOD)
+            if (progressBarValue > RSRP_GOOD)
             {
                 result = "#FF3ECA2B";
             }
-            if (transratedRsrp > RSRP_EXCELLENT)
+            if (progressBarValue > RSRP_EXCELLENT)
             {
                 result = "#FF0CA788";
             }
@@ -165,20 +165,20 @@ namespace Zenvaria.Services.Services
 
         public string GetDescriptionByRsrp(int rsrp)
         {
-            var transratedRsrp = ConvertRsrpToProgressBar(rsrp);
+            var progressBarValue = ConvertRsrpToProgressBar(rsrp);
             // Same ascending overwrite rule as the colour mapping, so labels and colours always
             // change at the same RSRP values: above -115 Fair, above -106 Good, above -86
             // Excellent.
             string result = "Poor";
-            if (transratedRsrp > RSRP_FAIR)
+            if (progressBarValue > RSRP_FAIR)
             {
                 result = "Fair";
             }
-            if (transratedRsrp > RSRP_GOOD)
+            if (progressBarValue > RSRP_GOOD)
             {
                 result = "Good";
             }
-            if (transratedRsrp > RSRP_EXCELLENT)
+            if (progressBarValue > RSRP_EXCELLENT)
             {
                 result = "Excellent";
             }
@@ -290,7 +290,7 @@ namespace Zenvaria.Services.Services
 
             foreach (var item in response.Parameters)
             {
-                int tempResult;
+                int signalQuality;
 
                 switch (item.Key)
                 {
@@ -359,9 +359,9 @@ namespace Zenvaria.Services.Services
                         break;
                     case "signal_quality":
                         // A non-numeric quality is stored as 0 rather than left unset.
-                        if (int.TryParse(item.Value, out tempResult))
+                        if (int.TryParse(item.Value, out signalQuality))
                         {
-                            status.SignalQuality = tempResult;
+                            status.SignalQuality = signalQuality;
                         }
                         else
                         {

@@ -39,7 +39,7 @@ namespace Zenvaria.Services.Services.UserGuide
         {
             StringBuilder builder = new StringBuilder();
 
-            string unNecessaryString; //This code is to send a stardardized email
+            string fieldValue; //This code is to send a stardardized email
             string stringToWrite;
 
             builder.AppendLine("Please describe your problem:");
@@ -51,35 +51,35 @@ namespace Zenvaria.Services.Services.UserGuide
             // The two values are joined only to test whether both are blank. If just one is
             // present, the output still uses the full format, so "1.2" with an empty build gives
             // "1.2 ()".
-            unNecessaryString = appVersion + buildNumber;
-            stringToWrite = string.IsNullOrWhiteSpace(unNecessaryString) ? "-" : $"{appVersion} ({buildNumber})";
+            fieldValue = appVersion + buildNumber;
+            stringToWrite = string.IsNullOrWhiteSpace(fieldValue) ? "-" : $"{appVersion} ({buildNumber})";
             builder.AppendLine("App v: " + stringToWrite);
 
             // OS version
-            unNecessaryString = GetOsVersion();
+            fieldValue = GetOsVersion();
             // GetOsVersion always adds a space. With no name and no version it returns " ", which
             // counts as whitespace and prints "-".
-            stringToWrite = string.IsNullOrWhiteSpace(unNecessaryString) ? "-" : unNecessaryString;
+            stringToWrite = string.IsNullOrWhiteSpace(fieldValue) ? "-" : fieldValue;
             builder.AppendLine("OS: " + stringToWrite);
 
             // Phone model
-            unNecessaryString = SystemInfoRepository.GetPhoneModel();
-            stringToWrite = string.IsNullOrWhiteSpace(unNecessaryString) ? "-" : unNecessaryString;
+            fieldValue = SystemInfoRepository.GetPhoneModel();
+            stringToWrite = string.IsNullOrWhiteSpace(fieldValue) ? "-" : fieldValue;
             builder.AppendLine("Phone Model: " + stringToWrite);
 
             // Activation Code
-            unNecessaryString = AppModel.ActivationInfo?.DeviceCode;
-            stringToWrite = string.IsNullOrWhiteSpace(unNecessaryString) ? "-" : unNecessaryString;
+            fieldValue = AppModel.ActivationInfo?.DeviceCode;
+            stringToWrite = string.IsNullOrWhiteSpace(fieldValue) ? "-" : fieldValue;
             builder.AppendLine("Activation Code: " + stringToWrite);
 
             // PhoneId
-            unNecessaryString = CrossDeviceInfoRepository.GetUniqueDeviceId();
-            stringToWrite = string.IsNullOrWhiteSpace(unNecessaryString) ? "-" : unNecessaryString;
+            fieldValue = CrossDeviceInfoRepository.GetUniqueDeviceId();
+            stringToWrite = string.IsNullOrWhiteSpace(fieldValue) ? "-" : fieldValue;
             builder.AppendLine("PhoneId: " + stringToWrite);
 
             // Zenvaria Phone #
-            unNecessaryString = AppModel.ExistingAccountPhoneNumber ?? AppModel.ActivationInfo?.ZenvariaPhoneNumber;
-            stringToWrite = string.IsNullOrWhiteSpace(unNecessaryString) ? "-" : unNecessaryString;
+            fieldValue = AppModel.ExistingAccountPhoneNumber ?? AppModel.ActivationInfo?.ZenvariaPhoneNumber;
+            stringToWrite = string.IsNullOrWhiteSpace(fieldValue) ? "-" : fieldValue;
             builder.AppendLine("Zenvaria Phone #: " + stringToWrite);
 
             // Product
