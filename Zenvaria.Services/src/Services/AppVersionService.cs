@@ -25,7 +25,7 @@ namespace Zenvaria.Services.Services
             String buildNumber = SystemInfoRepository.GetBuildNumber();
             // Builds "v" + version + " (" + build + ")", e.g. version 2.3.1 and build 418 give
             // "v2.3.1 (418)".
-            return (("v" + appVersion) + " (" + buildNumber + ")");
+            return "v" + appVersion + " (" + buildNumber + ")";
         }
 
         /// <inheritdoc cref="IAppVersionService.GetAppVersionTextForAnalytics"/>

@@ -211,12 +211,9 @@ namespace Zenvaria.Services.Services
             if (!requestTokenResponse.IsSuccessful)
             {
                 var error = new AccessTokenResponse();
-                if (!requestTokenResponse.IsSuccessful)
-                {
-                    error.Status = requestTokenResponse.Status;
-                    error.HttpStatusCode = requestTokenResponse.HttpStatusCode;
-                    error.Message = requestTokenResponse.Message;
-                }
+                error.Status = requestTokenResponse.Status;
+                error.HttpStatusCode = requestTokenResponse.HttpStatusCode;
+                error.Message = requestTokenResponse.Message;
 
                 return error;
             }
@@ -228,15 +225,13 @@ namespace Zenvaria.Services.Services
             var hash = Md5HashRepository.GetMd5HexDigest(AppModel.RequestToken + userName + password + ConfigService.AppSecretKey);
 
 
-            var response = await AuthenticationRepository.GetAccessTokenAsync(AppModel.RequestToken, userName, password, hash, cancellationToken);
-            return response;
+            return await AuthenticationRepository.GetAccessTokenAsync(AppModel.RequestToken, userName, password, hash, cancellationToken);
         }
 
         /// <inheritdoc cref="IAuthenticationService.RevokeAccessTokenAsync"/>
         public async Task<RevokeTokenResponse> RevokeAccessTokenAsync(string accessToken, CancellationToken cancellationToken)
         {
-            var response = await AuthenticationRepository.RevokeAccessTokenAsync(accessToken, Md5HashRepository.GetMd5HexDigest(accessToken + ConfigService.AppSecretKey), cancellationToken);
-            return response;
+            return await AuthenticationRepository.RevokeAccessTokenAsync(accessToken, Md5HashRepository.GetMd5HexDigest(accessToken + ConfigService.AppSecretKey), cancellationToken);
         }
 
         private async Task<RequestTokenResponse> GetRequestTokenAsync(CancellationToken cancellationToken)

@@ -77,8 +77,7 @@ namespace Zenvaria.Services.Services
             // A missing entry defaults to an empty string, for which Json.NET returns null, so
             // callers get null instead of an exception; stored text that is not valid JSON for the
             // type still throws.
-            var obj = JsonConvert.DeserializeObject<TObjectType>(SettingRepository.GetValueOrDefault(string.Format("cache.{0}", (int)key), string.Empty));
-            return obj;
+            return JsonConvert.DeserializeObject<TObjectType>(SettingRepository.GetValueOrDefault(string.Format("cache.{0}", (int)key), string.Empty));
         }
 
         #endregion objects

@@ -125,8 +125,7 @@ namespace Zenvaria.Services.Services
             // Shifts a negative RSRP into a zero-based bar value: -130 maps to 0, -100 maps to 30,
             // -86 maps to 44. Unparsed readings come back from GetRsrpValue as -130, so they sit
             // at 0.
-            rsrp = rsrp + RSRP_ZERO;
-            return rsrp;
+            return rsrp + RSRP_ZERO;
         }
 
         public string GetColorByRsrp(int rsrp)
