@@ -41,7 +41,7 @@ namespace Zenvaria.Services.Services
 
         /// <summary>
         /// User data is pushed before the log level is chosen. Debug mode turns on verbose output
-        /// up to Verbose; any other mode turns it off and caps the level at Info.
+        /// up to Max; any other mode turns it off and caps the level at Debug.
         /// </summary>
         public void InitSharedLibrary()
         {

@@ -20,8 +20,8 @@ namespace Zenvaria.Services.Services.VersionMigration
         }
 
         /// <summary>
-        /// The order matters. A fresh install (None) is first marked Current, so it skips the
-        /// cache-clearing steps below.
+        /// The order matters. A fresh install (NewlyInstalledApp) is first marked
+        /// ReworkedCacheService, so it skips the cache-clearing steps below.
         /// </summary>
         public async Task CheckIfMigrationNeeded()
         {
