@@ -119,7 +119,7 @@ namespace Zenvaria.Repositories.BaseRepositories
 
                 // Add the access token. if it exists, to the query
                 // parameters for this data request.
-                var hasAuthToken = await AuthenticationService.
+                var fetchedNewToken = await AuthenticationService.
                     AddAccessTokenToParamsAsync(queryParams, cancellationToken);
 
                 // Cancellation is checked after every await and gives default(TResponseType),
@@ -128,13 +128,10 @@ namespace Zenvaria.Repositories.BaseRepositories
                 if (cancellationToken.IsCancellationRequested)
                     return default(TResponseType);
 
-                // The result stays default until the base call returns. A null result skips the
-                // unauthorized check and is returned unchanged.
-                TResponseType result = default(TResponseType);
-
                 // The parameter dictionary passed here is the one the authentication service has
-                // just changed. Building a fresh dictionary would drop the token.
-                result = await
+                // just changed. Building a fresh dictionary would drop the token. A null result
+                // skips the unauthorized check and is returned unchanged.
+                TResponseType result = await
                     base.CustomRequestJsonData<TResponseType>(
                         dataUri, baseUri, cancellationToken,
                         method, queryParams, jsonObject
@@ -151,7 +148,7 @@ namespace Zenvaria.Repositories.BaseRepositories
                 (
                     result != null
                     && result.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized
-                    && !hasAuthToken
+                    && !fetchedNewToken
                 )
                 {
                     // Reset the stale access token and get a new one from
@@ -215,7 +212,7 @@ namespace Zenvaria.Repositories.BaseRepositories
 
                 // Add the access token. if it exists, to the query
                 // parameters for this data request.
-                var hasAuthToken = await AuthenticationService.
+                var fetchedNewToken = await AuthenticationService.
                     AddAccessTokenToParamsAsync(queryParams, cancellationToken);
 
                 // No request is sent if cancellation came in while the token was being added.
@@ -235,7 +232,7 @@ namespace Zenvaria.Repositories.BaseRepositories
                 (
                     result != null
                     && result.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized
-                    && !hasAuthToken
+                    && !fetchedNewToken
                 )
                 {
                     // Reset the stale access token and get a new one from
@@ -295,7 +292,7 @@ namespace Zenvaria.Repositories.BaseRepositories
 
                 // Add the access token. if it exists, to the query
                 // parameters for this data request.
-                var hasAuthToken = await AuthenticationService.
+                var fetchedNewToken = await AuthenticationService.
                     AddAccessTokenToParamsAsync(queryParams, cancellationToken);
 
                 // No request is sent if cancellation came in while the token was being added.
@@ -318,7 +315,7 @@ namespace Zenvaria.Repositories.BaseRepositories
                 (
                     result != null
                     && result.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized
-                    && !hasAuthToken
+                    && !fetchedNewToken
                 )
                 {
                     // Reset the stale access token and get a new one from
@@ -377,7 +374,7 @@ namespace Zenvaria.Repositories.BaseRepositories
 
                 // Add the access token. if it exists, to the query
                 // parameters for this data request.
-                var hasAuthToken = await AuthenticationService.
+                var fetchedNewToken = await AuthenticationService.
                     AddAccessTokenToParamsAsync(queryParams, cancellationToken);
 
                 // No request is sent if cancellation came in while the token was being added.
@@ -400,7 +397,7 @@ namespace Zenvaria.Repositories.BaseRepositories
                 (
                     result != null
                     && result.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized
-                    && !hasAuthToken
+                    && !fetchedNewToken
                 )
                 {
                     // Reset the stale access token and get a new one from
@@ -460,7 +457,7 @@ namespace Zenvaria.Repositories.BaseRepositories
 
                 // Add the access token. if it exists, to the query
                 // parameters for this data request.
-                var hasAuthToken = await AuthenticationService.
+                var fetchedNewToken = await AuthenticationService.
                     AddAccessTokenToParamsAsync(queryParams, cancellationToken);
 
                 // No request is sent if cancellation came in while the token was being added.
@@ -483,7 +480,7 @@ namespace Zenvaria.Repositories.BaseRepositories
                 (
                     result != null
                     && result.HttpStatusCode == System.Net.HttpStatusCode.Unauthorized
-                    && !hasAuthToken
+                    && !fetchedNewToken
                 )
                 {
                     // Reset the stale access token and get a new one from
