@@ -43,8 +43,6 @@ namespace Zenvaria.ViewModels.ViewModels.Base
 			const string dialogTitle = "Customer Activation Issue";
 			const string dialogMessage = @"The activation request failed. Please contact customer service at 1-800-555-0199.";
 
-			const string dialogCancel = "Ok";
-
 			var response = default(DataStructures.Models.Base.ZenvariaWebApiRestResponse);
 
 			// Activation is requested only when no key exists yet; otherwise response stays null
