@@ -8,7 +8,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AColor = Android.Graphics.Color;
 using APaint = Android.Graphics.Paint;
-using ARect = Android.Graphics.Drawables.ShapeDrawable;
 using View = Android.Views.View;
 
 [assembly: ExportRenderer(typeof(ZenvariaCheckbox), typeof(QuanoBex.Droid.Renderers.ZenvariaCheckboxRenderer))]
