@@ -1,8 +1,7 @@
 namespace Zenvaria.DataStructures.Enums
 {
     /// <summary>
-    /// Lowercase member names, probably so their text form matches lowercase values; renaming them
-    /// would change that text.
+    /// Lowercase member names; renaming them would change their text form.
     /// </summary>
     public enum TeloConnectionTypeEnum
     {
