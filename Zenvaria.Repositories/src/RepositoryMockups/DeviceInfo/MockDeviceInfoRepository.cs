@@ -1,5 +1,6 @@
 using System.Net;
 using System.Threading.Tasks;
+using Zenvaria.DataStructures.Models.Base;
 using Zenvaria.DataStructures.Models.DeviceInfo;
 using Zenvaria.Interfaces.PlatformRepositories;
 using Zenvaria.Interfaces.Repositories.DeviceInfo;
@@ -26,7 +27,7 @@ namespace Zenvaria.Repositories.RepositoryMockups.DeviceInfo
             {
                 // Built directly rather than parsed, so every other field keeps its default value.
                 return new DeviceInfoResponse {
-                    Status = 401,
+                    Status = StatusPartner.Unauthorized,
                     HttpStatusCode = HttpStatusCode.Unauthorized
                 };
             }
