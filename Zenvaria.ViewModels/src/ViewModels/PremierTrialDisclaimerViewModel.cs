@@ -44,7 +44,7 @@ namespace Zenvaria.ViewModels.ViewModels
             RaisePropertyChanged(propertyName: null);
             // The state must be read before the fetch, because both the request and the fallback
             // text depend on it.
-            _selectedStateOrProvinces = AppModel.ActivationInfo.Address.StateOrProvince;
+            _selectedStateOrProvince = AppModel.ActivationInfo.Address.StateOrProvince;
             // Not awaited: the disclaimer text arrives after initialization has finished and is
             // applied through the property setters.
             FetchPremierTrialDisclaimer();
@@ -106,7 +106,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
         private string _titleOfCustomTrialDisclaimer;
         private string _descriptionOfCustomTrialDisclaimer;
-        private string _selectedStateOrProvinces;
+        private string _selectedStateOrProvince;
         private ICreditCardService CreditCardService { get; }
         private IPremierTrialDisclaimerRepository PremierTrialDisclaimerRepository { get; }
 
@@ -116,7 +116,7 @@ namespace Zenvaria.ViewModels.ViewModels
             {
                 string title = string.Empty;
                 string desc = string.Empty;
-                var response = await PremierTrialDisclaimerRepository.GetLegalContentData(_selectedStateOrProvinces);
+                var response = await PremierTrialDisclaimerRepository.GetLegalContentData(_selectedStateOrProvince);
                 // A cancelled, timed-out or unsuccessful response falls back to the built-in text
                 // for the same state.
                 if (IsResponseCanceledOrTimedOut(response) || !response.IsSuccessful)
@@ -138,7 +138,7 @@ namespace Zenvaria.ViewModels.ViewModels
         {
             // Only NY, IL and ID have built-in text; every other state, including a null one, gets
             // an empty title.
-            switch (_selectedStateOrProvinces)
+            switch (_selectedStateOrProvince)
             {
                 case "NY":
                 case "IL":
@@ -154,7 +154,7 @@ namespace Zenvaria.ViewModels.ViewModels
         {
             // NY and IL share a description that includes an online cancel link, while ID gives an
             // email contact instead; every other state gets an empty description.
-            switch (_selectedStateOrProvinces)
+            switch (_selectedStateOrProvince)
             {
                 case "NY":
                 case "IL":

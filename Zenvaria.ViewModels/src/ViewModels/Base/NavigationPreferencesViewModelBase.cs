@@ -71,15 +71,15 @@ namespace Zenvaria.ViewModels.ViewModels.Base
 
             if (_navigationPreferencesMap.ContainsKey(vmType))
             {
-                var overrideNameToUpdate = _navigationPreferencesMap[vmType];
+                var overrideNameNavigationPreferences = _navigationPreferencesMap[vmType];
 
-                if (overrideNameToUpdate.ContainsKey(overrideName))
+                if (overrideNameNavigationPreferences.ContainsKey(overrideName))
                 {
-                    overrideNameToUpdate.Remove(overrideName);
+                    overrideNameNavigationPreferences.Remove(overrideName);
 
                     // Empty inner maps are removed, so a type's presence in the map means at least
                     // one preference remains.
-                    if (overrideNameToUpdate.Count == 0)
+                    if (overrideNameNavigationPreferences.Count == 0)
                     {
                         _navigationPreferencesMap.Remove(vmType);
                     }
@@ -98,11 +98,11 @@ namespace Zenvaria.ViewModels.ViewModels.Base
 
                 if (_navigationPreferencesMap?.ContainsKey(vmType) == true)
                 {
-                    var overrideNameToUpdate = _navigationPreferencesMap[vmType];
+                    var overrideNameNavigationPreferences = _navigationPreferencesMap[vmType];
 
-                    if (overrideNameToUpdate.ContainsKey(overrideName))
+                    if (overrideNameNavigationPreferences.ContainsKey(overrideName))
                     {
-                        return overrideNameToUpdate[overrideName];
+                        return overrideNameNavigationPreferences[overrideName];
                     }
                 }
             }

@@ -42,11 +42,11 @@ namespace Zenvaria.ViewModels.ViewModels.Base
         /// </summary>
         protected async Task VerifyTeloIsConnectedBeforeNavigating(string destinationUri)
         {
-            var deviceWasActivated = AppModel.ActivationInfo.CanCommunicateOverBle();
+            var canCommunicateOverBle = AppModel.ActivationInfo.CanCommunicateOverBle();
             using var cancelSource = new CancellationTokenSource();
             bool? isTeloConnected = ZenvariaBleStatusService.ActivationCodeIsValid();
 
-            if (ZenvariaBleStatusService.UnresolvableErrorHappened && deviceWasActivated)
+            if (ZenvariaBleStatusService.UnresolvableErrorHappened && canCommunicateOverBle)
             {
                 await NavigateToUri("ConnectionToTeloCrashed");
                 return;
@@ -75,7 +75,7 @@ namespace Zenvaria.ViewModels.ViewModels.Base
                 return;
             }
 
-            if (deviceWasActivated)
+            if (canCommunicateOverBle)
             {
                 // The availability probe only runs when the activation code already reports valid.
                 // False or null skips it and leads to the Wi-Fi screen.
