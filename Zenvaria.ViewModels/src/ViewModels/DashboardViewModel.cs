@@ -395,7 +395,7 @@ namespace Zenvaria.ViewModels.ViewModels
             // A zero interval makes the callback run again as soon as possible until it returns
             // false.
             Device.StartTimer(
-                TimeSpan.FromSeconds(0L),
+                TimeSpan.Zero,
                 () => RunTimer(cancelSource.Token));
             RaisePropertyChanged(nameof(TimerIsActive));
             _timerCancelSource = cancelSource;
@@ -418,7 +418,7 @@ namespace Zenvaria.ViewModels.ViewModels
 
             if (!TimerIsActive &&
                 _hideNotifications &&
-                AppModel.UserState.InstallationNotificationScheduled == true)
+                AppModel.UserState.InstallationNotificationScheduled)
             {
                 PushNotificationRepository.CancelAllLocalNotifications();
             }
@@ -426,7 +426,7 @@ namespace Zenvaria.ViewModels.ViewModels
             // When the countdown has ended with the notice still marked as scheduled, the flag is
             // cleared first so the voice message page opens only once.
             if (!TimerIsActive &&
-                AppModel.UserState.InstallationNotificationScheduled == true)
+                AppModel.UserState.InstallationNotificationScheduled)
             {
                 AppModel.UserState.InstallationNotificationScheduled = false;
                 LoggerService.HandleExceptions(

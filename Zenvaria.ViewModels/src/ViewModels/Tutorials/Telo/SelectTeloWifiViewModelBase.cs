@@ -55,7 +55,7 @@ namespace Zenvaria.ViewModels.ViewModels.Tutorials.Telo {
                 // A null result leaves the user on this screen with no navigation and no failure
                 // screen, for example after a cancelled request.
                 if (success.HasValue) {
-                    if (success.Value == true) {
+                    if (success.Value) {
                         SharedLibraryService.LogTelosetupWiFiChanged (ZenvariaBleConfigService.SelectedTeloWifiConnection.Ssid);
 
                         // The stored navigation preference decides which configuring screen
