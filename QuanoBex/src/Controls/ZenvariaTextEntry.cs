@@ -27,20 +27,20 @@ namespace QuanoBex.Controls
         {
             // Unsubscribing first keeps focus from logging twice when the binding context changes
             // repeatedly, and stops logging once the new context is not a logging view model.
-            Focused -= OnClicked;
+            Focused -= OnFocused;
 
             if (BindingContext is ILoggerViewModel viewModel)
             {
                 // The old view model stays referenced after a non-matching context, but the
                 // handler is detached, so it is never called.
                 LoggerViewModel = viewModel;
-                Focused += OnClicked;
+                Focused += OnFocused;
             }
 
             base.OnBindingContextChanged();
         }
 
-        private void OnClicked(object sender, System.EventArgs eventArgs)
+        private void OnFocused(object sender, System.EventArgs eventArgs)
         {
             LoggerViewModel.LogControlTapping(GetType().Name);
         }
