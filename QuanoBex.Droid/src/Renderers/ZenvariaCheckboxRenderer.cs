@@ -108,9 +108,8 @@ namespace QuanoBex.Droid.Renderers
                 }
 
                 // Draw
-                var bitmap = _normalBitmap;
                 using (var paint = new APaint())
-                    canvas.DrawBitmap(bitmap, 0, 0, paint);
+                    canvas.DrawBitmap(_normalBitmap, 0, 0, paint);
             }
 
             public override void SetAlpha(int alpha)
