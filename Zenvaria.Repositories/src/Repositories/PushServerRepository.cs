@@ -19,7 +19,6 @@ namespace Zenvaria.Repositories.Repositories
     /// </summary>
     public class PushServerRepository : TeloSetupAuthenticatedRestRepository, IPushServerRepository
 	{
-		private string _registerUrl;
         public PushServerRepository(IUserDialogRepository userDialogRepository, 
                                                                 IConfigService configService, 
                                                                 IAppModel appModel, 
